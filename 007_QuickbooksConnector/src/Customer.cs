@@ -1,0 +1,15 @@
+namespace QuickbooksConnector
+{
+	public class Customer : ContactBase
+	{
+		public Customer()
+		{
+			SetDefaultValues();
+		}
+
+		public override string ContactType
+		{
+			get { return "Customer"; }
+		}
+	}
+}
