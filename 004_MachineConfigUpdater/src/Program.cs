@@ -54,7 +54,7 @@ namespace MachineConfigUpdater
                     if (arg.StartsWith("/LOG:") || arg.StartsWith("-LOG:"))
                     {
                         //trim the quotes from the string
-                        arg = arg.Trim(new char[] { '"' });
+                        arg = args[i].Trim(new char[] { '"' });
 
                         //just get what's after the colon
                         arg = arg.Substring(arg.IndexOf(":") + 1);
@@ -83,7 +83,7 @@ namespace MachineConfigUpdater
                     if (arg.StartsWith("/SOURCE:") || arg.StartsWith("-SOURCE:"))
                     {
                         //trim the quotes from the string
-                        arg = arg.Trim(new char[] { '"' });
+                        arg = args[i].Trim(new char[] { '"' });
 
                         //just get what's after the colon
                         sourceFileName = arg.Substring(arg.IndexOf(":") + 1);
@@ -93,7 +93,7 @@ namespace MachineConfigUpdater
                     if (arg.StartsWith("/CONFIGFILE:") || arg.StartsWith("-CONFIGFILE:"))
                     {
                         //trim the quotes from the string
-                        arg = arg.Trim(new char[] { '"' });
+                        arg = args[i].Trim(new char[] { '"' });
 
                         //just get what's after the colon
                         configFileName = arg.Substring(arg.IndexOf(":") + 1);
