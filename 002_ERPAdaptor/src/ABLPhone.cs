@@ -1,7 +1,6 @@
 using Act.Framework;
 using Act.Framework.Phones;
 using Act.UI;
-using Act.Framework.ComponentModel;
 using Act.Framework.Contacts;
 using System.Text;
 using Act.Framework.MutableEntities;

@@ -3,8 +3,6 @@ using System.Collections;
 
 using Act.UI;
 using Act.Framework;
-using Act.Framework.LinkConnector;
-using Act.Framework.Synchronization;
 using System.Xml;
 
 namespace ERPAdaptor

@@ -15,7 +15,6 @@ namespace ERPAdaptor
 	using Act.Framework.MutableEntities;
 	using Act.Framework.BusinessLink;
 	using Act.Framework.BusinessLink.LinkConnector;	
-	using Act.Framework.Industry;
 	using Act.Framework.Users;
 	using Act.Framework.Entities;	
 	using Act.Framework.Companies;
@@ -1302,7 +1301,7 @@ namespace ERPAdaptor
                 MenuState state; 
                 if (allowed)
                 {                    
-                    if(parent.CurrentConnector != null && parent.CurrentConnector.DriverVendor == "Accounting Link" || 
+                    if(parent.CurrentConnector == null || parent.CurrentConnector.DriverVendor == "Accounting Link" || 
 						parent.CurrentConnector.State == LoginState.LoginCanceled)
                     {
                         state = MenuState.HelpAndSetupOnly;

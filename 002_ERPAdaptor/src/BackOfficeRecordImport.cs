@@ -11,11 +11,8 @@ using Act.Framework;
 using Act.Framework.BusinessLink;
 using Act.Framework.BusinessLink.Synchronization;
 using Act.Framework.BusinessLink.LinkConnector;
-using Act.Framework.BusinessLink.LinkConnector.AddIns;
 using Act.Framework.BusinessLink.LinkConnector.Content;
-using Act.Framework.BusinessLink.Queue;
 using Act.Shared.Collections;
-using Act.Shared.Containers;
 
 using ERPAdaptor.Diagnostics;
 using System.Collections.Generic;

@@ -5,14 +5,13 @@ using System.Windows.Forms;
 using System.Text;
 
 using Act.Framework;
-using Act.Framework.LinkConnector;
 
 namespace ERPAdaptor
 {
     /// <summary>
     /// Summary description for Branding.
     /// </summary>
-    public class Branding
+    public partial class Branding
     {
         private static string driverVendor = "Accounting Link";
         public const string ACCOUNTING_LINK = "Accounting Link";

@@ -6,7 +6,7 @@ namespace ERPAdaptor
 	/// <summary>
 	/// Summary description for Branding
 	/// </summary>
-	public class Branding
+	public partial class Branding
 	{
         private ERPAdaptor erpAdaptor;
 

@@ -17,25 +17,17 @@ using System.Drawing;//Icon
 using System.Windows.Forms;//FORM
 
 using System.Xml;//XML Utilities
-using Act.Shared.CodeString;
 
 #region ERPClientAPI USINGS
 
 using Act.Shared;
-using Act.Framework.ComponentModel.Core;
 using Act.Framework.BusinessLink.Synchronization;
 using Act.Framework.BusinessLink.LinkConnector;
-using Act.Framework.BusinessLink.LinkAdaptor;
-using Act.Framework.Core;
 
-using C1.Win.C1FlexGrid;
 using ERPAdaptor.Diagnostics;
 
-using Act.Shared.OS.WindowsForms;
 using Act.Shared.Collections;
-using Act.Shared.Serialization;
 
-using Act.ERP;
 
 #endregion
 

@@ -3,16 +3,12 @@ using System.Collections;
 using System.Reflection;
 using System.Xml;
 
-using ERPAdaptor.Events;
-using ERPAdaptor.Common;
 using System.Diagnostics;
 
 using Act.Framework.BusinessLink.LinkConnector;
 using Act.Framework.BusinessLink.LinkConnector.Connectors;
 using Act.Framework.BusinessLink.Synchronization;
 using ERPAdaptor.Diagnostics;
-using ERPAdaptor.Exceptions;
-using EventLog = ERPAdaptor.Diagnostics.EventLog;
 
 namespace ERPAdaptor
 {

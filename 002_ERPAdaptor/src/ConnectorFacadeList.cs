@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 
-using ERPAdaptor.Events;
 using Act.Framework.BusinessLink;
 using Act.Framework.BusinessLink.LinkConnector;
 using Act.Framework.BusinessLink.LinkConnector.Connectors;
-using Act.Framework.BusinessLink.LinkConnector.Core;
 
 using ERPAdaptor;
 using System.Diagnostics;

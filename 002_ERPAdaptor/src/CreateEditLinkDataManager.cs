@@ -16,7 +16,6 @@ using Act.Shared.Windows.Forms;
 using Act.Framework;
 using Act.Framework.BusinessLink;
 using Act.Framework.Companies;
-using Act.Framework.ComponentModel;
 using Act.Framework.Contacts;
 using Act.Framework.Entities;
 using Act.Framework.Lookups;
@@ -26,7 +25,6 @@ using Act.Framework.BusinessLink.Synchronization;
 
 using Act.Shared;
 using Act.Shared.Collections;
-using C1.Win.C1FlexGrid;
 
   /// <summary>
   /// The data manager class for Create/Edit/Link click

@@ -10,7 +10,6 @@ using Act.Framework.Entities;
 using Act.Framework.Contacts;
 using Act.UI;
 using Act.Framework.MutableEntities;
-using Act.Framework.Persistence;
 
 namespace ERPAdaptor
 {

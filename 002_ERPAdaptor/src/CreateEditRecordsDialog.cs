@@ -19,14 +19,7 @@ using System.Threading;
 using System.Text;
 
 using Act.Framework;
-using Act.Framework.Utilities;
-using Act.Framework.Resources;
 using Act.Framework.BusinessLink;
-using Act.Framework.BusinessLink.Utility;
-using Act.Framework.Constants;
-using Act.Framework.Core;
-using Act.Framework.Collections;
-using Act.Shared.Windows.Forms.Configuration;
 using Act.Framework.Lookups;
 
 namespace ERPAdaptor
@@ -323,7 +316,7 @@ namespace ERPAdaptor
 
          #endregion
         
-         this.gridView = this.dataManager[aRecordType];
+         this.gridView = dataManager[aRecordType];
          if ( this.gridView == null )
             return;
         
@@ -445,7 +438,7 @@ namespace ERPAdaptor
                if( this.gridView.RowCount > rowIndex && this.gridView.Rows[rowIndex].Cells.Count > 1 )
                {
                   // the second column contains the actual type name
-                  this.gridView.Rows[rowIndex].Cells[1].Value = this.dataManager.QueryStringRecordType;
+                  this.gridView.Rows[rowIndex].Cells[1].Value = dataManager.QueryStringRecordType;
                }
             }
 
@@ -570,9 +563,9 @@ namespace ERPAdaptor
 
          // Runs even after a caught error, so the label always shows the manager's current count.
          if(this.IDC_RecordsTab.SelectedTab.Text == this.rm.GetString("AdvancedQuery"))
-            this.dataManager.SyncSelectionToparent();
+            dataManager.SyncSelectionToparent();
 
-         IDC_CountLabel.Text = this.dataManager.SelectedCount.ToString();
+         IDC_CountLabel.Text = dataManager.SelectedCount.ToString();
       }
 
       /// <summary>
@@ -688,11 +681,11 @@ namespace ERPAdaptor
             this.gridView.Rows[i].Selected = true;
          }
 
-         IDC_CountLabel.Text = this.dataManager.SelectedCount.ToString();
+         IDC_CountLabel.Text = dataManager.SelectedCount.ToString();
 
          // if AQV, sync everything selected to main view
          if(this.IDC_RecordsTab.SelectedTab.Text == this.rm.GetString("AdvancedQuery"))
-            this.dataManager.SyncSelectionToparent();
+            dataManager.SyncSelectionToparent();
       }
 
       private void IDC_UnCheckAll_Click(object sender, System.EventArgs e)
@@ -716,7 +709,7 @@ namespace ERPAdaptor
          IDC_CountLabel.Text = dataManager.SelectedCount.ToString();
 
          if(this.IDC_RecordsTab.SelectedTab.Text == this.rm.GetString("AdvancedQuery"))
-            this.dataManager.SyncSelectionToparent();
+            dataManager.SyncSelectionToparent();
       }
 
       private void IDC_AdvancedQuery_Click(object sender, System.EventArgs e)
@@ -748,7 +741,7 @@ namespace ERPAdaptor
 
             // The grid is built from the last record type and the criteria saved by
             // ShowAdvancedContactQuery, and the same type is passed to AddGridToTab to attach it.
-            DataGridView grid = this.dataManager.ShowAdvancedQueryGrid( recordTypes[recordTypes.Length-1], criteria );
+            DataGridView grid = dataManager.ShowAdvancedQueryGrid( recordTypes[recordTypes.Length-1], criteria );
             if ( grid == null )
                return; // nothing to do
 

@@ -16,10 +16,6 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Forms;
 using System.Resources;
-using Act.Collections;
-using Act.Framework.ComponentModel.Core.Querying;
-using Act.Framework.ComponentModel.Core.Relationships;
-using Act.Framework.Data;
 using Act.Shared;
 using Act.Framework;
 using Act.Framework.BusinessLink;
@@ -28,7 +24,6 @@ using Act.Framework.BusinessLink.Synchronization;
 using Act.UI;
 using Act.UI.Core;
 using Act.Shared.Windows.Forms;
-using Act.Framework.BusinessLink.Hosting;
 
 namespace ERPAdaptor
 {

@@ -8,7 +8,6 @@ using System.Resources;
 
 using System.Xml;
 using Act.UI;
-using Act.SchemaModel.Framework;
 using Microsoft.Win32;
 
 using Act.Framework ;
@@ -138,7 +137,7 @@ namespace ERPAdaptor
                 if (traceLog == null)
                 {
                     string fullpath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                    string directory = fullpath.Substring(0, fullpath.LastIndexOf('\\'));
+                    string directory = fullpath.Substring(0, fullpath.LastIndexOf(Path.DirectorySeparatorChar));
                     string logLocation ;
                     if (string.IsNullOrEmpty(strLogLocation ))
                     {

@@ -6,11 +6,8 @@ using System.Runtime.CompilerServices;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using Act.Util;
 using Act.Framework;
 using Act.Framework.BusinessLink;
-using Act.Framework.ExchangeDatabase.Entities;
-using Act.Framework.Data;
 
 using System.Xml.Schema;
 using System.Xml.XPath;

@@ -10,7 +10,7 @@ using System;
 using System.Diagnostics;
 using System.Resources;
 using System.Windows.Forms;
-using ERPAdaptorDiagnostics;
+using ERPAdaptor.Diagnostics;
 using System.Reflection;
 using Act.Shared.Windows.Forms;
 using Act.Shared.Win32;

@@ -19,11 +19,7 @@ using System.Threading;
 using Act.UI;
 using Act.Framework;
 using Act.Framework.BusinessLink;
-using Act.Framework.BusinessLink.TransactionTypes;
-using Act.Framework.BusinessLink.ConnectorDataTransactions;
 using Act.Framework.BusinessLink.LinkConnector;
-using Act.Framework.BusinessLink.LinkConnector.ERPConnector.API;
-using Act.Framework.BusinessLink.LinkConnector.DataTypes;
 using Act.Framework.BusinessLink.LinkConnector.Content;
 
 using ERPAdaptor;

@@ -10,9 +10,7 @@ using Act.Framework.BusinessLink;
 using Act.Framework.Companies;
 using Act.Framework.Contacts;
 using Act.Framework.MutableEntities;
-using Act.Framework.Persistence;
 using Act.Shared.Collections.DataList;
-using Act.Shared.Calendar;
 using Act.UI;
 
 namespace ERPAdaptor

@@ -8,7 +8,6 @@ using System.Resources;
 using System.Reflection;
 
 using Act.Framework.BusinessLink.LinkConnector.Content;
-using Act.Framework.BusinessLink.Synchronization.FieldMapping;
 
 namespace ERPAdaptor
 {

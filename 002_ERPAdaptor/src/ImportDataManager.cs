@@ -9,7 +9,6 @@ using Act.Framework.BusinessLink;
 using Act.Framework.BusinessLink.LinkConnector;
 using Act.Framework.BusinessLink.LinkConnector.Connectors;
 using Act.Framework.BusinessLink.LinkConnector.Content;
-using Act.Framework.BusinessLink.LinkConnector.Specifications;
 using Act.Framework.BusinessLink.Synchronization;
 
 namespace ERPAdaptor

@@ -8,7 +8,6 @@ using System.Reflection;
 
 using Act.UI;
 using Act.UI.Core;
-using Act.Framework.ComponentModel;
 using System.Threading;
 using System.Data;
 

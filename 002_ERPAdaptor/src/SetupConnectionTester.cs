@@ -145,7 +145,7 @@ namespace ERPAdaptor
             {
                 if (ERPAdaptor.OPCOTrace)
                 {
-                    ALFTrace.WriteException(ex);
+                    ERPAdaptor.ALFTrace.WriteException(ex);
                 }
 
                 return false;
@@ -260,7 +260,7 @@ namespace ERPAdaptor
             {
                 if (ERPAdaptor.OPCOTrace)
                 {
-                    ALFTrace.WriteException(ex);
+                    ERPAdaptor.ALFTrace.WriteException(ex);
                 }
 
                 return false;
@@ -492,7 +492,7 @@ namespace ERPAdaptor
             {
                 if (ERPAdaptor.OPCOTrace)
                 {
-                    ALFTrace.WriteException(ex);
+                    ERPAdaptor.ALFTrace.WriteException(ex);
                 }
 
                 return false;

@@ -10,10 +10,8 @@ using System.Resources;
 using System.Reflection;
 using System.Drawing;
 using Act.Shared;
-using Act.Core;
 using Act.Framework;
 using Act.Framework.BusinessLink.LinkConnector;
-using Act.Framework.BusinessLink.Client;
 using Act.Framework.BusinessLink.Synchronization;
 
 namespace ERPAdaptor

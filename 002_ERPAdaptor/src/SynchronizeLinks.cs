@@ -8,9 +8,7 @@ using System.Xml;
 using System.Reflection;
 using Act.Framework.BusinessLink.LinkConnector.Connectors;
 using System.IO;
-using Act.Framework.Schemas;
 using System.Collections;
-using Act.Framework.AdaptorController;
 using Act.Shared;
 
 

@@ -13,19 +13,9 @@ using System.Resources;
 using System.Reflection;
 using System.Security.Principal;
 using Act.Shared;
-using Act.Shared.Logging;
-using Act.Shared.Windows.Logging;
-using Act.Shared.Windows.Collections.FlexGrid;
-using Act.Shared.Timer;
-using Act.Shared.Xml;
 using Act.UI;
-using Act.UI.FlexGrid;
-using Act.Framework.ERP;
-using Act.Framework.Utilities.Services;
-using Act.Framework.Shared;
 using ERPAdaptor.Diagnostics;
 using TimeZone = System.TimeZone;
-using Act.Framework.Synchronization.Link;
 
 namespace ERPAdaptor
 {
@@ -210,25 +200,25 @@ namespace ERPAdaptor
 			// repaints the form.
 			switch( args.SyncStep )
 			{
-			case SynchronizeEvents.DOWNLOAD_COMPLETE:
+			case SyncAction.SYNC_BACKOFFICE_RECORDS:
 				{
 					this.IDC_BackOfficeDone.Visible = true;
 					this.IDC_FrontOfficeLabel.Enabled = true;
 					break;
 				}
-			case SynchronizeEvents.IMPORT_COMPLETE:
+			case SyncAction.SYNC_FRONTOFFICE_RECORDS:
 				{
 					this.IDC_FrontOfficeDone.Visible = true;
 					this.IDC_ACKLabel.Enabled = true;
 					break;
 				}
-			case SynchronizeEvents.EXPORT_COMPLETE:
+			case SyncAction.CHECK_FOR_BACKOFFICE_ERRORS:
 				{
 					this.IDC_AckDone.Visible = true;
 					this.IDC_CompletionStatus.Enabled = true;
 					break;
 				}
-			case SynchronizeEvents.SYNC_COMPLETE:
+			case SyncAction.SYNC_DONE:
 				this.IDC_StatusDone.Visible = true;
 				if( args.HasErrors )
 				{

@@ -6,7 +6,6 @@ using Act.Framework;
 using Act.Framework.BusinessLink;
 using Act.Framework.BusinessLink.LinkConnector.Connectors;
 using Act.Framework.BusinessLink.LinkConnector.Content;
-using Act.Framework.BusinessLink.Synchronization.FieldMapping;
 using Act.Framework.Companies;
 using Act.Framework.Contacts;
 using Act.Framework.MutableEntities;

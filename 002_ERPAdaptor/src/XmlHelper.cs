@@ -5,8 +5,6 @@ using System.Security.Permissions;
 
 using Act.UI;
 using Act.Framework;
-using Act.Framework.LinkConnector;
-using Act.Framework.Synchronization;
 
 namespace ERPAdaptor
 {
@@ -165,6 +163,18 @@ namespace ERPAdaptor
             }
             line += @"<p>";
             return line;
+        }
+
+        /// <summary>
+        /// An application property from the Settings element of the application configuration
+        /// file: Settings/name, or Settings/section/name when a section is given; empty when unset.
+        /// </summary>
+        public string GetAppProperty(string section, string name)
+        {
+            XmlDocument config = new XmlDocument();
+            config.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            XmlNode node = config.SelectSingleNode("//Settings/" + (section.Length > 0 ? section + "/" : "") + name);
+            return node == null ? "" : node.InnerText;
         }
     }
 }

@@ -25,7 +25,6 @@ namespace QBActivityPlugin
 
 	using System.Reflection;
 	using System.Data;
-	using Act.Framework.Settings;
 	using ERPAdaptor;
 	using ERPAdaptor.Diagnostics;
 

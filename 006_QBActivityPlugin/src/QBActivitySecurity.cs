@@ -10,7 +10,6 @@ using Act.Framework.Activities;
 using Act.Framework.Users;
 using AccountingActivityPlugin;
 using QuickbooksConnector;
-using Act.UI.Core.Forms.Popups;
 
 
 

@@ -689,7 +689,7 @@ namespace QuickbooksConnector
                     string rsp = _session.ProcessRequest(request.GetXml());
                     ResponseHandler handler = new ResponseHandler(rsp);
 
-                    string pSearchNode = handler.LocateResponse(ResponseType.EstimateQueryRs);
+                    System.Xml.XmlReader pSearchNode = handler.LocateResponse(ResponseType.EstimateQueryRs);
 
                     EstimateQueryRs estQuery = new EstimateQueryRs();
                     estQuery.Deserialize(pSearchNode);

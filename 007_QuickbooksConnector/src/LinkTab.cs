@@ -1013,10 +1013,10 @@ namespace QuickbooksConnector
 
 				ResponseHandler response = new ResponseHandler(_session.ProcessRequest(requestAddInvoice.GetXml()));
 
-				System.Xml.XmlReader reader = response.LocateResponse(ResponseType.InvoiceQueryRs);
+				System.Xml.XmlReader reader = response.LocateResponse(ResponseType.InvoiceAddRs);
 				if (reader != null)
 				{
-					InvoiceQueryRs invoiceAddRs = new InvoiceQueryRs();
+					InvoiceAddRs invoiceAddRs = new InvoiceAddRs();
 					invoiceAddRs.Deserialize(reader);
 					if (invoiceAddRs.StatusCode == 0)
 					{

@@ -136,7 +136,7 @@ namespace QuickbooksConnector {
             if (string.IsNullOrEmpty(_database))
                 throw new QuickbooksConnectorException("Unable to process request.  No current database");
 
-			if (qbConnection == null) {
+			if (qbConnection == null || !isQBConnected) {
 				qbConnection = new QuickbooksConnection(_database);
 			}
 			if (!isQBConnected || qbConnection.ConnectedDatabaseName == null) {

@@ -112,6 +112,8 @@ namespace QuickbooksConnector.Requests
 				writer.WriteStartElement(this._queryName);
 				if (_metaData == MetaDataValues.MetaDataOnly || _metaData == MetaDataValues.MetaDataAndResponseData)
 					writer.WriteAttributeString("metaData", _metaData.ToString());
+				if (_metaData == MetaDataValues.MetaDataOnly && !string.IsNullOrEmpty(this._refNumber))
+					writer.WriteElementString("RefNumber", this._refNumber);
 				if (_metaData != MetaDataValues.MetaDataOnly)
 				{
 					if (this._dateRangeType != TransactionDateRangeType.None)

@@ -23,6 +23,7 @@ namespace QuickbooksConnector.Requests
   /// </summary>
   public enum TransactionDateRangeType
   {
+    None,
     All,
     Today, ThisWeek,
     ThisWeekToDate, ThisMonth,
