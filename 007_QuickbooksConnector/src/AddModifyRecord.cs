@@ -108,6 +108,9 @@ namespace QuickbooksConnector
                 vendor.DeserializeQBAddModifyToXML(ref result, vendor.TimeCreated >= startDate);
             }
 
+            // The front office reads the number of records sent from the info element.
+            result.SelectSingleNode("Transactions/Parms/Identity/info").InnerText =
+                result.SelectNodes("Transactions/Records/Record").Count.ToString();
             return result;
         }
 
