@@ -11,8 +11,8 @@ namespace ERPAdaptor
 {
     public class Setup_LinkBehavior : SetupPage
     {
-        private static readonly string[] ruleKeys = { "TWOWAYBO", "TWOWAYACT", "ONEWAYBO", "ONEWAYACT" };
-        private static readonly string[] ruleTextKeys = { "UseBackOffice", "UseFrontOffice", "ToAct", "FromAct" };
+        internal static readonly string[] ruleKeys = { "TWOWAYBO", "TWOWAYACT", "ONEWAYBO", "ONEWAYACT" };
+        internal static readonly string[] ruleTextKeys = { "UseBackOffice", "UseFrontOffice", "ToAct", "FromAct" };
 
         private RadioButton IDC_Auto;
         private RadioButton IDC_Manual;

@@ -28,10 +28,9 @@ namespace ERPAdaptor
         {
             var prefs = connector.Connector.Credentials.PrefCollection;
             string rule = (string)prefs[rm.GetString("SYNC_CONFLICT_RULE")];
-            string ruleText = rm.GetString("UseBackOffice");
-            if (rule == rm.GetString("TWOWAYACT")) ruleText = rm.GetString("UseFrontOffice");
-            if (rule == rm.GetString("ONEWAYBO")) ruleText = rm.GetString("ToAct");
-            if (rule == rm.GetString("ONEWAYACT")) ruleText = rm.GetString("FromAct");
+            // Shown as on the link behaviour page, where an unknown rule selects the first one.
+            int ruleIndex = System.Array.FindIndex(Setup_LinkBehavior.ruleKeys, key => rm.GetString(key) == rule);
+            string ruleText = rm.GetString(Setup_LinkBehavior.ruleTextKeys[System.Math.Max(ruleIndex, 0)]);
 
             IDC_Description.Text = Brand(rm.GetString("SetupWizardImport"));
             IDC_Summary.Text = Brand(string.Join("\r\n\r\n", new string[] {

@@ -55,10 +55,10 @@ namespace QuickbooksConnector
                     ContactBase saved = Save(contact, isAdd);
 
                     XmlElement ackRecord = ack.CreateElement("Record");
-                    AddElement(ackRecord, "RecordType", recordType);
-                    AddElement(ackRecord, "ACTRecordID", record.SelectSingleNode("ACTRecordID").InnerText);
-                    AddElement(ackRecord, "RecordID", saved.ListId);
-                    AddElement(ackRecord, "SyncStatusCode", (isAdd ? SyncStatusCode.ITEM_ADDED : SyncStatusCode.ITEM_UPDATED).ToString());
+                    ackRecord.AppendChild(ack.CreateElement("RecordType")).InnerText = recordType;
+                    ackRecord.AppendChild(ack.CreateElement("ACTRecordID")).InnerText = record.SelectSingleNode("ACTRecordID").InnerText;
+                    ackRecord.AppendChild(ack.CreateElement("RecordID")).InnerText = saved.ListId;
+                    ackRecord.AppendChild(ack.CreateElement("SyncStatusCode")).InnerText = (isAdd ? SyncStatusCode.ITEM_ADDED : SyncStatusCode.ITEM_UPDATED).ToString();
                     ackRecords.AppendChild(ackRecord);
                 }
                 catch (Exception ex)
@@ -119,44 +119,20 @@ namespace QuickbooksConnector
         /// </summary>
         private ContactBase Save(ContactBase contact, bool isAdd)
         {
-            IRequest rq;
-            ResponseType responseType;
             if (contact is Customer)
-            {
-                rq = isAdd ? (IRequest)new CustomerAddRq((Customer)contact) : new CustomerModRq(contact);
-                responseType = isAdd ? ResponseType.CustomerAddRs : ResponseType.CustomerModRs;
-            }
-            else
-            {
-                rq = isAdd ? (IRequest)new VendorAddRq((Vendor)contact) : new VendorModRq(contact);
-                responseType = isAdd ? ResponseType.VendorAddRs : ResponseType.VendorModRs;
-            }
-
-            Request request = new Request(rq);
-            XmlReader reader = new ResponseHandler(_session.ProcessRequest(request.GetXml())).LocateResponse(responseType);
-
-            switch (responseType)
-            {
-                case ResponseType.CustomerAddRs: return Read(new CustomerAddRs(), reader);
-                case ResponseType.CustomerModRs: return Read(new CustomerModRs(), reader);
-                case ResponseType.VendorAddRs: return Read(new VendorAddRs(), reader);
-                default: return Read(new VendorModRs(), reader);
-            }
+                return isAdd ? Send(new CustomerAddRq((Customer)contact), ResponseType.CustomerAddRs, new CustomerAddRs())
+                    : Send(new CustomerModRq(contact), ResponseType.CustomerModRs, new CustomerModRs());
+            return isAdd ? Send(new VendorAddRq((Vendor)contact), ResponseType.VendorAddRs, new VendorAddRs())
+                : Send(new VendorModRq(contact), ResponseType.VendorModRs, new VendorModRs());
         }
 
-        private static ContactBase Read<T>(Response<T> response, XmlReader reader) where T : ContactBase, new()
+        private ContactBase Send<T>(IRequest rq, ResponseType responseType, Response<T> response) where T : ContactBase, new()
         {
-            response.Deserialize(reader);
+            Request request = new Request(rq);
+            response.Deserialize(new ResponseHandler(_session.ProcessRequest(request.GetXml())).LocateResponse(responseType));
             if (response.StatusCode != 0 || response.Items.Count == 0)
                 throw new QuickbooksConnectorException(response.StatusMessage, response.StatusCode);
             return response.Items[0];
-        }
-
-        private static void AddElement(XmlElement parent, string name, string value)
-        {
-            XmlElement element = parent.OwnerDocument.CreateElement(name);
-            element.InnerText = value;
-            parent.AppendChild(element);
         }
     }
 }

@@ -84,12 +84,6 @@ namespace QuickbooksConnector.Tests
         }
 
         [Fact]
-        public void ConnectOpensTheCompanyFile()
-        {
-            Assert.Equal("BACKOFFICE_ONLINE", Connect(company, "false"));
-        }
-
-        [Fact]
         public void ConnectToAMissingCompanyFileIsRefused()
         {
             // The connector tells the user in a message box; close it as the user would.

@@ -10,6 +10,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+// The host framework creates its own front-office sink.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Act.Framework")]
+
 namespace Act.Framework.BusinessLink.Messaging
 {
     public delegate void BusinessMessageEventHandler(object sender, object args);

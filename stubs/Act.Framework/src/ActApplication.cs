@@ -41,7 +41,7 @@ namespace Act.UI
         private readonly MenuStrip menu = new MenuStrip();
         private readonly StatusStrip statusBar = new StatusStrip();
         private readonly ToolStripStatusLabel statusCenter = new ToolStripStatusLabel { Spring = true };
-        private string databaseFile, lastUserLogOn;
+        private string lastUserLogOn;
 
         public event EventHandler BeforeLogon, AfterLogon, BeforeLogoff, AfterLogoff, Shutdown;
         public event EventHandler CurrentContactChanged, CurrentContactListChanged, CurrentCompanyChanged, CurrentCompanyListChanged, CurrentViewChanged;
@@ -127,7 +127,6 @@ namespace Act.UI
         /// <summary>Logs the user on to the database file: BeforeLogon, the logon, AfterLogon.</summary>
         public void LogOn(string databaseFile, string userLogOn)
         {
-            this.databaseFile = databaseFile;
             lastUserLogOn = userLogOn;
             Raise(BeforeLogon);
             ActFramework.LogOn(databaseFile, userLogOn);
@@ -156,7 +155,7 @@ namespace Act.UI
             RevokeCommand(LogOffCommand);
             foreach (string command in new[] { ContactsCommand, ContactListCommand, CompaniesCommand, ManageUsersCommand })
                 RevokeCommand(command);
-            RegisterCommand(LogOnCommand, target => LogOn(databaseFile, lastUserLogOn));
+            RegisterCommand(LogOnCommand, target => LogOn(ActFramework.Database.File, lastUserLogOn));
             Raise(AfterLogoff);
         }
 

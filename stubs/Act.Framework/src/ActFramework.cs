@@ -195,9 +195,7 @@ namespace Act.Framework.Users
 
         internal void SaveUseAccountingLink(User user, bool allowed)
         {
-            using (Mono.Data.Sqlite.SqliteConnection connection = framework.Database.Open())
-                Database.Execute(connection, "UPDATE TBL_USER SET USEACCOUNTINGLINK = @ALLOWED WHERE USERID = @ID",
-                    "@ALLOWED", allowed, "@ID", user.ID);
+            framework.Database.Execute("UPDATE TBL_USER SET USEACCOUNTINGLINK = @ALLOWED WHERE USERID = @ID", "@ALLOWED", allowed, "@ID", user.ID);
             user.UseAccountingLink = allowed;
         }
 
@@ -214,8 +212,7 @@ namespace Act.Framework.Users
         {
             if (OnBeforeRemoveUser != null)
                 OnBeforeRemoveUser(user);
-            using (Mono.Data.Sqlite.SqliteConnection connection = framework.Database.Open())
-                Database.Execute(connection, "DELETE FROM TBL_USER WHERE USERID = @ID", "@ID", user.ID);
+            framework.Database.Execute("DELETE FROM TBL_USER WHERE USERID = @ID", "@ID", user.ID);
             users.Remove(user);
         }
 

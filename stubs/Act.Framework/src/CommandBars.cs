@@ -118,9 +118,7 @@ namespace Act.UI.Core
     {
         public enum ItemDisplayStyle
         {
-            ImageAndText,
-            Text,
-            Image
+            ImageAndText
         }
 
         private bool enabled = true;
@@ -198,8 +196,6 @@ namespace Act.UI.Core
             if (click != null)
                 Item.Click += click;
             Item.Image = image;
-            Item.DisplayStyle = displayStyle == ItemDisplayStyle.Text ? ToolStripItemDisplayStyle.Text
-                : displayStyle == ItemDisplayStyle.Image ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.ImageAndText;
         }
 
         public CommandBarButton(string text, string toolTip, EventHandler click, string command, Image image, Image largeImage,

@@ -51,11 +51,6 @@ namespace Act.Framework.MutableEntities
             get { return "VWT_" + LinkType + "_BUSINESSLINK"; }
         }
 
-        internal string IdField
-        {
-            get { return Table + "." + IdColumn; }
-        }
-
         internal MutableEntityFieldDescriptor[] Descriptors
         {
             get
@@ -180,19 +175,13 @@ namespace Act.Framework.Contacts
     public class ContactList : MutableEntityList
     {
         internal ContactList(Func<List<Dictionary<string, object>>> rows, IEnumerable<MutableEntityFieldDescriptor> fields)
-            : base(() => ToContacts(rows()), fields)
+            : base(() => rows().ConvertAll<MutableEntity>(row => new Contact(row)), fields)
         {
         }
 
         public new Contact this[int index]
         {
             get { return (Contact)base[index]; }
-        }
-
-        private static IEnumerable<MutableEntity> ToContacts(IEnumerable<Dictionary<string, object>> rows)
-        {
-            foreach (Dictionary<string, object> row in rows)
-                yield return new Contact(row);
         }
     }
 
@@ -297,19 +286,13 @@ namespace Act.Framework.Companies
     public class CompanyList : MutableEntityList
     {
         internal CompanyList(Func<List<Dictionary<string, object>>> rows, IEnumerable<MutableEntityFieldDescriptor> fields)
-            : base(() => ToCompanies(rows()), fields)
+            : base(() => rows().ConvertAll<MutableEntity>(row => new Company(row)), fields)
         {
         }
 
         public new Company this[int index]
         {
             get { return (Company)base[index]; }
-        }
-
-        private static IEnumerable<MutableEntity> ToCompanies(IEnumerable<Dictionary<string, object>> rows)
-        {
-            foreach (Dictionary<string, object> row in rows)
-                yield return new Company(row);
         }
     }
 

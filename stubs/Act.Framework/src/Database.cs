@@ -63,6 +63,9 @@ namespace Act.Framework
             { "Tom", "Fischer", "", "Consultant", "555-0199", "tom.fischer@mail.example" }
         };
 
+        // The country of every seeded company and contact.
+        private const string Country = "United States";
+
         public Database(string file)
         {
             File = System.IO.Path.GetFullPath(file);
@@ -96,6 +99,13 @@ namespace Act.Framework
                 while (reader.Read())
                     row(reader);
             }
+        }
+
+        /// <summary>Runs a statement with its parameters (name, value, name, value...) on a connection of its own.</summary>
+        public int Execute(string sql, params object[] parameters)
+        {
+            using (SqliteConnection connection = Open())
+                return Execute(connection, sql, parameters);
         }
 
         public static int Execute(SqliteConnection connection, string sql, params object[] parameters)
@@ -135,9 +145,9 @@ namespace Act.Framework
             {
                 companyIds[i] = Guid.NewGuid();
                 Execute(connection, "INSERT INTO TBL_COMPANY (COMPANYID, NAME, PHONE, ADDRESS1, CITY, STATE, ZIP, COUNTRY, RECORDMANAGERID, EDITDATE) " +
-                    "VALUES (@ID, @NAME, @PHONE, @ADDRESS, @CITY, @STATE, @ZIP, 'United States', @MANAGER, @NOW)",
+                    "VALUES (@ID, @NAME, @PHONE, @ADDRESS, @CITY, @STATE, @ZIP, @COUNTRY, @MANAGER, @NOW)",
                     "@ID", companyIds[i], "@NAME", SeedCompanies[i, 0], "@PHONE", SeedCompanies[i, 1], "@ADDRESS", SeedCompanies[i, 2],
-                    "@CITY", SeedCompanies[i, 3], "@STATE", SeedCompanies[i, 4], "@ZIP", SeedCompanies[i, 5], "@MANAGER", manager, "@NOW", now);
+                    "@CITY", SeedCompanies[i, 3], "@STATE", SeedCompanies[i, 4], "@ZIP", SeedCompanies[i, 5], "@COUNTRY", Country, "@MANAGER", manager, "@NOW", now);
             }
 
             for (int i = 0; i < SeedContacts.GetLength(0); i++)
@@ -145,14 +155,14 @@ namespace Act.Framework
                 int company = SeedContacts[i, 2].Length == 0 ? -1 : int.Parse(SeedContacts[i, 2]);
                 Execute(connection, "INSERT INTO TBL_CONTACT (CONTACTID, COMPANYID, FULLNAME, FIRSTNAME, LASTNAME, TITLE, COMPANY, PHONE, EMAIL, " +
                     "ADDRESS1, CITY, STATE, ZIP, COUNTRY, RECORDMANAGERID, EDITDATE) VALUES (@ID, @COMPANYID, @FULLNAME, @FIRST, @LAST, @TITLE, " +
-                    "@COMPANY, @PHONE, @EMAIL, @ADDRESS, @CITY, @STATE, @ZIP, 'United States', @MANAGER, @NOW)",
+                    "@COMPANY, @PHONE, @EMAIL, @ADDRESS, @CITY, @STATE, @ZIP, @COUNTRY, @MANAGER, @NOW)",
                     "@ID", Guid.NewGuid(), "@COMPANYID", company < 0 ? (object)null : companyIds[company],
                     "@FULLNAME", SeedContacts[i, 0] + " " + SeedContacts[i, 1], "@FIRST", SeedContacts[i, 0], "@LAST", SeedContacts[i, 1],
                     "@TITLE", SeedContacts[i, 3], "@COMPANY", company < 0 ? null : SeedCompanies[company, 0],
                     "@PHONE", SeedContacts[i, 4], "@EMAIL", SeedContacts[i, 5],
                     "@ADDRESS", company < 0 ? null : SeedCompanies[company, 2], "@CITY", company < 0 ? null : SeedCompanies[company, 3],
                     "@STATE", company < 0 ? null : SeedCompanies[company, 4], "@ZIP", company < 0 ? null : SeedCompanies[company, 5],
-                    "@MANAGER", manager, "@NOW", now);
+                    "@COUNTRY", Country, "@MANAGER", manager, "@NOW", now);
             }
         }
     }

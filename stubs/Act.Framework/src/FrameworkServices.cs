@@ -109,18 +109,9 @@ namespace Act.Framework.Phones
         public PhoneNumber(string formatted, string digits, Mask mask, int countryCode)
         {
             Formatted = formatted;
-            Digits = digits;
-            Mask = mask;
-            CountryCode = countryCode;
         }
 
         public string Formatted { get; private set; }
-
-        public string Digits { get; private set; }
-
-        public Mask Mask { get; private set; }
-
-        public int CountryCode { get; private set; }
 
         public override string ToString()
         {

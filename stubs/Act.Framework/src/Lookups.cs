@@ -34,7 +34,6 @@ namespace Act.Framework.Lookups
     {
         No,
         Yes,
-        False = No,
         True = Yes
     }
 

@@ -183,7 +183,7 @@ namespace Act.Shared.Windows.Forms
             owner.ShowProgress();
         }
 
-        /// <summary>Sets the message of the numbered stage; isError marks it as failed.</summary>
+        /// <summary>Sets the message of the numbered stage.</summary>
         public void ReportProgress(ProgressUpdatePriority priority, int stage, string message, bool isError)
         {
             owner.get_Stage(stage).Message = message;

@@ -14,7 +14,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
-using System.Reflection;
 using System.Threading;
 using System.Xml;
 using Act.Framework.BusinessLink.LinkConnector;
@@ -40,18 +39,18 @@ namespace Act.Framework.BusinessLink
         /// <summary>Drops the import queue an earlier import left.</summary>
         public void PreImportCleanup(BaseConnector connector)
         {
-            Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED = 1");
+            Database.Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED = 1");
         }
 
         /// <summary>Starts the connector's update queue afresh.</summary>
         public void InitializeSyncQueues(BaseConnector connector)
         {
-            Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 0 WHERE CONNECTORID = @ID", "@ID", connector.EntityID);
+            Database.Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 0 WHERE CONNECTORID = @ID", "@ID", connector.EntityID);
         }
 
         public void CleanupPrefilterQueue()
         {
-            Execute("DELETE FROM TBL_BL_PREFILTER");
+            Database.Execute("DELETE FROM TBL_BL_PREFILTER");
         }
 
         /// <summary>Stores one batch of back-office records; the document is copied first, as the caller reuses it.</summary>
@@ -125,7 +124,7 @@ namespace Act.Framework.BusinessLink
 
             Database.Read("SELECT RECORDXML FROM TBL_BL_PREFILTER WHERE RECORDTYPE = @TYPE ORDER BY ROWID", new object[] { "@TYPE", recordType }, r =>
             {
-                XmlElement record = Record(r.GetString(0));
+                XmlElement record = XMLUtilities.Load(r.GetString(0)).DocumentElement;
                 DataRow row = table.NewRow();
                 foreach (Link link in links)
                     row[link.ConnectorLinkID] = XMLUtilities.Text(record, link.ElementName);
@@ -162,7 +161,8 @@ namespace Act.Framework.BusinessLink
         public void LoadImportData(BaseConnector connector)
         {
             List<XmlElement> records = new List<XmlElement>();
-            Database.Read("SELECT RECORDXML FROM TBL_BL_PREFILTER WHERE TAGGED = 1 ORDER BY ROWID", null, r => records.Add(Record(r.GetString(0))));
+            Database.Read("SELECT RECORDXML FROM TBL_BL_PREFILTER WHERE TAGGED = 1 ORDER BY ROWID", null,
+                r => records.Add(XMLUtilities.Load(r.GetString(0)).DocumentElement));
             int succeeded = 0, failed = 0;
             foreach (XmlElement record in records)
             {
@@ -181,7 +181,7 @@ namespace Act.Framework.BusinessLink
                     List<object> parameters = new List<object>();
                     foreach (KeyValuePair<string, object> value in values)
                         parameters.AddRange(new[] { "@" + value.Key, value.Value });
-                    Execute("INSERT INTO TBL_" + frontOfficeType + " (" + string.Join(", ", new List<string>(values.Keys).ToArray()) + ") VALUES (@" +
+                    Database.Execute("INSERT INTO TBL_" + frontOfficeType + " (" + string.Join(", ", new List<string>(values.Keys).ToArray()) + ") VALUES (@" +
                         string.Join(", @", new List<string>(values.Keys).ToArray()) + ")", parameters.ToArray());
                     CreateLink(connector.EntityID, frontOfficeId.ToString(), backOfficeId, frontOfficeType, backOfficeType);
                     succeeded++;
@@ -198,14 +198,13 @@ namespace Act.Framework.BusinessLink
         /// <summary>Drops the import queue once it is loaded.</summary>
         public void AfterImportQueueCleanup(BaseConnector connector)
         {
-            Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED = 1");
+            Database.Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED = 1");
         }
 
         private void PostImportProgress(int total, int succeeded, int failed)
         {
             if (hostSink == null)
-                hostSink = (SinkEvent)Activator.CreateInstance(typeof(SinkEvent), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                    new object[] { string.Empty }, null);
+                hostSink = new SinkEvent(string.Empty);
             XmlDocument statistics = new XmlDocument();
             statistics.LoadXml(string.Format("<SyncStatistics><TotalExpectedRecords>{0}</TotalExpectedRecords><GrandTotalSucceeded>{1}" +
                 "</GrandTotalSucceeded><GrandTotalFailed>{2}</GrandTotalFailed></SyncStatistics>", total, succeeded, failed));
@@ -245,13 +244,13 @@ namespace Act.Framework.BusinessLink
                         assignments.Add(value.Key + " = @" + value.Key);
                         parameters.AddRange(new[] { "@" + value.Key, value.Value });
                     }
-                    if (Execute("UPDATE TBL_" + frontOfficeType + " SET " + string.Join(", ", assignments.ToArray()) + " WHERE " + frontOfficeType +
+                    if (Database.Execute("UPDATE TBL_" + frontOfficeType + " SET " + string.Join(", ", assignments.ToArray()) + " WHERE " + frontOfficeType +
                         "ID = @RECORDID", parameters.ToArray()) == 0)
                     {
                         AddSyncError(record, "The linked " + frontOfficeType.ToLowerInvariant() + " record no longer exists.");
                         continue;
                     }
-                    Execute("UPDATE TBL_BUSINESSLINK SET SYNCDATE = @NOW WHERE CONNECTORID = @ID AND FRONTOFFICEID = @FO AND BACKOFFICETYPE = @BOTYPE",
+                    Database.Execute("UPDATE TBL_BUSINESSLINK SET SYNCDATE = @NOW WHERE CONNECTORID = @ID AND FRONTOFFICEID = @FO AND BACKOFFICETYPE = @BOTYPE",
                         "@NOW", DateTime.Now, "@ID", connector.EntityID, "@FO", link[0], "@BOTYPE", backOfficeType);
                 }
             }
@@ -263,7 +262,7 @@ namespace Act.Framework.BusinessLink
             if ((string)connector.Credentials.PrefCollection["SYNC_CONFLICT_RULE"] == "ONEWAYBO")
                 return;
             foreach (string frontOfficeType in new[] { "CONTACT", "COMPANY" })
-                Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 1 WHERE ROWID IN (SELECT L.ROWID FROM TBL_BUSINESSLINK L WHERE L.CONNECTORID = @ID " +
+                Database.Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 1 WHERE ROWID IN (SELECT L.ROWID FROM TBL_BUSINESSLINK L WHERE L.CONNECTORID = @ID " +
                     "AND L.QUEUED = 0 AND L.FRONTOFFICETYPE = @FOTYPE AND " + ChangedSinceSync(frontOfficeType) + ")",
                     "@ID", connector.EntityID, "@FOTYPE", frontOfficeType);
         }
@@ -320,7 +319,7 @@ namespace Act.Framework.BusinessLink
                     }
                     records.AppendChild(record);
                 }
-                Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 2 WHERE CONNECTORID = @ID AND FRONTOFFICEID = @FO AND BACKOFFICETYPE = @BOTYPE",
+                Database.Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 2 WHERE CONNECTORID = @ID AND FRONTOFFICEID = @FO AND BACKOFFICETYPE = @BOTYPE",
                     "@ID", connector.EntityID, "@FO", link[0], "@BOTYPE", backOfficeType);
             }
             doc.SelectSingleNode("Transactions/Parms/Identity/info").InnerText = records.ChildNodes.Count.ToString();
@@ -341,7 +340,7 @@ namespace Act.Framework.BusinessLink
                     CreateLink(connector.EntityID, XMLUtilities.Text(ack, "ACTRecordID"), XMLUtilities.Text(ack, "RecordID"),
                         FrontOfficeTypeOf(connector, backOfficeType), backOfficeType);
             }
-            Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 0, SYNCDATE = @NOW WHERE CONNECTORID = @ID AND QUEUED = 2",
+            Database.Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 0, SYNCDATE = @NOW WHERE CONNECTORID = @ID AND QUEUED = 2",
                 "@NOW", DateTime.Now, "@ID", connector.EntityID);
         }
 
@@ -388,13 +387,6 @@ namespace Act.Framework.BusinessLink
             int count = 0;
             Database.Read(sql, parameters, r => count = r.GetInt32(0));
             return count;
-        }
-
-        private static XmlElement Record(string xml)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
         }
 
         private static void AddElement(XmlElement parent, string name, string value)

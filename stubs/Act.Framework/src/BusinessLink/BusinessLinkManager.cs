@@ -66,15 +66,15 @@ namespace Act.Framework.BusinessLink
         public void UpdateLastSyncTime(BaseConnector connector, string lastSyncTime)
         {
             connector.Credentials.LastSyncTime = DateTime.Parse(lastSyncTime);
-            Execute("UPDATE TBL_BL_CONNECTOR SET LASTSYNCTIME = @SYNC WHERE ENTITYID = @ID",
+            Database.Execute("UPDATE TBL_BL_CONNECTOR SET LASTSYNCTIME = @SYNC WHERE ENTITYID = @ID",
                 "@SYNC", connector.Credentials.LastSyncTime, "@ID", connector.EntityID);
         }
 
         /// <summary>Empties the update queue and the import store.</summary>
         public void ResetQueues()
         {
-            Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 0");
-            Execute("DELETE FROM TBL_BL_PREFILTER");
+            Database.Execute("UPDATE TBL_BUSINESSLINK SET QUEUED = 0");
+            Database.Execute("DELETE FROM TBL_BL_PREFILTER");
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Act.Framework.BusinessLink
             string backOfficeType = XMLUtilities.Text(record, "RecordType");
             if (GetFrontOfficeLinks(connector.EntityID, backOfficeId, backOfficeType).Count > 0)
                 return false;
-            Execute("UPDATE TBL_BUSINESSLINK SET BACKOFFICEID = @BO, SYNCDATE = @NOW, QUEUED = 0 WHERE CONNECTORID = @ID " +
+            Database.Execute("UPDATE TBL_BUSINESSLINK SET BACKOFFICEID = @BO, SYNCDATE = @NOW, QUEUED = 0 WHERE CONNECTORID = @ID " +
                 "AND FRONTOFFICEID = @FO AND BACKOFFICETYPE = @BOTYPE", "@BO", backOfficeId, "@NOW", DateTime.Now, "@ID", connector.EntityID,
                 "@FO", new Guid(XMLUtilities.Text(record, "ACTRecordID")), "@BOTYPE", backOfficeType);
             return true;
@@ -174,7 +174,7 @@ namespace Act.Framework.BusinessLink
 
         internal void RemoveLink(Guid entityId, string frontOfficeId, string frontOfficeType, string backOfficeType)
         {
-            Execute("DELETE FROM TBL_BUSINESSLINK WHERE CONNECTORID = @ID AND FRONTOFFICEID = @FO AND FRONTOFFICETYPE = @FOTYPE " +
+            Database.Execute("DELETE FROM TBL_BUSINESSLINK WHERE CONNECTORID = @ID AND FRONTOFFICEID = @FO AND FRONTOFFICETYPE = @FOTYPE " +
                 "AND BACKOFFICETYPE = @BOTYPE", "@ID", entityId, "@FO", new Guid(frontOfficeId), "@FOTYPE", frontOfficeType, "@BOTYPE", backOfficeType);
         }
 
@@ -208,12 +208,6 @@ namespace Act.Framework.BusinessLink
                 : framework.Contacts.GetMutableEntityFieldDescriptors();
             MutableEntityFieldDescriptor field = Array.Find(fields, f => f.DisplayName == displayName && f.TableName == "TBL_" + frontOfficeType);
             return field == null ? null : field.ColumnName;
-        }
-
-        internal int Execute(string sql, params object[] parameters)
-        {
-            using (SqliteConnection connection = Database.Open())
-                return Database.Execute(connection, sql, parameters);
         }
     }
 }

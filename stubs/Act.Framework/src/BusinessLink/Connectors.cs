@@ -39,9 +39,7 @@ namespace Act.Framework.BusinessLink.LinkConnector
         internal void Load(string xml)
         {
             Clear();
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            foreach (XmlElement pref in doc.SelectNodes("Preferences/Pref"))
+            foreach (XmlElement pref in XMLUtilities.Load(xml).SelectNodes("Preferences/Pref"))
                 this[pref.GetAttribute("Name")] = pref.InnerText;
         }
     }
@@ -160,8 +158,8 @@ namespace Act.Framework.BusinessLink.LinkConnector
                 Credentials.IsActive = r.GetBoolean(4);
                 Credentials.LastSyncTime = r.GetDateTime(5);
                 Credentials.PrefCollection.Load(r.GetString(6));
-                BrandingInfo.Initialize(Document(r.IsDBNull(7) ? null : r.GetString(7)));
-                ContentMapper.Load(Document(r.IsDBNull(8) ? null : r.GetString(8)));
+                BrandingInfo.Initialize(XMLUtilities.Load(r.IsDBNull(7) ? null : r.GetString(7)));
+                ContentMapper.Load(XMLUtilities.Load(r.IsDBNull(8) ? null : r.GetString(8)));
                 IsNew = false;
             });
         }
@@ -248,15 +246,6 @@ namespace Act.Framework.BusinessLink.LinkConnector
         public void Delete()
         {
             manager.RemoveConnectorEntity(EntityID);
-        }
-
-        private static XmlDocument Document(string xml)
-        {
-            if (xml == null)
-                return null;
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc;
         }
     }
 

@@ -94,11 +94,7 @@ namespace Act.Framework.BusinessLink.LinkConnector.Content
         {
             XmlDocument map = null;
             manager.Database.Read("SELECT FIELDMAP FROM TBL_BL_CONNECTOR WHERE ENTITYID = @ID AND FIELDMAP IS NOT NULL",
-                new object[] { "@ID", entityId }, r =>
-                {
-                    map = new XmlDocument();
-                    map.LoadXml(r.GetString(0));
-                });
+                new object[] { "@ID", entityId }, r => map = XMLUtilities.Load(r.GetString(0)));
             Load(map);
         }
 

@@ -207,6 +207,16 @@ namespace Act.Framework.BusinessLink
             return count;
         }
 
+        /// <summary>The document of the XML text, or null for none.</summary>
+        internal static XmlDocument Load(string xml)
+        {
+            if (xml == null)
+                return null;
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc;
+        }
+
         /// <summary>The text of the node at the path, empty when there is none.</summary>
         internal static string Text(XmlNode node, string path)
         {
