@@ -36,17 +36,20 @@ namespace ERPAdaptor.Tests
             ManualResetEvent shown = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
-                // Other test projects set the install path too: it is ours only while the plug-ins read it.
+                // Other test projects set the install path too: it is ours only while the plug-ins read it. As at the
+                // host program's start the key is closed (written) before the plug-ins open it under their own spelling.
+                object old;
                 using (RegistryKey install = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ACT\Install"))
                 {
-                    object old = install.GetValue("InstallPath");
+                    old = install.GetValue("InstallPath");
                     install.SetValue("InstallPath", bin);
-                    app = new ActApplication(new ActFramework());
-                    foreach (IPlugin plugin in new IPlugin[] { new ERPAdaptor(), new QuickbooksPlugin() })
-                        plugin.OnLoad(app);
-                    if (old != null)
-                        install.SetValue("InstallPath", old);
                 }
+                app = new ActApplication(new ActFramework());
+                foreach (IPlugin plugin in new IPlugin[] { new ERPAdaptor(), new QuickbooksPlugin() })
+                    plugin.OnLoad(app);
+                if (old != null)
+                    using (RegistryKey install = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ACT\Install"))
+                        install.SetValue("InstallPath", old);
                 app.Shown += delegate { shown.Set(); };
                 Application.Run(app);
             });
