@@ -11,6 +11,8 @@ using Microsoft.Win32;
 using QuickbooksConnector;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ERPAdaptor.Tests
 {
     /// <summary>
@@ -22,7 +24,7 @@ namespace ERPAdaptor.Tests
     {
         private const string Setup = "Set&up Link...", Help = "Accounting Link &Help";
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
-        private static readonly ActApplication App = StartHost();
+        internal static readonly ActApplication App = StartHost();
 
         private static ActApplication StartHost()
         {
@@ -63,7 +65,7 @@ namespace ERPAdaptor.Tests
         }
 
         /// <summary>Runs the action on the UI thread; a modal window left open there fails the test instead of hanging it.</summary>
-        private static void Ui(Action action, ActApplication app = null)
+        internal static void Ui(Action action, ActApplication app = null)
         {
             Exception error = null;
             IAsyncResult done = (app ?? App).BeginInvoke((MethodInvoker)delegate
@@ -81,24 +83,24 @@ namespace ERPAdaptor.Tests
             return items.OfType<ToolStripMenuItem>().SingleOrDefault(i => i.Text == text);
         }
 
-        private static ToolStripMenuItem AccountingMenu()
+        internal static ToolStripMenuItem AccountingMenu()
         {
             return App.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SingleOrDefault(m => Item(m.DropDownItems, Help) != null);
         }
 
         /// <summary>Chooses the item of the menu (null: the accounting menu), as the user would.</summary>
-        private static void Click(string menu, string item)
+        internal static void Click(string menu, string item)
         {
             Ui(() => MenuItem(menu, item).PerformClick());
         }
 
-        private static ToolStripMenuItem MenuItem(string menu, string item)
+        internal static ToolStripMenuItem MenuItem(string menu, string item)
         {
             return Item((menu == null ? AccountingMenu() : Item(App.MainMenuStrip.Items, menu)).DropDownItems, item);
         }
 
         /// <summary>The accounting menu's commands the user can choose.</summary>
-        private static string[] Enabled()
+        internal static string[] Enabled()
         {
             string[] enabled = null;
             Ui(() => enabled = AccountingMenu().DropDownItems.OfType<ToolStripMenuItem>().Where(i => i.Enabled).Select(i => i.Text).ToArray());
@@ -134,7 +136,7 @@ namespace ERPAdaptor.Tests
         }
 
         /// <summary>Chooses the item, which opens a modal window, and returns that window once it shows.</summary>
-        private static Form ClickToModal(string menu, string item)
+        internal static Form ClickToModal(string menu, string item)
         {
             App.BeginInvoke((MethodInvoker)(() => MenuItem(menu, item).PerformClick()));
             Form modal = null;
@@ -144,7 +146,7 @@ namespace ERPAdaptor.Tests
             return modal;
         }
 
-        private static T Find<T>(Control parent) where T : Control
+        internal static T Find<T>(Control parent) where T : Control
         {
             return parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
         }

@@ -11,6 +11,8 @@ using Act.UI;
 using Microsoft.Win32;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace QuickbooksConnector.Tests
 {
     /// <summary>
@@ -48,14 +50,14 @@ namespace QuickbooksConnector.Tests
             File.Delete(company);
         }
 
-        private static XmlDocument Template(string name)
+        internal static XmlDocument Template(string name)
         {
             object file = Enum.Parse(messaging.GetType(Ns + "ResourceFiles"), name);
             return (XmlDocument)messaging.GetType(Ns + "Resources").GetMethod("GetResourcedDoc").Invoke(null, new object[] { (int)file });
         }
 
         /// <summary>Posts to the connector's id and returns the reply's name; doc becomes the reply.</summary>
-        private static string Post(string messageId, ref XmlDocument doc)
+        internal static string Post(string messageId, ref XmlDocument doc)
         {
             object id = Enum.Parse(messaging.GetType(Ns + "BusinessMessageEnum"), messageId);
             object message = Activator.CreateInstance(messaging.GetType(Ns + "SinkMessage"),
@@ -65,7 +67,7 @@ namespace QuickbooksConnector.Tests
             return (string)message.GetType().GetProperty("MessageID").GetValue(message, null);
         }
 
-        private static string Connect(string path, string multiUser)
+        internal static string Connect(string path, string multiUser)
         {
             XmlDocument doc = Template("CONNECTION");
             doc.SelectSingleNode("Connection/CONNECTORID").InnerText = QuickbooksPlugin.PLUGIN_ID.ToString();
