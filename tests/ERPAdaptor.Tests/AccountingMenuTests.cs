@@ -210,25 +210,28 @@ namespace ERPAdaptor.Tests
         }
 
         [Fact]
-        public void HelpWithoutAHelpViewerSaysSo()
+        public void HelpOpensTheCompiledHelpFileInTheViewer()
         {
-            // 002 opens the help file with Help.ShowHelp; Mono hands it to the viewer MONO_HELP_VIEWER (else chmsee),
-            // and where that cannot start it writes why to the error output and shows it in a message box.
-            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", null);
-            StringWriter error = new StringWriter();
-            TextWriter console = Console.Error;
-            Console.SetError(error);
+            // 002 opens the help file with Help.ShowHelp; Mono starts the viewer MONO_HELP_VIEWER names with the file's path.
+            string viewer = Path.Combine(Path.GetTempPath(), "viewer-" + Guid.NewGuid().ToString("N"));
+            File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > \"$0.arg\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
+            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
             try
             {
-                Form box = ClickToModal(null, Help);
-                Ui(box.Close);
+                Click(null, Help);
+                for (int i = 0; i < 100 && !File.Exists(viewer + ".arg"); i++)
+                    Thread.Sleep(100);
+                string helpFile = File.ReadAllText(viewer + ".arg").Trim();
+                Assert.Equal(Bin + "/Plugins/Account.chm", helpFile);
+                Assert.Equal("ITSF", new string(File.ReadAllText(helpFile).Take(4).ToArray()));
             }
             finally
             {
-                Console.SetError(console);
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", null);
+                File.Delete(viewer);
+                File.Delete(viewer + ".arg");
             }
-            Assert.Contains("The help viewer could not load", error.ToString());
-            Assert.Contains("CommandLine='\"" + Bin + "/Plugins/Account.chm\"'", error.ToString());
         }
     }
 }
