@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using Mono.Data.Sqlite;
@@ -66,7 +67,7 @@ namespace SqlServer
                         else if (type == Login7)
                             Login(message);
                         else if (type == SqlBatch)
-                            Respond(Done, w => Execute(w, Encoding.Unicode.GetString(message, Headers(message), message.Length - Headers(message)), null, Done));
+                            Respond(Done, w => Execute(w, Encoding.Unicode.GetString(message, Headers(message), message.Length - Headers(message)), new List<KeyValuePair<string, object>>(), Done));
                         else if (type == Rpc)
                             Respond(DoneProc, w => Procedure(w, message));
                         else if (type == TransactionManager)
@@ -146,7 +147,7 @@ namespace SqlServer
                 r.ReadByte();
                 parameters.Add(new KeyValuePair<string, object>(parameter, ReadValue(r)));
             }
-            Execute(w, (string)parameters[0].Value, parameters.GetRange(Math.Min(2, parameters.Count), Math.Max(0, parameters.Count - 2)), DoneInProc);
+            Execute(w, (string)parameters[0].Value, parameters.Skip(2).ToList(), DoneInProc);
             w.Write(ReturnStatus);
             w.Write(0);
             WriteDone(w, DoneProc, 0, 0, 0);
@@ -185,7 +186,7 @@ namespace SqlServer
         {
             using (SqliteCommand command = new SqliteCommand(sql, connection))
             {
-                foreach (KeyValuePair<string, object> parameter in parameters ?? new List<KeyValuePair<string, object>>())
+                foreach (KeyValuePair<string, object> parameter in parameters)
                     command.Parameters.AddWithValue(parameter.Key, parameter.Value ?? DBNull.Value);
                 using (SqliteDataReader reader = command.ExecuteReader())
                 {
@@ -224,7 +225,7 @@ namespace SqlServer
             for (int i = 0; i < count; i++)
             {
                 Type type = types[i];
-                bool fitsInt = true, fitsShort = true;
+                bool fitsInt = true, fitsLength = true;
                 foreach (object[] row in rows)
                 {
                     if (type == null && !(row[i] is DBNull))
@@ -232,20 +233,20 @@ namespace SqlServer
                     if (row[i] is long)
                         fitsInt &= (long)row[i] >= int.MinValue && (long)row[i] <= int.MaxValue;
                     if (!(row[i] is DBNull) && (type == typeof(string) || type == typeof(byte[])))
-                        fitsShort &= (row[i] is byte[] ? ((byte[])row[i]).Length : Convert.ToString(row[i], CultureInfo.InvariantCulture).Length * 2) <= 8000;
+                        fitsLength &= (row[i] is byte[] ? ((byte[])row[i]).Length : Convert.ToString(row[i], CultureInfo.InvariantCulture).Length * 2) <= 8000;
                 }
                 if (type == typeof(Guid))
                     Column(kinds, sizes, i, GuidType, 16);
                 else if (type == typeof(bool))
                     Column(kinds, sizes, i, BitN, 1);
                 else if (type == typeof(byte) || type == typeof(short) || type == typeof(int) || type == typeof(long))
-                    Column(kinds, sizes, i, IntN, type == typeof(long) && !fitsInt ? 8 : type == typeof(long) ? 4 : System.Runtime.InteropServices.Marshal.SizeOf(type));
+                    Column(kinds, sizes, i, IntN, type == typeof(byte) ? 1 : type == typeof(short) ? 2 : type == typeof(int) || fitsInt ? 4 : 8);
                 else if (type == typeof(DateTime))
                     Column(kinds, sizes, i, DateTimeN, 8);
                 else if (type == typeof(double) || type == typeof(float) || type == typeof(decimal))
                     Column(kinds, sizes, i, FloatN, 8);
                 else
-                    Column(kinds, sizes, i, type == typeof(byte[]) ? VarBinary : NVarChar, fitsShort ? 8000 : Max);
+                    Column(kinds, sizes, i, type == typeof(byte[]) ? VarBinary : NVarChar, fitsLength ? 8000 : Max);
                 w.Write(0u);
                 w.Write((ushort)1);
                 w.Write(kinds[i]);
@@ -293,7 +294,7 @@ namespace SqlServer
             if (kind != NVarChar && kind != VarBinary)
                 w.Write((byte)size);
             if (kind == GuidType)
-                w.Write((value is Guid ? (Guid)value : new Guid(value.ToString())).ToByteArray());
+                w.Write(((Guid)value).ToByteArray());
             else if (kind == BitN)
                 w.Write(Convert.ToBoolean(value));
             else if (kind == IntN && size == 1)
@@ -447,7 +448,7 @@ namespace SqlServer
             w.Write(count);
         }
 
-        /// <summary>Sends what the work writes; a failure ends it with an ERROR token and a DONE with the error bit.</summary>
+        /// <summary>Sends what the work writes or, on a failure, an ERROR token and a DONE with the error bit.</summary>
         private void Respond(byte done, Action<BinaryWriter> work)
         {
             MemoryStream buffer = new MemoryStream();
@@ -458,6 +459,8 @@ namespace SqlServer
             }
             catch (Exception e)
             {
+                // What was written may end inside a row: the client gets the error alone.
+                buffer.SetLength(0);
                 WriteToken(w, Error, t =>
                 {
                     t.Write(50000);
