@@ -2,11 +2,13 @@
  * Setup page for the back office: which connector to link through, what it says about itself, and
  * its company file. The company file is chosen in the connector's own logon window (the UI method
  * it returns for a Connection document); the answer becomes the connector's credentials. Next runs
- * the connection test; a failed test keeps the wizard here, a cancelled one goes on.
+ * the connection test; a failed test shows its feedback, where the user goes on or stops here; a
+ * cancelled test goes on.
  */
 using System;
 using System.Drawing;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -48,12 +50,13 @@ namespace ERPAdaptor
                 return;
             this.BackOfficeID = connector.ConnectorID;
             this.EntityID = connector.EntityID;
-            // The connector describes itself in RTF; only its text is shown.
+            // The connector describes itself in RTF; only its text is shown. RTF is 7-bit: a character
+            // beyond ASCII goes in as \uN? (read raw, it comes out as "?").
             using (RichTextBox rtf = new RichTextBox())
             {
                 try
                 {
-                    rtf.Rtf = @"{\rtf1 " + connector.DriverConfigInfoBlock + "}";
+                    rtf.Rtf = @"{\rtf1 " + Regex.Replace(connector.DriverConfigInfoBlock, @"[^\x00-\x7F]", m => "\\u" + (short)m.Value[0] + "?") + "}";
                     IDC_DriverInfo.Text = rtf.Text.Replace("\t", "  ");
                 }
                 catch (ArgumentException)
@@ -111,7 +114,9 @@ namespace ERPAdaptor
                 MessageBox.Show(this, Brand(rm.GetString("PageConnectionError")), rm.GetString("Caption"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
-            return SetupFrameHandler.CheckConnectionSettings(this, framework, connector) != DialogResult.Abort;
+            // A failed test returns Abort whatever was answered in its feedback.
+            return SetupFrameHandler.CheckConnectionSettings(this, framework, connector) != DialogResult.Abort
+                || Setup_ConnectionTestFeedback.Choice == DialogResult.OK;
         }
 
         private void InitializeControls()

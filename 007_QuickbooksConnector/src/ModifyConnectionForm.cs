@@ -232,10 +232,11 @@ namespace QuickbooksConnector
         private string GetFileNameFromPath(string filePath)
         {
             string fileNameOut = string.Empty;
-            // LastIndexOf returns -1 when there is no backslash, so startIndex is 0 and the result
-            // is empty. For "c:\a\b.qbw" the last backslash is at 4, startIndex is 5, and the
-            // result is "b.qbw". A trailing backslash gives an empty name.
-            int startIndex = filePath.LastIndexOf("\\") + 1;
+            // The name follows the last backslash or this platform's directory separator. With
+            // neither, startIndex is 0 and the result is empty. For "c:\a\b.qbw" the last backslash
+            // is at 4, startIndex is 5, and the result is "b.qbw". A trailing separator gives an
+            // empty name.
+            int startIndex = filePath.LastIndexOfAny(new char[] { '\\', System.IO.Path.DirectorySeparatorChar }) + 1;
 
             if (startIndex > 0 && filePath.Length >= startIndex)
             {

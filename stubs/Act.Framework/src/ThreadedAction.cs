@@ -2,7 +2,8 @@
  * Stand-in for the CRM host's threaded progress dialog: a job of numbered stages whose work runs on a
  * worker thread while a modal window lists the stages with their messages, progress and outcome. The
  * work reports progress and completes stages by number; Cancel raises the cancel events and waits for
- * the work to finish. RunThread returns when the window closes.
+ * the work to finish. A stage the work completes with Cancel ends cancelled only after the user's
+ * Cancel; otherwise its step failed and it stays unfinished. RunThread returns when the window closes.
  */
 using System;
 using System.Collections;
@@ -167,6 +168,8 @@ namespace Act.Shared.Windows.Forms
 
         internal int Progress { get; set; }
 
+        internal bool Failed { get; set; }
+
         internal bool HasWork
         {
             get { return DoWork != null; }
@@ -193,7 +196,12 @@ namespace Act.Shared.Windows.Forms
         public void CompleteStage(int stage, ThreadCompletionStatus status)
         {
             ThreadStage target = owner.get_Stage(stage);
-            target.ThreadStageStatus = status == ThreadCompletionStatus.OK ? ThreadStageStatus.Completed_Success : ThreadStageStatus.Completed_Cancelled;
+            if (status == ThreadCompletionStatus.OK)
+                target.ThreadStageStatus = ThreadStageStatus.Completed_Success;
+            else if (owner.Cancelled)
+                target.ThreadStageStatus = ThreadStageStatus.Completed_Cancelled;
+            else
+                target.Failed = true;
             target.Progress = target.TotalPrimaryItems;
             owner.ShowProgress();
         }
@@ -222,6 +230,8 @@ namespace Act.Shared.Windows.Forms
         public DialogDisplayProperties DialogDisplayProperties { get; private set; }
 
         public ThreadEvents Events { get; private set; }
+
+        internal bool Cancelled { get; private set; }
 
         public string DialogTitle { get; set; }
 
@@ -285,6 +295,7 @@ namespace Act.Shared.Windows.Forms
 
         internal void Cancel()
         {
+            Cancelled = true;
             foreach (ThreadStage stage in stages)
                 if (stage.ThreadStageStatus == ThreadStageStatus.Started)
                     stage.ThreadStageStatus = ThreadStageStatus.Started_Pending_Cancel;
@@ -334,7 +345,7 @@ namespace Act.Shared.Windows.Forms
                 {
                     ThreadStage stage = action.stages[i];
                     string outcome = stage.ThreadStageStatus == ThreadStageStatus.Completed_Success ? "[OK] "
-                        : stage.ThreadStageStatus == ThreadStageStatus.Completed_Cancelled ? "[--] " : "";
+                        : stage.ThreadStageStatus == ThreadStageStatus.Completed_Cancelled ? "[--] " : stage.Failed ? "[X] " : "";
                     lines[i].Text = outcome + (stage.Message ?? action.DialogDisplayProperties.DisplayProperties.DefaultMessageText);
                     bars[i].Maximum = Math.Max(stage.TotalPrimaryItems, 1);
                     bars[i].Value = Math.Min(stage.Progress, bars[i].Maximum);
