@@ -290,7 +290,8 @@ namespace ERPAdaptor
             this.MinimizeBox = false;
             this.Name = "ConnectingDialog";
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
-            this.Load += new System.EventHandler(this.OnLoad);
+            // Shown, not Load: the logon loop runs with the window on screen (during Load it is not yet shown).
+            this.Shown += new System.EventHandler(this.OnLoad);
             this.ResumeLayout(false);
             this.PerformLayout();
 
