@@ -67,11 +67,14 @@ namespace ERPAdaptor.Tests
                 finder.SetValue("0", companyFile);
             Press(ClickToModal(null, Setup), "Next >");
             Setup_DriverSelection driver = Await<Setup_DriverSelection>();
+            // The connector's RTF description keeps its non-ASCII provider sign.
+            Ui(() => Assert.Contains(All<Label>(driver), l => l.Text.Contains("Ltd\u2122")));
             Press(driver, "Browse...");
             // The list shows the file; a connection string it does not hold leaves nothing selected, so the user picks it.
             ModifyConnectionForm files = Await<ModifyConnectionForm>();
             Ui(() => { });
             Ui(() => Find<ListBox>(files).SelectedIndex = 0);
+            Ui(() => Assert.Equal(Path.GetFileName(companyFile), Find<ListBox>(files).Text));
             Press(files, "OK");
             Until(() => { string shown = null; Ui(() => shown = All<TextBox>(driver).Single().Text); return shown == companyFile; }, "company file chosen");
             Press(driver, "Next >");
