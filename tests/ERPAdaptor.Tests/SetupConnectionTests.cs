@@ -63,8 +63,10 @@ namespace ERPAdaptor.Tests
         /// <summary>Opens the wizard, picks the company file that the back office lists, and runs the connection test from the driver page.</summary>
         private static Setup_DriverSelection StartSetup(string companyFile)
         {
-            using (RegistryKey finder = Registry.CurrentUser.CreateSubKey(@"Software\Intuit\QuickBooksCommon\QBFinder"))
-                finder.SetValue("0", companyFile);
+            // The list of company files is machine-wide: the file is listed only while the list is read.
+            RegistryKey finder = Registry.CurrentUser.CreateSubKey(@"Software\Intuit\QuickBooksCommon\QBFinder");
+            object listed = finder.GetValue("0");
+            finder.SetValue("0", companyFile);
             Press(ClickToModal(null, Setup), "Next >");
             Setup_DriverSelection driver = Await<Setup_DriverSelection>();
             // The connector's RTF description keeps its non-ASCII provider sign.
@@ -72,6 +74,9 @@ namespace ERPAdaptor.Tests
             Press(driver, "Browse...");
             // The list shows the file; a connection string it does not hold leaves nothing selected, so the user picks it.
             ModifyConnectionForm files = Await<ModifyConnectionForm>();
+            if (listed != null)
+                finder.SetValue("0", listed);
+            finder.Close();
             Ui(() => { });
             Ui(() => Find<ListBox>(files).SelectedIndex = 0);
             Ui(() => Assert.Equal(Path.GetFileName(companyFile), Find<ListBox>(files).Text));
