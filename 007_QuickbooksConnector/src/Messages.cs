@@ -781,7 +781,7 @@ namespace QuickbooksConnector
                     }
 
                     connectionInformation.SelectSingleNode("CONNECTION_STRING").InnerXml = connectionString;
-                    connectionInformation.SelectSingleNode("DATABASE").InnerXml = connectionString.Substring(connectionString.LastIndexOf("\\") + 1);
+                    connectionInformation.SelectSingleNode("DATABASE").InnerXml = connectionString.Substring(connectionString.LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar }) + 1);
                 }
             }
             catch (Exception ex)
