@@ -362,8 +362,8 @@ namespace QuickbooksConnector
             // Initialise the gridview
             this.GridEstimate.AutoGenerateColumns = false;
             // AutoGenerateColumns is turned off just before this, so binding adds no columns and
-            // only the designer columns show, each mapped by index to a line-item property.
-            this.GridEstimate.DataSource = m_pEstimate.LineItems;
+            // only the designer columns show, each mapped by index to a line-item property. The
+            // grid is bound after the mapping: Mono's grid binds no column named later.
             this.GridEstimate.Columns[0].DataPropertyName = "RefId";
             this.GridEstimate.Columns[1].DataPropertyName = "Quantity";
             this.GridEstimate.Columns[2].DataPropertyName = "Description";
@@ -372,6 +372,7 @@ namespace QuickbooksConnector
             this.GridEstimate.Columns[5].DataPropertyName = "MarkupType";
             this.GridEstimate.Columns[6].DataPropertyName = "Amount";
             this.GridEstimate.Columns[7].DataPropertyName = "Taxable";
+            this.GridEstimate.DataSource = m_pEstimate.LineItems;
             // Cells enter edit mode as soon as they are entered, so the item combo's editing
             // control appears at once and EditingControlShowing can hook its selection change.
             this.GridEstimate.EditMode = DataGridViewEditMode.EditOnEnter;
@@ -577,7 +578,7 @@ namespace QuickbooksConnector
                                 amt = (rate * qty) + markup;
                             }
 
-                            GridEstimate.Rows[e.RowIndex].Cells[6].Value = amt.ToString(); 
+                            GridEstimate.Rows[e.RowIndex].Cells[6].Value = amt;
 
                             Recalculate();
                         }

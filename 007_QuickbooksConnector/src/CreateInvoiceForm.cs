@@ -98,6 +98,8 @@ namespace QuickbooksConnector
                 string taxRefId = !string.IsNullOrEmpty(m_pInvoice.SalesTaxRefId) ? m_pInvoice.SalesTaxRefId
                     : (ComboJob.SelectedItem != null ? ((Job)ComboJob.SelectedItem).SalesTaxRefId : null);
                 SetTaxCombo(taxRefId);
+                if (ComboTax.SelectedItem == null && ComboTax.Items.Count > 0)
+                    ComboTax.SelectedIndex = 0;
             }
             ComboTax.Enabled = !Session.IsCanadian && ComboTax.Items.Count > 0;
 
@@ -118,16 +120,17 @@ namespace QuickbooksConnector
         }
 
         /// <summary>
-        /// Selects the tax item with this id; an empty or unknown id falls back to the first one.
+        /// As in CreateEstimateForm: selects the tax item with this id; an unknown id keeps the
+        /// selection, an empty one selects the first item.
         /// </summary>
         private void SetTaxCombo(string taxListId)
         {
             foreach (ItemSalesTax item in ComboTax.Items)
             {
-                if (item.Id == taxListId)
+                if (!string.IsNullOrEmpty(taxListId) && item.Id == taxListId)
                     ComboTax.SelectedItem = item;
             }
-            if (ComboTax.SelectedItem == null && ComboTax.Items.Count > 0)
+            if (string.IsNullOrEmpty(taxListId) && ComboTax.Items.Count > 0)
                 ComboTax.SelectedIndex = 0;
         }
 
@@ -284,8 +287,9 @@ namespace QuickbooksConnector
 
         private void DisplayAddress(LinkAddress address)
         {
-            TextAddress.Text = string.Format("{0}\r\n{1}\r\n{2}\r\n{3}, {4} {5}", address.AddressLine1, address.AddressLine2,
-                address.AddressLine3, address.City, address.State, address.PostalCode);
+            // As in CreateEstimateForm: the third line only when there is one.
+            TextAddress.Text = string.Format(address.AddressLine3.Length > 0 ? "{0}\r\n{1}\r\n{2}\r\n{3}, {4} {5}" : "{0}\r\n{1}\r\n{3}, {4} {5}",
+                address.AddressLine1, address.AddressLine2, address.AddressLine3, address.City, address.State, address.PostalCode);
         }
 
         /// <summary>

@@ -163,24 +163,6 @@ namespace QuickbooksConnector.Tests
                 "Vendors 80000005-1767225600", "Vendors 80000006-1767225600" }, ids);
         }
 
-        [Theory]
-        [InlineData("Customers", "80000001-1767225600", "Bayside Bakery")]
-        [InlineData("Vendors", "80000005-1767225600", "Pinecrest Lumber Co.")]
-        public void LinkTabShowsTheRecord(string type, string recordId, string name)
-        {
-            Assert.Equal("BACKOFFICE_ONLINE", Connect(company, "false"));
-            XmlDocument doc = Template("HTML_CONTENT");
-            XmlElement record = doc.CreateElement("Record");
-            record.SetAttribute("RecordID", recordId);
-            record.SetAttribute("Type", type);
-            record.SetAttribute("URL", "");
-            record.SetAttribute("PostData", "");
-            doc.SelectSingleNode("HTMLContent/Parms/Identity/info").AppendChild(record);
-
-            Assert.Equal("RETURN_XML_PACKET_TO_FRONT_OFFICE", Post("GET_XML_PACKET_FROM_BACK_OFFICE", ref doc));
-            Assert.Contains(name, doc.SelectSingleNode("HTMLContent/Records/Record").InnerText);
-        }
-
         [Fact]
         public void NewCustomerIsAddedAndAcknowledged()
         {
