@@ -204,7 +204,6 @@ namespace QuickbooksConnector
 
         private void ButtonOK_Click(object sender, EventArgs e)
         {
-            GridInvoice.EndEdit();
             if (m_pInvoice.LineItems.Count == 0)
             {
                 MessageBox.Show(_resMgr.GetString("IDS_EMPTY_INVOICE_MSG"), _resMgr.GetString("IDS_EMPTY_INVOICE_CAP"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
