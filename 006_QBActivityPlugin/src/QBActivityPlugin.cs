@@ -95,7 +95,7 @@ namespace QBActivityPlugin
 				// Plugin has been unloaded, no need to handle events.
 				return;
 
-			if ( null != e && e.enumMenuState == MenuState.MSM_READ )
+			if ( null != e && e.enumMenuState == MenuState.Enabled )
 				menuHandler.EnableMenus();
 			else
 				menuHandler.UnloadActivityMenus();

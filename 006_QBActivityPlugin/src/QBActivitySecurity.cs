@@ -10,6 +10,7 @@ using Act.Framework.Activities;
 using Act.Framework.Users;
 using AccountingActivityPlugin;
 using QuickbooksConnector;
+using static QBActivityPlugin.QBActivityPlugin;
 
 
 
