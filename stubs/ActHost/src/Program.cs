@@ -3,16 +3,21 @@
  * folder as the install path (and the sample company file in the back office's list of opened files); it
  * loads the plug-in assemblies found in its folder once, creates each plug-in and calls OnLoad, shows the
  * main window and logs the user on (the first argument, else the seeded administrator) to the database
- * file beside it. Closing the window logs off and shuts down; the plug-ins are then unloaded.
+ * file beside it, which plug-ins also reach through SQL Server: the SQL Server stand-in listens on the port of
+ * the app setting SqlServerConnectionString. Closing the window logs off and shuts down; the plug-ins are
+ * then unloaded.
  */
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Data.SqlClient;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Act.Framework;
 using Act.UI;
 using Microsoft.Win32;
+using SqlServer;
 
 namespace ActHost
 {
@@ -65,11 +70,16 @@ namespace ActHost
                 plugin.OnLoad(app);
 
             string user = args.Length > 0 ? args[0] : "Pat";
+            string database = Path.Combine(folder, "ActHost.db");
+            string dataSource = new SqlConnectionStringBuilder(ConfigurationManager.AppSettings["SqlServerConnectionString"]).DataSource;
+            TdsListener sqlServer = new TdsListener(database);
+            sqlServer.Start(int.Parse(dataSource.Substring(dataSource.IndexOf(',') + 1)));
             app.Shown += delegate
             {
-                app.BeginInvoke(new MethodInvoker(delegate { app.LogOn(Path.Combine(folder, "ActHost.db"), user); }));
+                app.BeginInvoke(new MethodInvoker(delegate { app.LogOn(database, user); }));
             };
             Application.Run(app);
+            sqlServer.Stop();
 
             foreach (IPlugin plugin in plugins)
                 plugin.OnUnLoad();
