@@ -37,7 +37,7 @@ namespace QBActivityPlugin.Tests
             string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
             string data = Path.Combine(Path.GetTempPath(), "qba-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            AppDomain.CurrentDomain.ProcessExit += delegate { Directory.Delete(data, true); };
+            AppDomain.CurrentDomain.ProcessExit += delegate { try { Directory.Delete(data, true); } catch (IOException) { } };
             File.Copy(Path.Combine(bin, "SampleCompany.xml"), Path.Combine(data, "Company.xml"));
             ManualResetEvent shown = new ManualResetEvent(false);
             ActApplication app = null;
