@@ -361,7 +361,7 @@ namespace QBActivityPlugin
                     }
                     if (newID != Guid.Empty)
                     {
-                        RemoveUser(newID);
+                        RemoveUser(user.ID);
                     }
                     transaction.Commit();
                 }

@@ -1,6 +1,6 @@
 /*
  * Stand-in for SQL Server as 006 reaches it through System.Data.SqlClient: a TDS listener on 127.0.0.1
- * whose client connections (TdsSession) each run their statements on a connection of their own to the
+ * whose client connections (TdsSession) run their statements, one at a time, on one connection to the
  * host's SQLite file.
  */
 using System;
@@ -9,19 +9,20 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Mono.Data.Sqlite;
 
 namespace SqlServer
 {
     public sealed class TdsListener
     {
-        private readonly string connectionString;
+        private readonly SqliteConnection connection;
         private readonly List<TcpClient> clients = new List<TcpClient>();
         private TcpListener listener;
 
         /// <summary>databaseFile: the host's SQLite file, opened as the host opens it.</summary>
         public TdsListener(string databaseFile)
         {
-            connectionString = "Data Source=" + Path.GetFullPath(databaseFile) + ";Version=3;BinaryGUID=False";
+            connection = new SqliteConnection("Data Source=" + Path.GetFullPath(databaseFile) + ";Version=3;BinaryGUID=False");
         }
 
         /// <summary>The port listened on (the one chosen when Start was given 0).</summary>
@@ -30,6 +31,7 @@ namespace SqlServer
         /// <summary>Listens on 127.0.0.1:port and serves each client on a background thread.</summary>
         public void Start(int port)
         {
+            connection.Open();
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -46,6 +48,8 @@ namespace SqlServer
                     client.Close();
                 clients.Clear();
             }
+            lock (connection)
+                connection.Close();
         }
 
         private void Accept()
@@ -69,7 +73,7 @@ namespace SqlServer
                     clients.Add(client);
                 new Thread(() =>
                 {
-                    new TdsSession(client, connectionString).Run();
+                    new TdsSession(client, connection).Run();
                     lock (clients)
                         clients.Remove(client);
                 }) { IsBackground = true, Name = "TdsSession" }.Start();

@@ -2,7 +2,9 @@
  * Stand-in for SQL Server as 006 reaches it through System.Data.SqlClient: one client connection,
  * spoken to in TDS 7.4 (PRELOGIN without encryption, LOGIN7 with any user and password, SQL batches,
  * sp_executesql RPCs, transaction-manager requests, attention). Each statement goes as it is, with its
- * parameters as typed values, to this connection's own SQLite connection; rows come back typed by the
+ * parameters as typed values, to the listener's one SQLite connection, one request at a time; a transaction
+ * is a savepoint on it, so that one client's transaction does not lock the others out of the file, as SQL
+ * Server's row locks would not (SQLite locks the whole file). Rows come back typed by the
  * column's declared type (UNIQUEIDENTIFIER, INT, SMALLINT, TINYINT, BIT, DATETIME, NVARCHAR...) or, for an
  * expression, by its value; a failure comes back as an ERROR token, which the client raises as SqlException.
  */
@@ -36,17 +38,17 @@ namespace SqlServer
         private static readonly DateTime Epoch1900 = new DateTime(1900, 1, 1), Epoch1 = new DateTime(1, 1, 1);
 
         private readonly TcpClient client;
-        private readonly string connectionString;
+        private readonly SqliteConnection connection;
         private NetworkStream stream;
-        private SqliteConnection connection;
         private int packetSize = 4096;
         private byte packetId;
-        private long transaction, lastTransaction;
+        private long transaction;
+        private static long lastTransaction;
 
-        public TdsSession(TcpClient client, string connectionString)
+        public TdsSession(TcpClient client, SqliteConnection connection)
         {
             this.client = client;
-            this.connectionString = connectionString;
+            this.connection = connection;
         }
 
         public void Run()
@@ -54,9 +56,7 @@ namespace SqlServer
             try
             {
                 using (client)
-                using (connection = new SqliteConnection(connectionString))
                 {
-                    connection.Open();
                     stream = client.GetStream();
                     byte type;
                     byte[] message;
@@ -86,6 +86,9 @@ namespace SqlServer
             catch (ObjectDisposedException)
             {
             }
+            if (transaction != 0)
+                lock (connection)
+                    Execute("ROLLBACK TO T" + transaction + "; RELEASE T" + transaction);
         }
 
         private static byte[] PreLoginReply()
@@ -153,20 +156,20 @@ namespace SqlServer
             WriteDone(w, DoneProc, 0, 0, 0);
         }
 
-        /// <summary>Begin, commit or roll back a transaction on this connection.</summary>
+        /// <summary>Begin, commit or roll back this client's transaction (a savepoint).</summary>
         private void Transaction(BinaryWriter w, byte[] message)
         {
             ushort request = BitConverter.ToUInt16(message, Headers(message));
             byte[] descriptor = BitConverter.GetBytes(transaction);
             if (request == 5)
             {
-                Execute("BEGIN");
                 transaction = ++lastTransaction;
+                Execute("SAVEPOINT T" + transaction);
                 WriteEnvChange(w, 8, BitConverter.GetBytes(transaction), new byte[0]);
             }
             else if (request == 7 || request == 8)
             {
-                Execute(request == 7 ? "COMMIT" : "ROLLBACK");
+                Execute((request == 7 ? "" : "ROLLBACK TO T" + transaction + "; ") + "RELEASE T" + transaction);
                 transaction = 0;
                 WriteEnvChange(w, (byte)(request == 7 ? 9 : 10), new byte[0], descriptor);
             }
@@ -455,7 +458,8 @@ namespace SqlServer
             BinaryWriter w = new BinaryWriter(buffer);
             try
             {
-                work(w);
+                lock (connection)
+                    work(w);
             }
             catch (Exception e)
             {

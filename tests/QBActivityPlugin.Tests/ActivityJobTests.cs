@@ -225,6 +225,9 @@ namespace QBActivityPlugin.Tests
             Activity bills = Type("4");
             bills.ScheduledForUser = robin;
             bills.Save(Connector);
+            string activity = Guid.NewGuid().ToString(), pat = App.ActFramework.CurrentUser.ID.ToString();
+            Rows("INSERT INTO TBL_ACTIVITY (ACTIVITYID, ORGANIZERID) VALUES (@A, @R); INSERT INTO TBL_ACTIVITY_ACCESSOR (ACTIVITYID, USERID) VALUES (@A, @R)",
+                "@A", activity, "@R", robin.ID.ToString());
 
             App.BeginInvoke((MethodInvoker)(() => App.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "&Tools")
                 .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Manage &Users...").PerformClick()));
@@ -237,6 +240,7 @@ namespace QBActivityPlugin.Tests
             });
             Assert.Null(App.ActFramework.Users.GetUser("Robin"));
             Assert.Equal(App.ActFramework.CurrentUser.ID, Type("4").ScheduledForUser.ID);
+            Assert.Equal(new[] { pat + "|" + pat }, Rows("SELECT a.ORGANIZERID, x.USERID FROM TBL_ACTIVITY a JOIN TBL_ACTIVITY_ACCESSOR x ON x.ACTIVITYID = a.ACTIVITYID WHERE a.ACTIVITYID = @A", "@A", activity));
         }
     }
 }
