@@ -104,6 +104,17 @@ namespace Act.UI
             app.OnCurrentCompanyChanged();
         }
 
+        /// <summary>Takes the current contact and company afresh from their lists, once those are read again.</summary>
+        internal void ReloadCurrent()
+        {
+            int contact = CurrentContactList == null ? -1 : IndexOf(CurrentContactList, CurrentContact);
+            if (contact >= 0)
+                CurrentContact = CurrentContactList[contact];
+            int company = CurrentCompanyList == null ? -1 : IndexOf(CurrentCompanyList, CurrentCompany);
+            if (company >= 0)
+                CurrentCompany = CurrentCompanyList[company];
+        }
+
         internal static int IndexOf(MutableEntityList list, MutableEntity entity)
         {
             for (int i = 0; entity != null && i < list.Count; i++)
@@ -425,6 +436,8 @@ namespace Act.UI
                 () => ActFramework.Companies.GetMutableEntityFieldDescriptors(), false);
             Controls.Add(viewHost);
             viewHost.BringToFront();
+            // Data reloaded with its events (as after an update) shows in the open views.
+            ActFramework.SchemaMetaData.SchemaChanged += RefreshLoadedViews;
         }
 
         /// <summary>After logon: all contacts and companies become the current lists and the contact detail view shows.</summary>
@@ -453,13 +466,14 @@ namespace Act.UI
             Raise(CurrentViewChanged);
         }
 
-        /// <summary>Reads the current lists again and redraws the current view.</summary>
+        /// <summary>Reads the current lists and records again and redraws the current view.</summary>
         public void RefreshLoadedViews()
         {
             if (ApplicationState.CurrentContactList != null)
                 ApplicationState.CurrentContactList.Refresh();
             if (ApplicationState.CurrentCompanyList != null)
                 ApplicationState.CurrentCompanyList.Refresh();
+            ApplicationState.ReloadCurrent();
             if (CurrentView != null)
                 CurrentView.OnViewActivate();
         }

@@ -1,8 +1,10 @@
 /*
  * Stand-in for the CRM host's business-link import and update.
  * Import: the back office's records arrive in batches (Import/Records/Record) and are kept in the
- * pre-filter store TBL_BL_PREFILTER; the ones the user ticks are tagged (the import queue) and created
- * as contacts or companies through the field map, each linked to its back-office record.
+ * pre-filter store TBL_BL_PREFILTER; linked ones are not offered. The ones the user ticks are tagged,
+ * taken into the import queue and, when the import is finished (not stopped), created as contacts or
+ * companies through the field map, each linked to its back-office record. A contact's first and last
+ * name, when the record leaves them empty, come from its full name, as when the user types a name.
  * Update: back-office changes are written into the linked records; linked records edited in the front
  * office since their SYNCDATE are queued, sent in batches as Update transactions and marked in step
  * when the back office has acknowledged them. The connector's SYNC_CONFLICT_RULE preference limits the
@@ -36,10 +38,10 @@ namespace Act.Framework.BusinessLink
 
         #region Import
 
-        /// <summary>Drops the import queue an earlier import left.</summary>
+        /// <summary>Drops the import queue an earlier (stopped) import left.</summary>
         public void PreImportCleanup(BaseConnector connector)
         {
-            Database.Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED = 1");
+            Database.Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED > 0");
         }
 
         /// <summary>Starts the connector's update queue afresh.</summary>
@@ -101,8 +103,8 @@ namespace Act.Framework.BusinessLink
         }
 
         /// <summary>
-        /// The stored records of a type, one column per linked field (named by ConnectorLinkID) and
-        /// RecordID; with a query (a DataView.RowFilter expression over those columns) only the records
+        /// The stored records of a type that are not linked yet (LoadImportData takes no linked record),
+        /// one column per linked field (named by ConnectorLinkID) and RecordID; with a query (a DataView.RowFilter expression over those columns) only the records
         /// meeting it, with their type in ImportRecordType.
         /// </summary>
         public DataSet GetExplodedPreFilterData(Guid entityId, string recordType, string query)
@@ -122,7 +124,9 @@ namespace Act.Framework.BusinessLink
             if (advanced)
                 table.Columns.Add("ImportRecordType");
 
-            Database.Read("SELECT RECORDXML FROM TBL_BL_PREFILTER WHERE RECORDTYPE = @TYPE ORDER BY ROWID", new object[] { "@TYPE", recordType }, r =>
+            Database.Read("SELECT RECORDXML FROM TBL_BL_PREFILTER P WHERE RECORDTYPE = @TYPE AND NOT EXISTS (SELECT 1 FROM TBL_BUSINESSLINK L " +
+                "WHERE L.CONNECTORID = @ID AND L.BACKOFFICEID = P.RECORDID AND L.BACKOFFICETYPE = P.RECORDTYPE) ORDER BY ROWID",
+                new object[] { "@TYPE", recordType, "@ID", entityId }, r =>
             {
                 XmlElement record = XMLUtilities.Load(r.GetString(0)).DocumentElement;
                 DataRow row = table.NewRow();
@@ -154,9 +158,8 @@ namespace Act.Framework.BusinessLink
         }
 
         /// <summary>
-        /// Creates a contact or company from each tagged record through the field map and links it; a
-        /// record linked already is not imported again. Progress goes to the front office as
-        /// BROADCAST_SYNC_PROGRESS_UPDATE (SyncStatistics).
+        /// Takes the tagged records into the import queue (TAGGED = 2); a record linked already is not
+        /// imported again. Progress goes to the front office as BROADCAST_SYNC_PROGRESS_UPDATE (SyncStatistics).
         /// </summary>
         public void LoadImportData(BaseConnector connector)
         {
@@ -166,12 +169,38 @@ namespace Act.Framework.BusinessLink
             int succeeded = 0, failed = 0;
             foreach (XmlElement record in records)
             {
+                string backOfficeType = XMLUtilities.Text(record, "RecordType");
+                string backOfficeId = XMLUtilities.Text(record, "RecordID");
+                if (GetFrontOfficeLinks(connector.EntityID, backOfficeId, backOfficeType).Count > 0)
+                {
+                    RotatingTracer.Instance.WriteException(backOfficeType + " " + backOfficeId + " is linked already.");
+                    failed++;
+                }
+                else
+                {
+                    Database.Execute("UPDATE TBL_BL_PREFILTER SET TAGGED = 2 WHERE RECORDTYPE = @TYPE AND RECORDID = @ID",
+                        "@TYPE", backOfficeType, "@ID", backOfficeId);
+                    succeeded++;
+                }
+                PostImportProgress(records.Count, succeeded, failed);
+            }
+        }
+
+        /// <summary>
+        /// Creates a contact or company from each record of the import queue through the field map, links
+        /// it, and drops the queue. The import calls this only when its progress window closes with Done,
+        /// so an import stopped there creates nothing.
+        /// </summary>
+        public void AfterImportQueueCleanup(BaseConnector connector)
+        {
+            List<XmlElement> records = new List<XmlElement>();
+            Database.Read("SELECT RECORDXML FROM TBL_BL_PREFILTER WHERE TAGGED = 2 ORDER BY ROWID", null,
+                r => records.Add(XMLUtilities.Load(r.GetString(0)).DocumentElement));
+            foreach (XmlElement record in records)
+            {
                 try
                 {
                     string backOfficeType = XMLUtilities.Text(record, "RecordType");
-                    string backOfficeId = XMLUtilities.Text(record, "RecordID");
-                    if (GetFrontOfficeLinks(connector.EntityID, backOfficeId, backOfficeType).Count > 0)
-                        throw new InvalidOperationException(backOfficeType + " " + backOfficeId + " is linked already.");
                     string frontOfficeType = FrontOfficeTypeOf(connector, backOfficeType);
                     Guid frontOfficeId = Guid.NewGuid();
                     Dictionary<string, object> values = Values(connector, record, backOfficeType, frontOfficeType);
@@ -183,22 +212,14 @@ namespace Act.Framework.BusinessLink
                         parameters.AddRange(new[] { "@" + value.Key, value.Value });
                     Database.Execute("INSERT INTO TBL_" + frontOfficeType + " (" + string.Join(", ", new List<string>(values.Keys).ToArray()) + ") VALUES (@" +
                         string.Join(", @", new List<string>(values.Keys).ToArray()) + ")", parameters.ToArray());
-                    CreateLink(connector.EntityID, frontOfficeId.ToString(), backOfficeId, frontOfficeType, backOfficeType);
-                    succeeded++;
+                    CreateLink(connector.EntityID, frontOfficeId.ToString(), XMLUtilities.Text(record, "RecordID"), frontOfficeType, backOfficeType);
                 }
                 catch (Exception ex)
                 {
                     RotatingTracer.Instance.WriteException(ex);
-                    failed++;
                 }
-                PostImportProgress(records.Count, succeeded, failed);
             }
-        }
-
-        /// <summary>Drops the import queue once it is loaded.</summary>
-        public void AfterImportQueueCleanup(BaseConnector connector)
-        {
-            Database.Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED = 1");
+            Database.Execute("DELETE FROM TBL_BL_PREFILTER WHERE TAGGED > 0");
         }
 
         private void PostImportProgress(int total, int succeeded, int failed)
@@ -366,7 +387,10 @@ namespace Act.Framework.BusinessLink
 
         #endregion
 
-        /// <summary>The front-office columns and values the field map takes from a back-office record.</summary>
+        /// <summary>
+        /// The front-office columns and values the field map takes from a back-office record; a contact's
+        /// empty first and last name are split from its full name (the last word the last name).
+        /// </summary>
         private Dictionary<string, object> Values(BaseConnector connector, XmlNode record, string backOfficeType, string frontOfficeType)
         {
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -378,6 +402,15 @@ namespace Act.Framework.BusinessLink
                 string column = ColumnOf(frontOfficeType, link.FrontOfficeName);
                 if (element != null && column != null)
                     values[column] = element.InnerText;
+            }
+            object fullName, first, last;
+            values.TryGetValue("FIRSTNAME", out first);
+            values.TryGetValue("LASTNAME", out last);
+            if (frontOfficeType == "CONTACT" && values.TryGetValue("FULLNAME", out fullName) && Convert.ToString(first) + Convert.ToString(last) == string.Empty)
+            {
+                string name = Convert.ToString(fullName).Trim();
+                values["FIRSTNAME"] = name.LastIndexOf(' ') < 0 ? string.Empty : name.Substring(0, name.LastIndexOf(' ')).Trim();
+                values["LASTNAME"] = name.Substring(name.LastIndexOf(' ') + 1);
             }
             return values;
         }
