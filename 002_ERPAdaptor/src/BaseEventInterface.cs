@@ -93,7 +93,7 @@ namespace ERPAdaptor
             get { return bStartAutoUpdate; }
             set 
             { 
-                bStartAutoUpdate = true; 
+                bStartAutoUpdate = value; 
             }
         }
         

@@ -23,9 +23,10 @@ namespace QuickbooksConnector
         /// <summary>
         /// Sends every Transactions/Records/Record to QuickBooks. A record with a RecordID updates
         /// that customer or vendor (read first for its EditSequence); one without is added. Each
-        /// record QuickBooks accepts is acknowledged with its ListID; a refused one is only traced.
+        /// record QuickBooks accepts is acknowledged with its ListID; a refused update is acknowledged
+        /// as EXCEPTION with QuickBooks' reason in Error, a refused add only traced (no ListID to link).
         /// </summary>
-        /// <returns>AddTransactionACK/Records/Record{RecordType, ACTRecordID, RecordID, SyncStatusCode}</returns>
+        /// <returns>AddTransactionACK/Records/Record{RecordType, ACTRecordID, RecordID, SyncStatusCode[, Error]}</returns>
         internal XmlDocument ProcessIncomingRecords(Messages messages, XmlDocument doc)
         {
             XmlDocument ack = new XmlDocument();
@@ -34,11 +35,11 @@ namespace QuickbooksConnector
 
             foreach (XmlNode record in doc.SelectNodes("Transactions/Records/Record"))
             {
+                XmlNode recordId = record.SelectSingleNode("RecordID");
+                bool isAdd = recordId == null || recordId.InnerText.Length == 0;
                 try
                 {
                     string recordType = record.SelectSingleNode("RecordType").InnerText;
-                    XmlNode recordId = record.SelectSingleNode("RecordID");
-                    bool isAdd = recordId == null || recordId.InnerText.Length == 0;
 
                     ContactBase contact;
                     if (!isAdd)
@@ -54,20 +55,28 @@ namespace QuickbooksConnector
                     contact.DeserializeToRecord(record.ChildNodes, isAdd);
                     ContactBase saved = Save(contact, isAdd);
 
-                    XmlElement ackRecord = ack.CreateElement("Record");
-                    ackRecord.AppendChild(ack.CreateElement("RecordType")).InnerText = recordType;
-                    ackRecord.AppendChild(ack.CreateElement("ACTRecordID")).InnerText = record.SelectSingleNode("ACTRecordID").InnerText;
-                    ackRecord.AppendChild(ack.CreateElement("RecordID")).InnerText = saved.ListId;
-                    ackRecord.AppendChild(ack.CreateElement("SyncStatusCode")).InnerText = (isAdd ? SyncStatusCode.ITEM_ADDED : SyncStatusCode.ITEM_UPDATED).ToString();
-                    ackRecords.AppendChild(ackRecord);
+                    Acknowledge(ackRecords, record, saved.ListId, (isAdd ? SyncStatusCode.ITEM_ADDED : SyncStatusCode.ITEM_UPDATED).ToString());
                 }
                 catch (Exception ex)
                 {
                     RotatingTracer.Instance.WriteException(ex.Message);
+                    if (!isAdd)
+                        Acknowledge(ackRecords, record, recordId.InnerText, SyncStatusCode.EXCEPTION.ToString()).AppendChild(ack.CreateElement("Error")).InnerText = ex.Message;
                 }
             }
 
             return ack;
+        }
+
+        private static XmlElement Acknowledge(XmlNode ackRecords, XmlNode record, string listId, string syncStatusCode)
+        {
+            XmlDocument ack = ackRecords.OwnerDocument;
+            XmlElement ackRecord = ack.CreateElement("Record");
+            ackRecord.AppendChild(ack.CreateElement("RecordType")).InnerText = record.SelectSingleNode("RecordType").InnerText;
+            ackRecord.AppendChild(ack.CreateElement("ACTRecordID")).InnerText = record.SelectSingleNode("ACTRecordID").InnerText;
+            ackRecord.AppendChild(ack.CreateElement("RecordID")).InnerText = listId;
+            ackRecord.AppendChild(ack.CreateElement("SyncStatusCode")).InnerText = syncStatusCode;
+            return (XmlElement)ackRecords.AppendChild(ackRecord);
         }
 
         /// <summary>

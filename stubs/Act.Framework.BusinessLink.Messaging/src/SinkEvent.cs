@@ -4,11 +4,12 @@
  * GUID. The sinks live in one static registry, shared with the host framework. A message posted to the
  * back office is raised, on the caller's thread, on the sinks whose id is the message's clsid; a message
  * posted to the front office on the sinks whose id is not a GUID. The handlers write their reply into the
- * message.
+ * message; a back office's transaction status reply is put into the status template.
  */
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Xml;
 
 // The host framework creates its own front-office sink.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Act.Framework")]
@@ -44,6 +45,17 @@ namespace Act.Framework.BusinessLink.Messaging
                 BusinessMessageEventHandler handler = sink.ACTBusinessMessageEventHandler;
                 if (handler != null)
                     handler(this, message);
+            }
+            // A back office answers the status request with the acknowledgement of the changes it was sent
+            // last; the front office reads the status as TRANSACTIONSTATUS_TEMPLATE, with the acknowledged
+            // records still to be dealt with (added or refused: an update that went through needs nothing).
+            if (message.MessageID == BusinessMessageEnum.BACK_OFFICE_TRANSACTION_STATUS_SENT.ToString() && message.Content != null &&
+                message.Content.DocumentElement.Name != "TransactionStatus")
+            {
+                XmlDocument status = Resources.GetResourcedDoc((int)ResourceFiles.TRANSACTIONSTATUS_TEMPLATE);
+                foreach (XmlNode record in message.Content.SelectNodes("*/Records/Record[not(SyncStatusCode = 'ITEM_UPDATED')]"))
+                    status.DocumentElement["Records"].AppendChild(status.ImportNode(record, true));
+                message.Content = status;
             }
         }
 

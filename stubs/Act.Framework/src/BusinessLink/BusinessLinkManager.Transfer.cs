@@ -348,12 +348,12 @@ namespace Act.Framework.BusinessLink
         }
 
         /// <summary>
-        /// Takes the back office's acknowledgements (AddTransactionACK/Records/Record): a record it added is
+        /// Takes the back office's transaction status (TransactionStatus/Records/Record): a record it added is
         /// linked; then the records sent are marked in step.
         /// </summary>
         public void ProcessBOACKs(BaseConnector connector, ref XmlDocument doc)
         {
-            foreach (XmlNode ack in doc.SelectNodes("AddTransactionACK/Records/Record"))
+            foreach (XmlNode ack in doc.SelectNodes("TransactionStatus/Records/Record"))
             {
                 string backOfficeType = XMLUtilities.Text(ack, "RecordType");
                 if (XMLUtilities.Text(ack, "SyncStatusCode") == "ITEM_ADDED" && XMLUtilities.Text(ack, "RecordID").Length > 0 &&
