@@ -26,13 +26,13 @@ namespace ERPAdaptor.Tests
         internal readonly BaseConnector Connector;
         internal readonly BusinessLinkManager Manager = App.ActFramework.BusinessLinkManager;
 
-        internal LinkedCompany(string rule)
+        internal LinkedCompany()
         {
             System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleCompany.xml"), File);
             Connector = Manager.ConnectFactory.CreateNewConnector(ConnectorType.Erp, QuickbooksPlugin.PLUGIN_ID);
             Connector.Credentials.ConnectionString = File;
             Connector.Credentials.PrefCollection["LINK"] = "MANUAL";
-            Connector.Credentials.PrefCollection["SYNC_CONFLICT_RULE"] = rule;
+            Connector.Credentials.PrefCollection["SYNC_CONFLICT_RULE"] = "TWOWAYBO";
             Connector.Active = true;
             Connector.InitializeBrandingInfo(Post("GET_CONNECTOR_INFO", ResourceFiles.CONNECTOR_INFO));
             Connector.InitializeContentMapper(Post("GET_FIELDMAPPING", ResourceFiles.FIELD_MAPPING));
@@ -125,9 +125,9 @@ namespace ERPAdaptor.Tests
         [Fact]
         public void TickedRecordsBecomeLinkedContactsWithTheirMappedFields()
         {
-            using (LinkedCompany company = new LinkedCompany("TWOWAYBO"))
+            using (LinkedCompany company = new LinkedCompany())
             {
-                company.Manager.CreateLink(company.Connector.EntityID, LinkedCompany.Contact("Marcus Bell").ID.ToString(), Bayside, "CONTACT", "Customers");
+                company.Manager.CreateLink(company.Connector.EntityID, LinkedCompany.Contact("Robin Lee").ID.ToString(), Bayside, "CONTACT", "Customers");
                 ImportDialog dialog = OpenImport();
                 LinkedCompany.On(dialog, () => Assert.DoesNotContain(Bayside,
                     dialog.ImportManager["Customers"].Rows.Cast<DataGridViewRow>().Select(r => r.Cells["RecordID"].Value)));
@@ -150,7 +150,7 @@ namespace ERPAdaptor.Tests
         [Fact]
         public void StoppingTheImportCreatesNothing()
         {
-            using (LinkedCompany company = new LinkedCompany("TWOWAYBO"))
+            using (LinkedCompany company = new LinkedCompany())
             using (ManualResetEvent stopped = new ManualResetEvent(false))
             {
                 int contacts = App.ActFramework.Contacts.GetContacts(null).Count;

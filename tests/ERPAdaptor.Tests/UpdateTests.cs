@@ -58,7 +58,7 @@ namespace ERPAdaptor.Tests
         [Fact]
         public void ChangesGoBothWaysAndTheOpenViewShowsThem()
         {
-            using (LinkedCompany company = new LinkedCompany("TWOWAYBO"))
+            using (LinkedCompany company = new LinkedCompany())
             {
                 Contact marcus = Link(company, "Marcus Bell", Bayside), dana = Link(company, "Dana Whitfield", CedarRidge);
                 Ui(() => App.UIContactManager.ShowContact(App.ApplicationState.CurrentContactList.Cast<Contact>().Single(c => c.ID == marcus.ID)));
@@ -79,7 +79,7 @@ namespace ERPAdaptor.Tests
         [Fact]
         public void AChangeTheBackOfficeRefusesIsInTheErrorLogAndTheSummary()
         {
-            using (LinkedCompany company = new LinkedCompany("TWOWAYBO"))
+            using (LinkedCompany company = new LinkedCompany())
             {
                 Contact dana = Link(company, "Dana Whitfield", CedarRidge);
                 Customer(company, CedarRidge, c => c.Remove());

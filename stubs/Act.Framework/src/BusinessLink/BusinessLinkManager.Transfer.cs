@@ -104,8 +104,9 @@ namespace Act.Framework.BusinessLink
 
         /// <summary>
         /// The stored records of a type that are not linked yet (LoadImportData takes no linked record),
-        /// one column per linked field (named by ConnectorLinkID) and RecordID; with a query (a DataView.RowFilter expression over those columns) only the records
-        /// meeting it, with their type in ImportRecordType.
+        /// one column per linked field (named by ConnectorLinkID) and RecordID; with a query (a
+        /// DataView.RowFilter expression over those columns) only the records meeting it, with their type
+        /// in ImportRecordType.
         /// </summary>
         public DataSet GetExplodedPreFilterData(Guid entityId, string recordType, string query)
         {
