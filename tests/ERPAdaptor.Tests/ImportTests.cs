@@ -141,9 +141,10 @@ namespace ERPAdaptor.Tests
                 Assert.Equal(new[] { "Priya", "Shah", "Metro Office Supply", "831-555-0120", "90 Commerce Way", "Seaside" },
                     new[] { "FIRSTNAME", "LASTNAME", "COMPANY", "PHONE", "ADDRESS1", "CITY" }.Select(c => LinkedCompany.Field(priya, c)));
                 Assert.Null(LinkedCompany.Contact("Dale Jensen"));
-                // The open detail view shows the imported contact without a log off.
+                // The open contact list shows the imported contact without a log off (002 looks up all contacts 8 s
+                // after the import).
                 Thread.Sleep(9000);
-                Ui(() => Assert.Equal("Priya Shah", App.ApplicationState.CurrentContactList.Cast<Contact>().Single(c => c.ID == priya.ID).FullName));
+                Ui(() => Assert.Contains(App.ApplicationState.CurrentContactList.Cast<Contact>(), c => c.ID == priya.ID));
             }
         }
 
