@@ -130,6 +130,8 @@ namespace ERPAdaptor
                {
                     this.gridView.Columns.AddRange( new DataGridViewColumn[] { this.SelectionCheckBox } );
                     this.gridView.Columns[ gridView.Columns.Count - 1 ].Width = 40;
+                    // the dialogs' click handlers tick the box; left editable, the cell also toggles itself and undoes them
+                    this.SelectionCheckBox.ReadOnly = true;
                }
 
                ( ( System.ComponentModel.ISupportInitialize )( this.gridView ) ).BeginInit();

@@ -125,6 +125,8 @@ namespace ERPAdaptor
             this.dataGridConnectors.Columns.Insert(0, ChoiceColumn);
             this.selectColumnIndex = (int)ChoiceColumn.Index;
             ChoiceColumn.Width = 45;
+            // CellClick ticks the box; left editable, the cell also toggles itself and undoes it
+            ChoiceColumn.ReadOnly = true;
             ChoiceColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
 
 

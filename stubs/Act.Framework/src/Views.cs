@@ -446,6 +446,12 @@ namespace Act.UI
 
         internal void ShowView(IView view)
         {
+            // Plug-ins also ask for a view from their worker threads; the window changes on its own thread.
+            if (InvokeRequired)
+            {
+                Invoke(new MethodInvoker(() => ShowView(view)));
+                return;
+            }
             viewHost.Controls.Clear();
             viewHost.Controls.Add((Control)view);
             CurrentView = view;
