@@ -1,7 +1,7 @@
 /*
  * Prints a grid as a table under a title: the visible columns, scaled together to the page width,
- * then every row as shown, page after page. The print preview comes first; the user prints from
- * there.
+ * then every row as shown, page after page. The print dialog comes first (the default printer
+ * chosen); OK prints there.
  */
 using System;
 using System.Collections.Generic;
@@ -33,21 +33,24 @@ namespace ERPAdaptor
             columns.Sort(delegate(DataGridViewColumn a, DataGridViewColumn b) { return a.DisplayIndex.CompareTo(b.DisplayIndex); });
 
             using (PrintDocument document = new PrintDocument())
-            using (PrintPreviewDialog preview = new PrintPreviewDialog())
+            using (PrintDialog dialog = new PrintDialog())
             {
                 document.DocumentName = printTitle;
                 document.DefaultPageSettings.Landscape = true;
                 document.BeginPrint += delegate { nextRow = 0; };
                 document.PrintPage += new PrintPageEventHandler(PrintPage);
-                preview.Document = document;
-                preview.WindowState = FormWindowState.Maximized;
-                preview.ShowDialog(dgv.FindForm());
+                dialog.Document = document;
+                if (dialog.ShowDialog(dgv.FindForm()) == DialogResult.OK)
+                    document.Print();
             }
         }
 
         private static void PrintPage(object sender, PrintPageEventArgs e)
         {
-            Rectangle m = e.MarginBounds;
+            // Drawn in points (the margins come in hundredths of an inch): Mono's print surface places text
+            // in points whatever the page unit, so with any other unit the text misses its cells.
+            e.Graphics.PageUnit = GraphicsUnit.Point;
+            RectangleF m = new RectangleF(e.MarginBounds.X * 0.72f, e.MarginBounds.Y * 0.72f, e.MarginBounds.Width * 0.72f, e.MarginBounds.Height * 0.72f);
             Font font = grid.Font;
             Font bold = new Font(font, FontStyle.Bold);
             float lineHeight = font.GetHeight(e.Graphics) + 4;
