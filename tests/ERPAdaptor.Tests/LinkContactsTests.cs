@@ -107,10 +107,13 @@ namespace ERPAdaptor.Tests
                     if (connector != null)
                         connector.Connector.Delete();
                     Current.SetValue(erp, null, null);
-                    MenuHandler.GetMenuHandler(erp).RefreshMenus();
                 });
+                // Logging on again reads the connectors afresh, as at the start: none.
+                Click("&File", "Log O&ff");
+                Click("&File", "Log &On");
                 File.Delete(company);
             }
+            Assert.Equal(new[] { "Set&up Link...", "Accounting Link &Help" }, Enabled());
         }
     }
 }
