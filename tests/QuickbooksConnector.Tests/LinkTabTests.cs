@@ -117,8 +117,9 @@ namespace QuickbooksConnector.Tests
 
         /// <summary>
         /// A new line: the item picked in the item cell (the form fills the row from it), then the quantity typed.
-        /// Mono's grid adds no bound row from its new-row line and its combo cell keeps the item's name: the line is
-        /// added to the grid's list, and the cell takes the item's id as the combo cell does on Windows.
+        /// Mono 6.8's bound grid adds two list items from one entry into its new-row line and throws when it is left,
+        /// and its combo cell commits the item's name: the line is added to the grid's list, and the cell takes the
+        /// item's id as the combo cell does on Windows.
         /// </summary>
         private static void AddLine(DataGridView grid, string item, int quantity)
         {
