@@ -5,7 +5,8 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using Act.Framework.Contacts;
+using System.Xml.Linq;
+using QuickbooksConnector;
 using Xunit;
 using static ERPAdaptor.Tests.AccountingMenuTests;
 
@@ -14,6 +15,7 @@ namespace ERPAdaptor.Tests
     /// <summary>Linking contacts (issue 12) on a copy of the sample company file, with a connector set up as the setup wizard's pages do.</summary>
     public class LinkContactsTests
     {
+        private const string Bayside = "80000001-1767225600", CedarRidge = "80000003-1767225600", HarborLight = "80000004-1767225600";
         private static readonly PropertyInfo Current = typeof(ERPAdaptor).GetProperty("CurrentConnector", BindingFlags.NonPublic | BindingFlags.Instance);
 
         /// <summary>Waits for a modal window of the type (opened by an action posted to the UI thread) and returns it.</summary>
@@ -41,20 +43,81 @@ namespace ERPAdaptor.Tests
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c))).ToArray();
         }
 
-        [Fact]
-        public void CreateNewSendsTheTickedContactToTheBackOfficeAndLinksIt()
+        private static T Named<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>Waits for the message box with the button and clicks it, as the user answers it.</summary>
+        private static void Answer(string button)
+        {
+            Form box = Modal<Form>(f => f.GetType().Name == "MessageBoxForm" && AllControls(f).OfType<Button>().Any(b => b.Text.Replace("&", "") == button));
+            Post(() => Button(box, button).PerformClick());
+        }
+
+        /// <summary>The index of the grid's row with a cell showing the text, or -1.</summary>
+        private static int Row(DataGridView grid, string text)
+        {
+            DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(c => text.Equals(c.FormattedValue)));
+            return row == null ? -1 : row.Index;
+        }
+
+        /// <summary>The ID of the customer the contact is linked to in the host's link table, or null.</summary>
+        private static string Customer(ConnectorFacade connector, string contact)
+        {
+            return App.ActFramework.BusinessLinkManager.GetBackOfficeID(connector.EntityID.ToString(), LinkedCompany.Contact(contact).ID.ToString(), "CONTACT", "Customers");
+        }
+
+        private static void Link(ConnectorFacade connector, string contact, string customer)
+        {
+            App.ActFramework.BusinessLinkManager.CreateLink(connector.EntityID, LinkedCompany.Contact(contact).ID.ToString(), customer, "CONTACT", "Customers");
+        }
+
+        /// <summary>
+        /// Chooses the item of the Link Contacts menu, clicks Select... in the dialog it opens, clicks the check box of the
+        /// contact's row and OK, and returns the dialog.
+        /// </summary>
+        private static T Pick<T>(string item, string contact) where T : Form
+        {
+            Post(() => MenuItem(null, "&Link Contacts").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == item).PerformClick());
+            T dialog = Modal<T>();
+            Post(() => Named<Button>(dialog, "IDC_SelectRecords").PerformClick());
+            CreateEditRecordsDialog select = Modal<CreateEditRecordsDialog>();
+            DataGridView grid = null;
+            int row = -1;
+            for (int i = 0; i < 100 && row < 0; i++, Thread.Sleep(100))
+                Ui(() => row = Row(grid = Find<DataGridView>(select), contact));
+            Ui(() =>
+            {
+                System.Drawing.Rectangle box = grid.GetCellDisplayRectangle(0, row, false);
+                MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, box.X + box.Width / 2, box.Y + box.Height / 2, 0);
+                foreach (string handler in new[] { "OnMouseDown", "OnMouseUp", "OnClick", "OnMouseClick" })
+                    typeof(DataGridView).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { click });
+            });
+            Ui(() => Assert.Equal(true, grid.Rows[row].Cells[0].EditedFormattedValue));
+            Ui(() => Button(select, "OK").PerformClick());
+            return Modal<T>(d => Named<Button>(d, "IDC_OK").Enabled);
+        }
+
+        /// <summary>
+        /// Sets up a connector to a temporary copy of the sample company file as the setup wizard's pages do, runs the
+        /// job with it and the file, then removes the connector, so that the shared host has none, as other tests expect.
+        /// </summary>
+        private static void OnCompany(Action<ConnectorFacade, string> job)
         {
             string company = Path.Combine(Path.GetTempPath(), "link-" + Guid.NewGuid().ToString("N") + ".xml");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleCompany.xml"), company);
-            ERPAdaptor erp = ERPAdaptor.Instance();
+            ERPAdaptor erp = null;
             ConnectorFacade connector = null;
             try
             {
                 // Company file chosen (driver page), connection test, field mapping, then saved as the active connector (summary page).
                 Ui(() =>
                 {
+                    erp = ERPAdaptor.Instance();
                     ConnectorFacadeList list = (ConnectorFacadeList)typeof(ERPAdaptor).GetProperty("ConnectorList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(erp, null);
                     connector = list.DriverBindingList.Single();
+                    connector.InitializeBranding();
                     XmlDocument doc = connector.ConnectionInfo;
                     doc.SelectSingleNode("Connection/ConnectionInformation/CONNECTION_STRING").InnerText = company;
                     connector.Connector.InitializeCredentials(doc);
@@ -65,35 +128,7 @@ namespace ERPAdaptor.Tests
                     Current.SetValue(erp, connector, null);
                     MenuHandler.GetMenuHandler(erp).RefreshMenus();
                 });
-
-                Post(() => MenuItem(null, "&Link Contacts").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "&Create Link...").PerformClick());
-                CreateLinkDialog create = Modal<CreateLinkDialog>();
-                Post(() => Button(create, "Select...").PerformClick());
-                CreateEditRecordsDialog select = Modal<CreateEditRecordsDialog>();
-
-                // The user clicks the check box of Robin Lee's row.
-                DataGridView grid = Find<DataGridView>(select);
-                int row = -1;
-                Ui(() =>
-                {
-                    row = grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells.Cast<DataGridViewCell>().Any(c => "Robin Lee".Equals(c.FormattedValue))).Index;
-                    System.Drawing.Rectangle box = grid.GetCellDisplayRectangle(0, row, false);
-                    MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, box.X + box.Width / 2, box.Y + box.Height / 2, 0);
-                    foreach (string handler in new[] { "OnMouseDown", "OnMouseUp", "OnClick", "OnMouseClick" })
-                        typeof(DataGridView).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { click });
-                });
-                Ui(() => Assert.Equal(true, grid.Rows[row].Cells[0].EditedFormattedValue));
-                Ui(() => Button(select, "OK").PerformClick());
-
-                Post(() => Button(create, "OK").PerformClick());
-                Form done = Modal<Form>(f => !(f is CreateLinkDialog)); // the message that the records were created and linked
-                Ui(done.Close);
-
-                Contact robin = App.ActFramework.Contacts.GetContacts(null).Cast<Contact>().Single(c => c.FullName == "Robin Lee");
-                string listId = App.ActFramework.BusinessLinkManager.GetBackOfficeID(connector.EntityID.ToString(), robin.ID.ToString(), "CONTACT", "Customers");
-                XmlDocument file = new XmlDocument();
-                file.Load(company);
-                Assert.Equal("Robin Lee", file.SelectSingleNode("//CustomerRet[ListID='" + listId + "']/Name").InnerText);
+                job(connector, company);
             }
             finally
             {
@@ -105,8 +140,10 @@ namespace ERPAdaptor.Tests
                 Ui(() =>
                 {
                     if (connector != null)
+                    {
                         connector.Connector.Delete();
-                    Current.SetValue(erp, null, null);
+                        Current.SetValue(erp, null, null);
+                    }
                 });
                 // Logging on again reads the connectors afresh, as at the start: none.
                 Click("&File", "Log O&ff");
@@ -114,6 +151,101 @@ namespace ERPAdaptor.Tests
                 File.Delete(company);
             }
             Assert.Equal(new[] { "Set&up Link...", "Accounting Link &Help" }, Enabled());
+        }
+
+        [Fact]
+        public void CreateNewSendsTheTickedContactToTheBackOfficeAndLinksIt()
+        {
+            OnCompany((connector, company) =>
+            {
+                CreateLinkDialog create = Pick<CreateLinkDialog>("&Create Link...", "Robin Lee");
+                Post(() => Button(create, "OK").PerformClick());
+                Answer("OK"); // the records were created and linked
+
+                XmlDocument file = new XmlDocument();
+                file.Load(company);
+                Assert.Equal("Robin Lee", file.SelectSingleNode("//CustomerRet[ListID='" + Customer(connector, "Robin Lee") + "']/Name").InnerText);
+            });
+        }
+
+        [Fact]
+        public void LinkToMatchingLinksTheTickedContactToTheRecordChosenInTheMatchWindow()
+        {
+            OnCompany((connector, company) =>
+            {
+                // The back office has Dana Whitfield as the contact of Cedar Ridge Dental: her name matches, her company and phone do not.
+                XDocument file = XDocument.Load(company);
+                file.Root.Elements("CustomerRet").Single(c => (string)c.Element("ListID") == CedarRidge).Element("Contact").Value = "Dana Whitfield";
+                file.Save(company);
+                CreateLinkDialog create = Pick<CreateLinkDialog>("&Create Link...", "Dana Whitfield");
+                Ui(() => Named<RadioButton>(create, "IDC_LinkMultipleToMatching").Checked = true);
+                Post(() => Button(create, "OK").PerformClick());
+                MassLinkFilter filter = Modal<MassLinkFilter>();
+                Ui(() => Named<CheckBox>(filter, "IDC_ContactCompany").Checked = Named<CheckBox>(filter, "IDC_ContactPhoneNumber").Checked = false);
+                Post(() => Button(filter, "OK").PerformClick());
+                MassLinkDlg match = Modal<MassLinkDlg>(d => Find<DataGridView>(d).Rows.Count > 0);
+                Ui(() => Assert.Equal("Cedar Ridge Dental", Find<DataGridView>(match).Rows[0].Cells[2].Value));
+                Post(() => Button(match, "OK").PerformClick());
+                Answer("OK"); // the links were created
+                Assert.Equal(CedarRidge, Customer(connector, "Dana Whitfield"));
+            });
+        }
+
+        [Fact]
+        public void RelinkMovesTheLinkToTheRecordChosenInTheBackOfficesList()
+        {
+            OnCompany((connector, company) =>
+            {
+                Link(connector, "Dana Whitfield", CedarRidge);
+                EditLinkDialog edit = Pick<EditLinkDialog>("&Edit Link...", "Dana Whitfield");
+                Post(() => Button(edit, "OK").PerformClick()); // with "Link to a different record" chosen
+                SelectLinkDlg relink = Modal<SelectLinkDlg>(d => Find<DataGridView>(d).Rows.Count > 0);
+                Ui(() =>
+                {
+                    Assert.Equal("Cedar Ridge Dental", Named<Label>(relink, "IDC_CONTACT_LABEL").Text);
+                    DataGridView grid = Find<DataGridView>(relink);
+                    grid.Rows[Row(grid, "Harbor Light Consulting")].Selected = true;
+                });
+                Post(() => Button(relink, "Re-link").PerformClick());
+                Answer("Yes");
+                Answer("OK"); // the record has been re-linked
+                Assert.Equal(HarborLight, Customer(connector, "Dana Whitfield"));
+            });
+        }
+
+        [Fact]
+        public void RemoveLinkUnlinksOnlyTheTickedContact()
+        {
+            OnCompany((connector, company) =>
+            {
+                Link(connector, "Dana Whitfield", CedarRidge);
+                Link(connector, "Marcus Bell", Bayside);
+                EditLinkDialog edit = Pick<EditLinkDialog>("&Edit Link...", "Dana Whitfield");
+                Ui(() => Named<RadioButton>(edit, "IDC_RemoveLink").Checked = true);
+                Post(() => Button(edit, "OK").PerformClick());
+                Answer("OK"); // the links were removed
+                Assert.Null(Customer(connector, "Dana Whitfield"));
+                Assert.Equal(Bayside, Customer(connector, "Marcus Bell"));
+            });
+        }
+
+        [Fact]
+        public void LinkedSummaryListsTheLinkedContactsPerRecordType()
+        {
+            OnCompany((connector, company) =>
+            {
+                Link(connector, "Dana Whitfield", CedarRidge);
+                Link(connector, "Marcus Bell", Bayside);
+                Post(() => MenuItem(null, "Linked Contacts &Summary...").PerformClick());
+                LinkedContacts summary = Modal<LinkedContacts>();
+                Ui(() =>
+                {
+                    Assert.Equal("Contacts/Customers: 2 linked records", Named<Label>(summary, "IDC_CountLabel").Text);
+                    DataGridView grid = Find<DataGridView>(summary);
+                    Assert.Equal(2, grid.Rows.Count);
+                    Assert.True(Row(grid, "Dana Whitfield") >= 0 && Row(grid, "Marcus Bell") >= 0);
+                });
+            });
         }
     }
 }
