@@ -15,7 +15,7 @@ namespace ERPAdaptor.Tests
     /// <summary>Linking contacts (issue 12) on a copy of the sample company file, with a connector set up as the setup wizard's pages do.</summary>
     public class LinkContactsTests
     {
-        private const string Bayside = "80000001-1767225600", CedarRidge = "80000003-1767225600", HarborLight = "80000004-1767225600";
+        private const string Bayside = "80000001-1767225600", CedarRidge = "80000003-1767225600", HarborLight = "80000004-1767225600", Pinecrest = "80000005-1767225600";
         private static readonly PropertyInfo Current = typeof(ERPAdaptor).GetProperty("CurrentConnector", BindingFlags.NonPublic | BindingFlags.Instance);
 
         /// <summary>Waits for a modal window of the type (opened by an action posted to the UI thread) and returns it.</summary>
@@ -68,9 +68,9 @@ namespace ERPAdaptor.Tests
             return App.ActFramework.BusinessLinkManager.GetBackOfficeID(connector.EntityID.ToString(), LinkedCompany.Contact(contact).ID.ToString(), "CONTACT", "Customers");
         }
 
-        private static void Link(ConnectorFacade connector, string contact, string customer)
+        private static void Link(ConnectorFacade connector, string contact, string record, string type = "Customers")
         {
-            App.ActFramework.BusinessLinkManager.CreateLink(connector.EntityID, LinkedCompany.Contact(contact).ID.ToString(), customer, "CONTACT", "Customers");
+            App.ActFramework.BusinessLinkManager.CreateLink(connector.EntityID, LinkedCompany.Contact(contact).ID.ToString(), record, "CONTACT", type);
         }
 
         /// <summary>
@@ -235,16 +235,17 @@ namespace ERPAdaptor.Tests
             OnCompany((connector, company) =>
             {
                 Link(connector, "Dana Whitfield", CedarRidge);
-                Link(connector, "Marcus Bell", Bayside);
+                Link(connector, "Tom Fischer", Pinecrest, "Vendors");
                 Post(() => MenuItem(null, "Linked Contacts &Summary...").PerformClick());
                 LinkedContacts summary = Modal<LinkedContacts>();
-                Ui(() =>
-                {
-                    Assert.Equal("Contacts/Customers: 2 linked records", Named<Label>(summary, "IDC_CountLabel").Text);
-                    DataGridView grid = Find<DataGridView>(summary);
-                    Assert.Equal(2, grid.Rows.Count);
-                    Assert.True(Row(grid, "Dana Whitfield") >= 0 && Row(grid, "Marcus Bell") >= 0);
-                });
+                foreach (string[] tab in new[] { new[] { "Customers", "Dana Whitfield" }, new[] { "Vendors", "Tom Fischer" } })
+                    Ui(() =>
+                    {
+                        TabControl tabs = Named<TabControl>(summary, "IDC_RecordsTab");
+                        tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Contacts/" + tab[0]);
+                        Assert.Equal("Contacts/" + tab[0] + ": 1 linked records", Named<Label>(summary, "IDC_CountLabel").Text);
+                        Assert.Equal(0, Row(Find<DataGridView>(tabs.SelectedTab), tab[1]));
+                    });
             });
         }
     }
