@@ -219,13 +219,13 @@ namespace ERPAdaptor.Tests
             OnCompany((connector, company) =>
             {
                 Link(connector, "Dana Whitfield", CedarRidge);
-                Link(connector, "Marcus Bell", Bayside);
+                Link(connector, "Elena Park", Bayside);
                 EditLinkDialog edit = Pick<EditLinkDialog>("&Edit Link...", "Dana Whitfield");
                 Ui(() => Named<RadioButton>(edit, "IDC_RemoveLink").Checked = true);
                 Post(() => Button(edit, "OK").PerformClick());
                 Answer("OK"); // the links were removed
                 Assert.Null(Customer(connector, "Dana Whitfield"));
-                Assert.Equal(Bayside, Customer(connector, "Marcus Bell"));
+                Assert.Equal(Bayside, Customer(connector, "Elena Park"));
             });
         }
 
