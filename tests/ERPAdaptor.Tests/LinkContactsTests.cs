@@ -85,6 +85,7 @@ namespace ERPAdaptor.Tests
             CreateEditRecordsDialog select = Modal<CreateEditRecordsDialog>();
             DataGridView grid = null;
             int row = -1;
+            // The dialog fills its grids on a worker thread.
             for (int i = 0; i < 100 && row < 0; i++, Thread.Sleep(100))
                 Ui(() => row = Row(grid = Find<DataGridView>(select), contact));
             Ui(() =>
@@ -96,6 +97,7 @@ namespace ERPAdaptor.Tests
             });
             Ui(() => Assert.Equal(true, grid.Rows[row].Cells[0].EditedFormattedValue));
             Ui(() => Button(select, "OK").PerformClick());
+            // The dialog has taken the selection once its OK is enabled.
             return Modal<T>(d => Named<Button>(d, "IDC_OK").Enabled);
         }
 
@@ -114,10 +116,10 @@ namespace ERPAdaptor.Tests
                 // Company file chosen (driver page), connection test, field mapping, then saved as the active connector (summary page).
                 Ui(() =>
                 {
-                    erp = ERPAdaptor.Instance();
+                    erp = ERPAdaptor.Instance(); // the host starts with the first Ui call
                     ConnectorFacadeList list = (ConnectorFacadeList)typeof(ERPAdaptor).GetProperty("ConnectorList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(erp, null);
                     connector = list.DriverBindingList.Single();
-                    connector.InitializeBranding();
+                    connector.InitializeBranding(); // the menus need the driver's branding
                     XmlDocument doc = connector.ConnectionInfo;
                     doc.SelectSingleNode("Connection/ConnectionInformation/CONNECTION_STRING").InnerText = company;
                     connector.Connector.InitializeCredentials(doc);
@@ -183,6 +185,7 @@ namespace ERPAdaptor.Tests
                 MassLinkFilter filter = Modal<MassLinkFilter>();
                 Ui(() => Named<CheckBox>(filter, "IDC_ContactCompany").Checked = Named<CheckBox>(filter, "IDC_ContactPhoneNumber").Checked = false);
                 Post(() => Button(filter, "OK").PerformClick());
+                // 007's windows fill their grids while connecting to the back office, which lets other messages run.
                 MassLinkDlg match = Modal<MassLinkDlg>(d => Find<DataGridView>(d).Rows.Count > 0);
                 Ui(() => Assert.Equal("Cedar Ridge Dental", Find<DataGridView>(match).Rows[0].Cells[2].Value));
                 Post(() => Button(match, "OK").PerformClick());
