@@ -83,7 +83,10 @@ namespace QuickbooksConnector.Tests
                     Form form = null;
                     try
                     {
-                        form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != last && f.Modal && f.Visible && f.IsHandleCreated);
+                        // The estimate and invoice dialogs' Load reads the company file, whose connect pumps messages
+                        // (QuickbooksConnection.Connect): they are answered once Load has ended, with TopMost set.
+                        form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != last && f.Modal && f.Visible && f.IsHandleCreated
+                            && (f.TopMost || !(f is CreateEstimateForm || f is CreateInvoiceForm)));
                     }
                     catch (InvalidOperationException)
                     {
