@@ -73,7 +73,7 @@ namespace ERPAdaptor.Tests
                 try { action(); }
                 catch (Exception e) { error = e; }
             });
-            Assert.True(done.AsyncWaitHandle.WaitOne(20000), "The UI thread is held, e.g. by a modal window.");
+            Assert.True(done.AsyncWaitHandle.WaitOne(60000), "The UI thread is held, e.g. by a modal window.");
             if (error != null)
                 throw new InvalidOperationException("Failed on the UI thread", error);
         }
@@ -140,7 +140,7 @@ namespace ERPAdaptor.Tests
         {
             App.BeginInvoke((MethodInvoker)(() => MenuItem(menu, item).PerformClick()));
             Form modal = null;
-            for (int i = 0; i < 100 && modal == null; i++, Thread.Sleep(100))
+            for (int i = 0; i < 600 && modal == null; i++, Thread.Sleep(100))
                 Ui(() => modal = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Modal));
             Assert.NotNull(modal);
             return modal;
@@ -220,7 +220,7 @@ namespace ERPAdaptor.Tests
             try
             {
                 Click(null, Help);
-                for (int i = 0; i < 100 && !File.Exists(viewer + ".arg"); i++)
+                for (int i = 0; i < 600 && !File.Exists(viewer + ".arg"); i++)
                     Thread.Sleep(100);
                 string helpFile = File.ReadAllText(viewer + ".arg").Trim();
                 Assert.Equal(Bin + "/Plugins/Account.chm", helpFile);

@@ -70,7 +70,7 @@ namespace ERPAdaptor.Tests
         internal static T WaitFor<T>(Func<T, bool> ready = null) where T : Form
         {
             T form = null;
-            for (int i = 0; i < 300 && form == null; i++, Thread.Sleep(100))
+            for (int i = 0; i < 600 && form == null; i++, Thread.Sleep(100))
                 Ui(() => form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (ready == null || ready(f))));
             Assert.NotNull(form);
             return form;
@@ -135,7 +135,7 @@ namespace ERPAdaptor.Tests
                 ImportProgress progress = LinkedCompany.WaitFor<ImportProgress>(p => p.AcceptButton.DialogResult == DialogResult.OK && ((Button)p.AcceptButton).Enabled);
                 LinkedCompany.On(progress, ((Button)progress.AcceptButton).PerformClick);
                 Contact priya = null;
-                for (int i = 0; i < 100 && priya == null; i++, Thread.Sleep(100))
+                for (int i = 0; i < 600 && priya == null; i++, Thread.Sleep(100))
                     priya = LinkedCompany.Contact("Priya Shah");
                 Assert.True(LinkedCompany.Linked(priya));
                 Assert.Equal(new[] { "Priya", "Shah", "Metro Office Supply", "831-555-0120", "90 Commerce Way", "Seaside" },

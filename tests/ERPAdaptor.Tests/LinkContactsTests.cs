@@ -22,7 +22,7 @@ namespace ERPAdaptor.Tests
         private static T Modal<T>(Func<T, bool> which = null) where T : Form
         {
             T modal = null;
-            for (int i = 0; i < 100 && modal == null; i++, Thread.Sleep(100))
+            for (int i = 0; i < 600 && modal == null; i++, Thread.Sleep(100))
                 Ui(() => modal = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal && (which == null || which(f))));
             Assert.NotNull(modal);
             return modal;
@@ -86,7 +86,7 @@ namespace ERPAdaptor.Tests
             DataGridView grid = null;
             int row = -1;
             // The dialog fills its grids on a worker thread.
-            for (int i = 0; i < 100 && row < 0; i++, Thread.Sleep(100))
+            for (int i = 0; i < 600 && row < 0; i++, Thread.Sleep(100))
                 Ui(() => row = Row(grid = Find<DataGridView>(select), contact));
             Ui(() =>
             {

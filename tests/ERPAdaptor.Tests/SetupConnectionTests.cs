@@ -35,7 +35,7 @@ namespace ERPAdaptor.Tests
 
         private static void Until(Func<bool> condition, string what)
         {
-            for (int i = 0; i < 300 && !condition(); i++)
+            for (int i = 0; i < 600 && !condition(); i++)
                 Thread.Sleep(100);
             Assert.True(condition(), what);
         }

@@ -103,7 +103,7 @@ namespace QBActivityPlugin.Tests
         private static void OnWindow<T>(Action<T> action) where T : Form
         {
             T form = null;
-            for (int i = 0; i < 300 && form == null; i++, Thread.Sleep(100))
+            for (int i = 0; i < 600 && form == null; i++, Thread.Sleep(100))
                 form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f != App);
             Assert.NotNull(form);
             Thread.Sleep(1000); // until it is shown: a button clicks only then

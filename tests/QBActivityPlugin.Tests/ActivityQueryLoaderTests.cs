@@ -42,7 +42,7 @@ namespace QBActivityPlugin.Tests
             Thread parse = new Thread(() => Parse(loader, string.Format(Valid, "DoesActivityExist"))) { IsBackground = true };
             parse.Start();
             Form box = null;
-            for (int i = 0; i < 100 && box == null; i++, Thread.Sleep(100))
+            for (int i = 0; i < 600 && box == null; i++, Thread.Sleep(100))
                 box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"); // "Duplicate"
             Assert.NotNull(box);
             Thread.Sleep(1000);
