@@ -269,6 +269,11 @@ namespace ERPAdaptor
                 {
                     ERPAdaptor.ALFTrace.WriteLine("** done loading import data **");
                 }
+                // The progress window is shown by another thread: the records may be loaded before it exists.
+                while (ip == null || !ip.IsHandleCreated)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
                 ImportComplete ip1 = new ImportComplete(ip.ImportDone);
 
                 ip.BeginInvoke(ip1);
