@@ -85,8 +85,8 @@ namespace ERPAdaptor.Tests
             CreateEditRecordsDialog select = Modal<CreateEditRecordsDialog>();
             DataGridView grid = null;
             int row = -1;
-            // The dialog fills its grids on a worker thread.
-            for (int i = 0; i < 600 && row < 0; i++, Thread.Sleep(100))
+            // The dialog fills its grids on a worker thread: a tick given before it is done may be lost in a refill.
+            for (int i = 0; i < 600 && (row < 0 || select.LinkDataManager.Loading); i++, Thread.Sleep(100))
                 Ui(() => row = Row(grid = Find<DataGridView>(select), contact));
             Ui(() =>
             {
