@@ -475,6 +475,12 @@ namespace Act.UI
         /// <summary>Reads the current lists and records again and redraws the current view.</summary>
         public void RefreshLoadedViews()
         {
+            // Also reached from worker threads (SchemaChanged during an update): the lists are bound to this window's grids.
+            if (InvokeRequired)
+            {
+                Invoke(new MethodInvoker(RefreshLoadedViews));
+                return;
+            }
             if (ApplicationState.CurrentContactList != null)
                 ApplicationState.CurrentContactList.Refresh();
             if (ApplicationState.CurrentCompanyList != null)
