@@ -48,7 +48,7 @@ namespace ERPAdaptor
         {
             if (connector == null)
                 return;
-            this.BackOfficeID = connector.ConnectorID;
+            this.BackOfficeID = connector.EntityID;
             this.EntityID = connector.EntityID;
             // The connector describes itself in RTF; only its text is shown. RTF is 7-bit: a character
             // beyond ASCII goes in as \uN? (read raw, it comes out as "?").

@@ -233,6 +233,30 @@ namespace ERPAdaptor.Tests
         }
 
         [Fact]
+        public void CancelledSetupKeepsTheSavedConnectorAndItsLinks()
+        {
+            OnCompany((connector, company) =>
+            {
+                Link(connector, "Dana Whitfield", CedarRidge);
+                Form welcome = ClickToModal(null, "Set&up Link...");
+                Post(() => Button(welcome, "Cancel").PerformClick());
+                Setup_ConfirmationPrompt prompt = Modal<Setup_ConfirmationPrompt>();
+                Post(() => Button(prompt, "Yes").PerformClick());
+                bool open = true;
+                for (int i = 0; i < 600 && open; i++, Thread.Sleep(100))
+                    Ui(() => open = Application.OpenForms.OfType<SetupPage>().Any(f => f.Visible));
+                Ui(() =>
+                {
+                    Assert.False(open, "wizard closed");
+                    ConnectorFacadeList saved = new ConnectorFacadeList(ERPAdaptor.Instance());
+                    saved.InitializeFacade();
+                    Assert.Equal(connector.EntityID, saved.ActiveConnector().EntityID);
+                });
+                Assert.Equal(CedarRidge, Customer(connector, "Dana Whitfield"));
+            });
+        }
+
+        [Fact]
         public void LinkedSummaryListsTheLinkedContactsPerRecordType()
         {
             OnCompany((connector, company) =>
