@@ -796,7 +796,8 @@ namespace QBActivityPlugin
         // Reminder methods
         private void ReminderDialog(object stateInfo)
         {
-            ReminderDialog();
+            // the timer's thread: the reminder, the scheduling it starts and its summary run on the host window's thread
+            pParent.ActApp.BeginInvoke(new System.Windows.Forms.MethodInvoker(ReminderDialog));
         }
 
         public void ReminderDialog()

@@ -190,30 +190,37 @@ namespace QBActivityPlugin.Tests
         }
 
         [Fact]
-        public void A3_TheReminderComesWhenItsIntervalHasPassed()
+        public void A3_TheReminderComesWhenItsIntervalHasPassedAndItsOkSchedules()
         {
             QBActivitySecurity security = Security;
-            Func<double, Thread> remindAfter = hours =>
+            Action<double> remindAfter = hours =>
             {
                 string time = DateTime.UtcNow.AddHours(-hours).ToString("yyyy-MM-dd HH:mm:ss");
                 security.InsertReminder("0"); // every 4 hours
                 security.ReminderTime(ref time);
-                Thread timer = new Thread(security.ReminderDialog) { IsBackground = true };
-                timer.Start();
-                return timer;
             };
-            Assert.True(remindAfter(3).Join(20000), "No reminder before 4 hours have passed");
+            remindAfter(3);
+            Thread early = new Thread(security.ReminderDialog) { IsBackground = true };
+            early.Start();
+            Assert.True(early.Join(20000), "No reminder before 4 hours have passed");
             Assert.Empty(Application.OpenForms.OfType<ActivityReminderPopup>());
 
-            Thread reminder = remindAfter(5);
-            OnWindow<ActivityReminderPopup>(popup => popup.AcceptButton.PerformClick());
-            // Under Mono the popup (on the reminder's thread) stays open while the summary box (on the host's thread) is
-            // shown: the user closes that and chooses OK again.
+            Activity bills = Type("4");
+            bills.Selected = true;
+            bills.ActivityLagDays = 365; // the sample bill, due at the month's end, is due for an activity
+            bills.Save(Connector);
+            remindAfter(5);
+            // The timer's minute comes now: its callback shows the reminder.
+            ((System.Threading.Timer)typeof(QBActivitySecurity).GetField("reminderTimer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(security)).Change(0, 60000);
+            OnWindow<ActivityReminderPopup>(popup =>
+            {
+                Assert.False(App.InvokeRequired, "The reminder runs on the host window's thread");
+                popup.AcceptButton.PerformClick();
+            });
             CloseSummary();
-            if (!reminder.Join(2000))
-                OnWindow<ActivityReminderPopup>(popup => popup.AcceptButton.PerformClick());
-            Assert.True(reminder.Join(20000), "The reminder closes on OK");
-            CloseSummary();
+            Ui(() => { }); // the window's thread answers
+            Assert.Single(Rows("SELECT ACTIVITYID FROM TBL_ACTIVITY WHERE EXTERNALID = '8000001A-1767225600'"));
             string setting = null;
             Assert.False(security.ReminderSettingExists(ref setting));
         }
