@@ -100,7 +100,16 @@ namespace Act.UI
 
             foreach (User user in users.AllUsers)
                 list.Items.Add(new UserItem(user), user.UseAccountingLink);
-            list.ItemCheck += (sender, e) => users.ChangeAccountingPermission(((UserItem)list.Items[e.Index]).User, e.NewValue == CheckState.Checked);
+            bool onName = false; // a click on a user's name selects the user; only one on the check box changes the permission
+            list.MouseDown += (sender, e) => onName = e.X >= list.ItemHeight;
+            list.MouseUp += delegate { onName = false; };
+            list.ItemCheck += (sender, e) =>
+            {
+                if (onName)
+                    e.NewValue = e.CurrentValue;
+                else
+                    users.ChangeAccountingPermission(((UserItem)list.Items[e.Index]).User, e.NewValue == CheckState.Checked);
+            };
             remove.Click += delegate
             {
                 UserItem item = (UserItem)list.SelectedItem;
