@@ -115,6 +115,9 @@ namespace QuickbooksConnector
 
             GridInvoice.AutoGenerateColumns = false;
             GridInvoice.DataSource = m_pInvoice.LineItems;
+            // After binding, as in CreateEstimateForm: set before, Mono's grid begins the first item cell's edit
+            // while binding, its combo on the list's first item, which OK then commits over the line's item.
+            GridInvoice.EditMode = DataGridViewEditMode.EditOnEnter;
             Recalculate();
             this.TopMost = true;
         }
@@ -370,7 +373,6 @@ namespace QuickbooksConnector
                 new DataGridViewTextBoxColumn { DataPropertyName = "Rate", Width = 75 },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Amount", Width = 75 },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Taxable", Width = 75, ReadOnly = true }});
-            this.GridInvoice.EditMode = DataGridViewEditMode.EditOnEnter;
             this.GridInvoice.SetBounds(12, 126, 728, 226);
             this.GridInvoice.CellValueChanged += new DataGridViewCellEventHandler(this.GridInvoice_CellValueChanged);
             this.GridInvoice.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(this.GridInvoice_EditingControlShowing);

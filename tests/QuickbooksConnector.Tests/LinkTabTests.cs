@@ -262,5 +262,20 @@ namespace QuickbooksConnector.Tests
             Assert.Equal("Delivery", added.SelectSingleNode("InvoiceLineRet/ItemRef/FullName").InnerText);
             Assert.Contains("\"Invoice\", \"1004\"", page);
         }
+
+        [Fact]
+        public void InvoiceFromEstimateIsAddedOnFirstOK()
+        {
+            Page("Customers", CedarRidge, "actlink:AccountsReceivable");
+            string page;
+            List<string> seen = AsTheUser(() => Page("Customers", CedarRidge, "actlink:CreateInvoice", EstimatePost("80000018-1767225600")), out page, form =>
+            {
+                Control<Button>(form, "ButtonOK").Focus(); // the mouse's click takes the focus from the grid
+                Click(form, "ButtonOK");
+            });
+            Assert.Equal(new[] { "CreateInvoiceForm" }, seen);
+            XmlNodeList lines = Company().SelectNodes("//InvoiceRet[RefNumber='1004']/InvoiceLineRet/ItemRef/FullName");
+            Assert.Equal(new[] { "Oak Panel", "Installation" }, lines.Cast<XmlNode>().Select(n => n.InnerText));
+        }
     }
 }
