@@ -73,6 +73,9 @@ namespace ERPAdaptor
                     }
                 }
             }
+            // Each row as high as its details wrapped in their column (Mono's grid sizes a row for one line of text).
+            foreach (DataGridViewRow r in IDC_Records.Rows)
+                r.Height = TextRenderer.MeasureText((string)r.Cells[2].Value, IDC_Records.Font, new System.Drawing.Size(IDC_Records.Columns[2].Width - 4, 0), TextFormatFlags.WordBreak).Height + 8;
             IDC_Status.Text = rm.GetString(IDC_Records.Rows.Count > 0 ? "UpdateWithErrors" : "UpdateSuccessfull");
         }
 
@@ -110,6 +113,7 @@ namespace ERPAdaptor
             this.IDC_Records.Columns[0].Width = 170;
             this.IDC_Records.Columns[1].Width = 70;
             this.IDC_Records.Columns[2].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            this.IDC_Records.Columns[2].DefaultCellStyle.WrapMode = DataGridViewTriState.True;
 
             this.IDC_Close.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.IDC_Close.Location = new System.Drawing.Point(497, 328);
