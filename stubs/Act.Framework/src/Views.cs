@@ -476,9 +476,10 @@ namespace Act.UI
         public void RefreshLoadedViews()
         {
             // Also reached from worker threads (SchemaChanged during an update): the lists are bound to this window's grids.
+            // Posted, not waited for: the worker may hold a lock that this window's thread is waiting for.
             if (InvokeRequired)
             {
-                Invoke(new MethodInvoker(RefreshLoadedViews));
+                BeginInvoke(new MethodInvoker(RefreshLoadedViews));
                 return;
             }
             if (ApplicationState.CurrentContactList != null)
