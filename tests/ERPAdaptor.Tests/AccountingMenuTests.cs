@@ -138,10 +138,12 @@ namespace ERPAdaptor.Tests
         /// <summary>Chooses the item, which opens a modal window, and returns that window once it shows.</summary>
         internal static Form ClickToModal(string menu, string item)
         {
+            Form[] open = null; // a window of an earlier step may still be closing
+            Ui(() => open = Application.OpenForms.OfType<Form>().ToArray());
             App.BeginInvoke((MethodInvoker)(() => MenuItem(menu, item).PerformClick()));
             Form modal = null;
             for (int i = 0; i < 600 && modal == null; i++, Thread.Sleep(100))
-                Ui(() => modal = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Modal));
+                Ui(() => modal = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Modal && !open.Contains(f)));
             Assert.NotNull(modal);
             return modal;
         }
