@@ -242,12 +242,9 @@ namespace ERPAdaptor.Tests
                 Post(() => Button(welcome, "Cancel").PerformClick());
                 Setup_ConfirmationPrompt prompt = Modal<Setup_ConfirmationPrompt>();
                 Post(() => Button(prompt, "Yes").PerformClick());
-                bool open = true;
-                for (int i = 0; i < 600 && open; i++, Thread.Sleep(100))
-                    Ui(() => open = Application.OpenForms.OfType<SetupPage>().Any(f => f.Visible));
+                SetupConnectionTests.WizardClosed();
                 Ui(() =>
                 {
-                    Assert.False(open, "wizard closed");
                     ConnectorFacadeList saved = new ConnectorFacadeList(ERPAdaptor.Instance());
                     saved.InitializeFacade();
                     Assert.Equal(connector.EntityID, saved.ActiveConnector().EntityID);

@@ -133,9 +133,15 @@ namespace ERPAdaptor.Tests
             Ui(() => Assert.True(driver.Visible));
             Press(driver, "Cancel");
             Press(Await<Setup_ConfirmationPrompt>(), "Yes");
-            Until(() => { bool open = true; Ui(() => open = Application.OpenForms.OfType<SetupPage>().Any(f => f.Visible)); return !open; }, "wizard closed");
+            WizardClosed();
             Assert.Equal(new[] { Setup, Help }, Enabled());
             Assert.False(Saved());
+        }
+
+        /// <summary>Waits until no page of the setup wizard shows.</summary>
+        internal static void WizardClosed()
+        {
+            Until(() => { bool open = true; Ui(() => open = Application.OpenForms.OfType<SetupPage>().Any(f => f.Visible)); return !open; }, "wizard closed");
         }
 
         /// <summary>Whether an active connector is saved, read afresh from the database.</summary>

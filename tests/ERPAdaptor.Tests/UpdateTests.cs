@@ -89,9 +89,12 @@ namespace ERPAdaptor.Tests
                 LastUpdateDialog summary = LinkedCompany.WaitFor<LastUpdateDialog>();
                 string rows = null;
                 Ui(() => rows = string.Join("\n", Find<DataGridView>(summary).Rows.Cast<DataGridViewRow>().Select(r => string.Join(" | ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value)))));
-                DataGridViewCell details = Find<DataGridView>(summary).Rows[0].Cells[2];
-                Ui(() => Assert.True(details.OwningRow.Height >= TextRenderer.MeasureText((string)details.Value, details.InheritedStyle.Font,
-                    new System.Drawing.Size(details.OwningColumn.Width, 0), TextFormatFlags.WordBreak).Height)); // the whole text shows, wrapped
+                Ui(() =>
+                {
+                    DataGridViewCell details = Find<DataGridView>(summary).Rows[0].Cells[2];
+                    Assert.True(details.OwningRow.Height >= TextRenderer.MeasureText((string)details.Value, details.InheritedStyle.Font,
+                        new System.Drawing.Size(details.OwningColumn.Width, 0), TextFormatFlags.WordBreak).Height); // the whole text shows, wrapped
+                });
                 Ui(summary.Close);
                 Assert.Contains("Error = No Customers record with ID " + CedarRidge, rows);
                 Assert.Contains("RecordID = " + CedarRidge, rows);
