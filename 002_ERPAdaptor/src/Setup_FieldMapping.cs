@@ -43,7 +43,6 @@ namespace ERPAdaptor
             try
             {
                 connector.InitializeMapping();
-                this.IsMappingDirty = true;
             }
             catch (Exception ex)
             {

@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using QuickbooksConnector;
 using Xunit;
 using static ERPAdaptor.Tests.AccountingMenuTests;
+using static ERPAdaptor.Tests.SetupConnectionTests;
 
 namespace ERPAdaptor.Tests
 {
@@ -238,19 +239,34 @@ namespace ERPAdaptor.Tests
             OnCompany((connector, company) =>
             {
                 Link(connector, "Dana Whitfield", CedarRidge);
-                Form welcome = ClickToModal(null, "Set&up Link...");
-                Post(() => Button(welcome, "Cancel").PerformClick());
-                Setup_ConfirmationPrompt prompt = Modal<Setup_ConfirmationPrompt>();
-                Post(() => Button(prompt, "Yes").PerformClick());
-                SetupConnectionTests.WizardClosed();
-                Ui(() =>
-                {
-                    ConnectorFacadeList saved = new ConnectorFacadeList(ERPAdaptor.Instance());
-                    saved.InitializeFacade();
-                    Assert.Equal(connector.EntityID, saved.ActiveConnector().EntityID);
-                });
+                string before = SavedConnection();
+                // Cancelled on the mapping page, after another update choice was made on the behaviour page.
+                Press(ClickToModal(null, "Set&up Link..."), "Next >");
+                Press(Await<Setup_DriverSelection>(), "Next >");
+                Press(Await<Setup_ConnectionTestFeedback>(), "Go on");
+                Setup_LinkBehavior behavior = Await<Setup_LinkBehavior>();
+                Ui(() => All<RadioButton>(behavior).First(r => !r.Checked).Checked = true);
+                Press(behavior, "Next >");
+                Press(Await<Setup_FieldMapping>(), "Cancel");
+                Press(Await<Setup_ConfirmationPrompt>(), "Yes");
+                WizardClosed();
+                Assert.Equal(before, SavedConnection());
                 Assert.Equal(CedarRidge, Customer(connector, "Dana Whitfield"));
             });
+        }
+
+        /// <summary>The active connector as saved, read afresh: its key, company file and preferences.</summary>
+        private static string SavedConnection()
+        {
+            string saved = null;
+            Ui(() =>
+            {
+                ConnectorFacadeList list = new ConnectorFacadeList(ERPAdaptor.Instance());
+                list.InitializeFacade();
+                Act.Framework.BusinessLink.LinkConnector.Credentials credentials = list.ActiveConnector().Connector.Credentials;
+                saved = list.ActiveConnector().EntityID + credentials.ConnectionString + string.Join(";", credentials.PrefCollection.Keys.Cast<string>().OrderBy(k => k).Select(k => k + "=" + credentials.PrefCollection[k]));
+            });
+            return saved;
         }
 
         [Fact]

@@ -21,14 +21,14 @@ namespace ERPAdaptor.Tests
         private static readonly ResourceManager Strings = new ResourceManager("ERPAdaptor.ERPStrings", typeof(ERPAdaptor).Assembly);
 
         /// <summary>Clicks the window's visible button of that text (without its "&amp;"); it may open modal windows.</summary>
-        private static void Press(Form form, string text)
+        internal static void Press(Form form, string text)
         {
             Button button = null;
             Ui(() => button = All<Button>(form).Single(b => b.Visible && b.Text.Replace("&", "") == text));
             App.BeginInvoke((MethodInvoker)button.PerformClick);
         }
 
-        private static T[] All<T>(Control parent) where T : Control
+        internal static T[] All<T>(Control parent) where T : Control
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All<Control>(c))).OfType<T>().ToArray();
         }
@@ -41,7 +41,7 @@ namespace ERPAdaptor.Tests
         }
 
         /// <summary>Waits until a visible window of the type shows (and the condition holds for it).</summary>
-        private static T Await<T>(Func<T, bool> condition = null) where T : Form
+        internal static T Await<T>(Func<T, bool> condition = null) where T : Form
         {
             T form = null;
             Until(() =>
