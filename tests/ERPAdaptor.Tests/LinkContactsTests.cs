@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -258,15 +259,9 @@ namespace ERPAdaptor.Tests
         /// <summary>The active connector as saved, read afresh: its key, company file and preferences.</summary>
         private static string SavedConnection()
         {
-            string saved = null;
-            Ui(() =>
-            {
-                ConnectorFacadeList list = new ConnectorFacadeList(ERPAdaptor.Instance());
-                list.InitializeFacade();
-                Act.Framework.BusinessLink.LinkConnector.Credentials credentials = list.ActiveConnector().Connector.Credentials;
-                saved = list.ActiveConnector().EntityID + credentials.ConnectionString + string.Join(";", credentials.PrefCollection.Keys.Cast<string>().OrderBy(k => k).Select(k => k + "=" + credentials.PrefCollection[k]));
-            });
-            return saved;
+            ConnectorFacade saved = SavedConnector();
+            Hashtable prefs = saved.Connector.Credentials.PrefCollection;
+            return saved.EntityID + saved.ConnectionString + string.Join(";", prefs.Keys.Cast<string>().OrderBy(k => k).Select(k => k + "=" + prefs[k]));
         }
 
         [Fact]

@@ -120,7 +120,7 @@ namespace ERPAdaptor.Tests
             Until(() => Enabled().SequenceEqual(new[] { Setup, Help }), "menus back to Setup and Help");
             Ui(() => Assert.Equal(0, Find<DataGridView>(dialog).Rows.Count));
             Ui(dialog.Close);
-            Assert.False(Saved());
+            Assert.Null(SavedConnector());
         }
 
         [Fact]
@@ -135,7 +135,7 @@ namespace ERPAdaptor.Tests
             Press(Await<Setup_ConfirmationPrompt>(), "Yes");
             WizardClosed();
             Assert.Equal(new[] { Setup, Help }, Enabled());
-            Assert.False(Saved());
+            Assert.Null(SavedConnector());
         }
 
         /// <summary>Waits until no page of the setup wizard shows.</summary>
@@ -144,15 +144,15 @@ namespace ERPAdaptor.Tests
             Until(() => { bool open = true; Ui(() => open = Application.OpenForms.OfType<SetupPage>().Any(f => f.Visible)); return !open; }, "wizard closed");
         }
 
-        /// <summary>Whether an active connector is saved, read afresh from the database.</summary>
-        private static bool Saved()
+        /// <summary>The active connector as saved, read afresh from the database, or null.</summary>
+        internal static ConnectorFacade SavedConnector()
         {
-            bool saved = false;
+            ConnectorFacade saved = null;
             Ui(() =>
             {
                 ConnectorFacadeList list = new ConnectorFacadeList(ERPAdaptor.Instance());
                 list.InitializeFacade();
-                saved = list.ActiveConnector() != null;
+                saved = list.ActiveConnector();
             });
             return saved;
         }
