@@ -48,12 +48,11 @@ public class ABLPhone
         country = actframework.PhoneManager.GetCountryCodeFromCountry(strCountry);
 
         int i = 0;
-        while (formatted[i++] == ' ') { }
-        i--;
+        while (i < formatted.Length && formatted[i] == ' ') i++;
 
-        if (formatted[i] == pluschar)
+        if (i < formatted.Length && formatted[i] == pluschar)
         {
-            while (char.IsDigit(formatted[++i]))
+            while (++i < formatted.Length && char.IsDigit(formatted[i]))
             {
                 countrycode.Append(formatted[i]);
             }
@@ -72,8 +71,9 @@ public class ABLPhone
             i++;
         }
 
-        if (countrycode.Length > 0)
-            country = int.Parse(countrycode.ToString());
+        int parsedCountry;
+        if (countrycode.Length > 0 && int.TryParse(countrycode.ToString(), out parsedCountry))
+            country = parsedCountry;
 
         newmask.MaskText = maskbuilder.ToString();
 
