@@ -17,11 +17,11 @@ namespace ERPAdaptor
         public void WriteHeader()
         {
             this.transactionLogWriter.WriteLine(@"<div align='center'>" +
-                                         @"  <table id=\""statuserrors\"" width=\""1000\"" border=\""1\"" cellspacing=\""0\""></div>");
+                                         @"  <table id=""statuserrors"" width=""1000"" border=""1"" cellspacing=""0"">");
             this.transactionLogWriter.WriteLine(@"    <thead>");
             this.transactionLogWriter.WriteLine(@"      <tr>");
-            this.transactionLogWriter.WriteLine(@"        <th width=\""50%\""></th>");
-            this.transactionLogWriter.WriteLine(@"        <th width=\""50%\""></th>");
+            this.transactionLogWriter.WriteLine(@"        <th width=""50%""></th>");
+            this.transactionLogWriter.WriteLine(@"        <th width=""50%""></th>");
             this.transactionLogWriter.WriteLine(@"      </tr>");
             this.transactionLogWriter.WriteLine(@"    </thead>");
             this.transactionLogWriter.WriteLine(@"    <tbody>");
@@ -30,7 +30,7 @@ namespace ERPAdaptor
         public void WriteFooter()
         {
             this.transactionLogWriter.WriteLine(@"    </tbody>");
-            this.transactionLogWriter.WriteLine(@"    </table>");
+            this.transactionLogWriter.WriteLine(@"    </table></div>");
         }
 
         public bool XmlToHtmlTableRows(string rootNode, string rowTitle, XmlDocument doc)
@@ -64,7 +64,7 @@ namespace ERPAdaptor
 
                 if (fields.Count != 0)
                 {
-                    this.transactionLogWriter.WriteLine("<td><table  cellspacing=\\\"0\\\" width=\\\"100%\\\">");
+                    this.transactionLogWriter.WriteLine("<td><table  cellspacing=\"0\" width=\"100%\">");
 
                     foreach (XmlNode field in fields)
                     {
@@ -112,7 +112,7 @@ namespace ERPAdaptor
             if (root.Attributes.GetNamedItem("Action")==null)
                 return;
 
-            this.transactionLogWriter.WriteLine(@"<table  cellspacing=\""0\"" width=\""100%\"">");
+            this.transactionLogWriter.WriteLine(@"<table  cellspacing=""0"" width=""100%"">");
             string action = root.Attributes.GetNamedItem("Action").InnerText;
 
             if (action.Length > 0)
