@@ -161,7 +161,7 @@ namespace ERPAdaptor
                     actApp.AfterLogon -= new EventHandler(OnAfterLogon);
                     actApp.BeforeLogoff -= new EventHandler(OnBeforeLogoff);
                     actApp.AfterLogoff -= new EventHandler(OnAfterLogoff);
-                    actApp.ActFramework.Converted -= new ActFramework.ConversionHandler(OnConverted);
+                    actApp.ActFramework.Converted -= new ActFramework.ConversionHandler(OnActFrameworkConverted);
 
                     actApp.CurrentViewChanged -= new EventHandler(OnCurrentViewChanged);
 
@@ -178,6 +178,8 @@ namespace ERPAdaptor
 
                     actApp.CurrentContactChanged -= new EventHandler(OnContactChange);
                     actApp.CurrentContactListChanged -= new EventHandler(OnContactListChange);
+                    actApp.CurrentCompanyChanged -= new EventHandler(OnCurrentCompanyChange);
+                    actApp.CurrentCompanyListChanged -= new EventHandler(OnCurrentCompanyListChange);
 
                     actApp.ActFramework.SchemaMetaData.SchemaChanged -= new SchemaMetaData.SchemaChangedHandler(SchemaMetaData_SchemaChanged);
                 }
@@ -407,11 +409,14 @@ namespace ERPAdaptor
 										{
 											ERPAdaptor.ALFTrace.WriteLine("conversion failed.");
 										}
-
-										blc.ConvertRenameDriver_Failed(currentID.Value);
 									}																		
 								}
 								
+								if(!convertable)
+								{
+									blc.ConvertRenameDriver_Failed(currentID.Value);
+								}
+
 								DateTime lastSycTime = DateTime.Now;
 								try							
 								{
@@ -425,9 +430,13 @@ namespace ERPAdaptor
 								    CheckCompanyFile(existing);
                                     existing.Connector.Save();
 								}
-								catch
+								catch(Exception err)
 								{
-
+									if(ERPAdaptor.OPCOTrace)
+									{
+										ERPAdaptor.ALFTrace.WriteException(err);
+									}
+									convertable = false;
 								}
 
 								try
@@ -438,7 +447,7 @@ namespace ERPAdaptor
 									}
 
                                     string formattedLastSyncTime =
-                                        lastSycTime.ToString("yyyy-MM-dd hh:mm:ss");
+                                        lastSycTime.ToString("yyyy-MM-dd HH:mm:ss");
 
 									actApp.ActFramework.BusinessLinkManager.UpdateLastSyncTime(
                                         existing.Connector, formattedLastSyncTime);
@@ -464,7 +473,14 @@ namespace ERPAdaptor
 									ERPAdaptor.ALFTrace.WriteLine("Set the active connector");
 								}																
 								//we only want to have one connector active
-								parent.ConnectorList.MakeSelectedConnectorActive(existing);
+								if(convertable)
+								{
+									parent.ConnectorList.MakeSelectedConnectorActive(existing);
+								}
+								else
+								{
+									existing.Connector.Active = false;
+								}
 								existing.Connector.ContentMapper.Initialize(existing.EntityID);
 
 								if(ERPAdaptor.OPCOTrace)
@@ -596,6 +612,11 @@ namespace ERPAdaptor
 			RegistryKey intuitKey = Registry.LocalMachine.OpenSubKey(
 				@"SOFTWARE\Intuit\QuickBooks");
 
+			if(intuitKey == null)
+			{
+				return false;
+			}
+
 			string [] versions = intuitKey.GetSubKeyNames();	
 			List<double>versionList = GetKeysAsList(versions);
 			if(versionList.Count == 0)
@@ -650,20 +671,25 @@ namespace ERPAdaptor
 			string version = GetLatestVersionKey(versions);
 			if(version == null)
 			{
+				intuitKey.Close();
 				return null;
 			}
 			
 			RegistryKey versionKey = intuitKey.OpenSubKey(version);
+			intuitKey.Close();
 
 			string editionNode = GetEditionNodeName(versionKey);
 			if(editionNode == null)
 			{
+				versionKey.Close();
 				return string.Empty;
 			}
 
 			RegistryKey editionKey = versionKey.OpenSubKey(editionNode);
+			versionKey.Close();
 
 			object value = editionKey.GetValue("DataPath");
+			editionKey.Close();
 			return (string)value;
 		}
 
@@ -971,6 +997,10 @@ namespace ERPAdaptor
 						break; 
 				}			
 			}
+			if(companyDescriptors[0] == null)
+			{
+				return;
+			}
 			columnDescriptors.BeginEdit();
 			columnDescriptors.Insert(0, companyDescriptors[0]);
 			columnDescriptors.EndEdit();
@@ -1192,7 +1222,7 @@ namespace ERPAdaptor
 
 			int index = 0;
 		
-            while (dcEnum.MoveNext())
+            while (!b && dcEnum.MoveNext())
             {
                 switch (dcEnum.Current.ToString())
                 {
@@ -1608,6 +1638,11 @@ namespace ERPAdaptor
 				syncThread = new Thread(new ParameterizedThreadStart(RunSync));
 				syncThread.Priority = ThreadPriority.AboveNormal;
 
+				if(syncTimer != null)
+				{
+					syncTimer.Dispose();
+				}
+
 				syncTimer = new System.Threading.Timer(new TimerCallback(RunSync), 
 					null, syncTimerInterval, syncTimerInterval);
 			}
@@ -1655,6 +1690,12 @@ namespace ERPAdaptor
 			}
             if(syncThread != null)
 			    syncThread.Abort();
+			syncThread = null;
+			if(syncTimer != null)
+			{
+				syncTimer.Dispose();
+				syncTimer = null;
+			}
 		}
 
 		internal void StartAutoUpdateThread()
