@@ -58,6 +58,7 @@ namespace ERPAdaptor
             }
             System.Threading.Thread t = new System.Threading.Thread(RunImport);
             framework.IsImportRunning = true;
+            bool importStarted = false;
 
             try
             {
@@ -107,6 +108,7 @@ namespace ERPAdaptor
                 CleanUpQueue();
 
                 t.Start(xmlD);
+                t.Join();
                 System.Threading.Thread.Sleep(500);
                 bool importDocuments = blm.XMLUtilities.UpdateRetrieveCount(ref xmlD);
 
@@ -144,6 +146,7 @@ namespace ERPAdaptor
 
                     t = new System.Threading.Thread(RunImport);
                     t.Start(xmlD);
+                    t.Join();
 
                     while (t.ThreadState == System.Threading.ThreadState.Unstarted)
                     {
@@ -159,8 +162,11 @@ namespace ERPAdaptor
 
                 blm.ImportLoadComplete();
 
-                MethodInvoker closeDialog = new MethodInvoker(preFilterLoadProgress.CloseDialog);
-                closeDialog.BeginInvoke(null, null);
+                if (preFilterLoadProgress != null)
+                {
+                    MethodInvoker closeDialog = new MethodInvoker(preFilterLoadProgress.CloseDialog);
+                    closeDialog.BeginInvoke(null, null);
+                }
 
                 DialogResult dr = DialogResult.Ignore;
                 ISynchronizeInvoke sync = framework.ActApp;
@@ -178,6 +184,7 @@ namespace ERPAdaptor
                 {
                     MethodInvoker showImport = new MethodInvoker(ShowImportProgress);
                     showImport.BeginInvoke(null, null);
+                    importStarted = true;
 
                     t = new System.Threading.Thread(ImportRecords);
                     t.Start();
@@ -200,7 +207,10 @@ namespace ERPAdaptor
             }
             finally
             {
-                framework.IsImportRunning = false;
+                if (!importStarted)
+                {
+                    framework.IsImportRunning = false;
+                }
             }
         }  
  
@@ -251,6 +261,12 @@ namespace ERPAdaptor
             ArrayList taggedRecordIDs = importDialog.ImportManager.GetSelectedRecordIDS();
             Guid connectorID = currentConnector.ConnectorID;
 
+            // The progress window is shown by another thread: the records may be loaded before it exists.
+            while (ip == null || !ip.IsHandleCreated)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
             try
             {
                 if (ERPAdaptor.OPCOTrace)
@@ -269,11 +285,6 @@ namespace ERPAdaptor
                 {
                     ERPAdaptor.ALFTrace.WriteLine("** done loading import data **");
                 }
-                // The progress window is shown by another thread: the records may be loaded before it exists.
-                while (ip == null || !ip.IsHandleCreated)
-                {
-                    System.Threading.Thread.Sleep(100);
-                }
                 ImportComplete ip1 = new ImportComplete(ip.ImportDone);
 
                 ip.BeginInvoke(ip1);
@@ -281,20 +292,36 @@ namespace ERPAdaptor
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                if (ERPAdaptor.OPCOTrace)
+                {
+                    ERPAdaptor.ALFTrace.WriteException(ex);
+                }
+                if (ip.IsHandleCreated)
+                {
+                    ip.BeginInvoke(new MethodInvoker(ip.Close));
+                }
+                MessageBox.Show(ex.Message);
             }
         }
 
         private void ShowImportProgress()
         {
-            DialogResult result = DialogResult.Cancel;
-            int count = importDialog.ImportManager.SelectedCount;
-            ip = new ImportProgress(framework,count);
-            result = ip.ShowDialog();
-
-            if (result != DialogResult.Cancel)
+            try
             {
-                blm.ExcuteIntegrationProcs();
-                RunCleanup();
+                DialogResult result = DialogResult.Cancel;
+                int count = importDialog.ImportManager.SelectedCount;
+                ip = new ImportProgress(framework,count);
+                result = ip.ShowDialog();
+
+                if (result != DialogResult.Cancel)
+                {
+                    blm.ExcuteIntegrationProcs();
+                    RunCleanup();
+                }
+            }
+            finally
+            {
+                framework.IsImportRunning = false;
             }
         }
 
