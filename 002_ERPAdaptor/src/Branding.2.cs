@@ -31,7 +31,7 @@ namespace ERPAdaptor
                 rm = new ResourceManager("ERPAdaptor.ERPBranding", Assembly.GetExecutingAssembly());
                 if (erpConnector != null)
                 {
-                    brandingLinkName = erpConnector.BrandingProductName;
+                    brandingLinkName = erpConnector.BrandingLinkName;
                     brandingProductName = erpConnector.BrandingProductName;
                     brandingBackOfficeName = erpConnector.BrandingProductName;
                     driverVendor = erpConnector.BrandingLinkName;
@@ -165,7 +165,7 @@ namespace ERPAdaptor
             if (str == string.Empty)
                 return string.Empty;
 
-            return DoReplace(textIn);
+            return DoReplace(str != null ? str : textIn);
         }
         private string DoReplace(string text)
         {
