@@ -79,6 +79,7 @@ namespace ERPAdaptor
             IDC_LOGIN_PROGRESS.Step = 1;
 
             Thread logonThread = new Thread(new ThreadStart(this.Logon));
+            logonThread.IsBackground = true;
 
             //Change thread priority to highest to prevent create from timing out
             logonThread.Priority = ThreadPriority.Highest;
@@ -162,18 +163,18 @@ namespace ERPAdaptor
                 (int)InterAppMessageHandler.msgEnum["BACKOFFICE_ONLINE"]);
 
             //only get branding information if sucesfull logon
-            if (bLogon)
+            if (bLogon && !canceled)
             {
-                // This is set before the branding refresh below, so the polling loop may finish
-                // while that refresh is still running.
-                bLogonCompleted = true;
-
                 XmlDocument ConnectorDoc = connector.ConnectorInfo;
 
                 // Branding is reinitialized only when it differs from the connector information
                 // just read.
                 if (!connector.Connector.BrandingInfo.Equals(ConnectorDoc))
                     connector.Connector.BrandingInfo.Initialize(ConnectorDoc);
+
+                // This is set after the branding refresh, so the polling loop ends only once that
+                // refresh is done.
+                bLogonCompleted = true;
 
                 this.canceled = false;
             }
