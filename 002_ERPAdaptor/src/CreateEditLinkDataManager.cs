@@ -319,8 +319,8 @@ using Act.Shared.Collections;
 			try
 			{
 				// utility to sync back to parent
-				DataGridView advQueryGridVeiw = (DataGridView)((Hashtable)this)[rm.GetString("AdvancedQuery")];
-				DataGridView crmGridVeiw = (DataGridView)((Hashtable)this)[this.queryStringRecordType];
+				DataGridView advQueryGridVeiw = ((CreateEditLinkGrid)((Hashtable)this)[rm.GetString("AdvancedQuery")]).GridView;
+				DataGridView crmGridVeiw = ((CreateEditLinkGrid)((Hashtable)this)[this.queryStringRecordType]).GridView;
 
 				// find selected rows in Advanced Query
 				ArrayList selectedIDs = new ArrayList();
@@ -391,7 +391,7 @@ using Act.Shared.Collections;
         if(ERPAdaptor.OPCOTrace) 
           ERPAdaptor.ALFTrace.WriteException(ex);
       }
-      return gridThing.GridView;
+      return gridThing == null ? null : gridThing.GridView;
     }
 
 
@@ -576,7 +576,7 @@ using Act.Shared.Collections;
           
           default:
           {
-            if(this.actApp.ApplicationState.CurrentContactList != null && this.actApp.ApplicationState.CurrentContactList.Count > 1)
+            if(this.actApp.ApplicationState.CurrentContactList != null && this.actApp.ApplicationState.CurrentContactList.Count >= 1)
             {
               theResult = this.actApp.ApplicationState.CurrentContactList;
             }
@@ -785,6 +785,8 @@ using Act.Shared.Collections;
       {
         string backOfficeType = recordType.BackOfficeType;
         DataGridView gv = this[recordType];
+        if (gv == null)
+          continue;
 				
 				for(int i = 0; i < gv.Rows.Count; i++)
         { 
@@ -819,6 +821,8 @@ using Act.Shared.Collections;
         {
           string backOfficeType = recordType.BackOfficeType;
           DataGridView gv				= this[recordType];
+          if (gv == null)
+            continue;
 				
           for(int i = 0; i < gv.Rows.Count; i++)
           { 
@@ -847,6 +851,7 @@ using Act.Shared.Collections;
         Console.WriteLine(ex.Message);
         if (ERPAdaptor.OPCOTrace)
           ERPAdaptor.ALFTrace.WriteException(ex);
+        throw;
       }
     }
 
@@ -950,7 +955,7 @@ using Act.Shared.Collections;
               // found one 
               string frontOfficeID  = ((Act.Framework.MutableEntities.MutableEntityList)gv.DataSource).GetMutableEntity(i).ID.ToString();
               string frontOfficeType= recordType.FrontOfficeType;
-							string backOfficeType = view == rm.GetString("AdvancedQuery") ? "Customers" : (string)gv.Rows[i].Cells["BackOfficeRecordTypes"].Value;
+							string backOfficeType = view == rm.GetString("AdvancedQuery") ? "Customers" : (gv.Columns.Contains("BackOfficeRecordTypes") ? (string)gv.Rows[i].Cells["BackOfficeRecordTypes"].Value : null);
 							  
 							if (recordType.BackOfficeType != "Advanced Query")
               {
