@@ -54,6 +54,7 @@ namespace ERPAdaptor
 			this.gridView.RowsAdded += new DataGridViewRowsAddedEventHandler( OnRowAdded );
 			DataGridViewComboBoxCell cell = new DataGridViewComboBoxCell();
 			gridView.KeyPress += new KeyPressEventHandler(gridView_KeyPress);
+			gridView.KeyDown += new KeyEventHandler(gridView_KeyDown);
 
 			bool customers = false;
 			bool vendors = false;
@@ -95,28 +96,8 @@ namespace ERPAdaptor
 				return;
 
 			DataGridView grid = ( DataGridView )sender;
-			if( e.KeyChar == '&' || e.KeyChar == '(' )
-			{
-				if( grid.CurrentCell is DataGridViewComboBoxCell )
-				{
-					DataGridViewComboBoxCell cell = ( DataGridViewComboBoxCell )( object )grid.CurrentCell;
-					int index = cell.Items.IndexOf( cell.Value.ToString() );
 
-					if( e.KeyChar == '(' && index == cell.Items.Count - 1 )
-						index = 0;
-					else if( e.KeyChar == '(' )
-						index++;
-					else if( e.KeyChar == '&' && index == 0 )
-						index = cell.Items.Count - 1;
-					else
-						index--;
-
-					cell.Value = cell.Items[ index ].ToString();
-					e.Handled = true;
-				}
-			}
-
-			if( e.KeyChar == ' ' )
+			if( e.KeyChar == ' ' && gridView.CurrentRow != null )
 			{
 				int selectedIndex = gridView.CurrentRow.Index;
 				bool selected = ( gridView.Rows[ selectedIndex ].Cells[ 0 ].Value == null )?false:( bool )gridView.Rows[ selectedIndex ].Cells[ 0 ].Value;
@@ -125,6 +106,34 @@ namespace ERPAdaptor
 
 			if( KeyPress != null )
 				KeyPress( sender, e );
+		}
+
+		void gridView_KeyDown(object sender, KeyEventArgs e)
+		{
+			if( !( sender is DataGridView ) )
+				return;
+
+			DataGridView grid = ( DataGridView )sender;
+			if( e.KeyCode == Keys.Up || e.KeyCode == Keys.Down )
+			{
+				if( grid.CurrentCell is DataGridViewComboBoxCell )
+				{
+					DataGridViewComboBoxCell cell = ( DataGridViewComboBoxCell )( object )grid.CurrentCell;
+					int index = cell.Items.IndexOf( cell.Value.ToString() );
+
+					if( e.KeyCode == Keys.Down && index == cell.Items.Count - 1 )
+						index = 0;
+					else if( e.KeyCode == Keys.Down )
+						index++;
+					else if( e.KeyCode == Keys.Up && index == 0 )
+						index = cell.Items.Count - 1;
+					else
+						index--;
+
+					cell.Value = cell.Items[ index ].ToString();
+					e.Handled = true;
+				}
+			}
 		}
 
 		protected override void InitializeHeaders(string recordType, DataDescriptorCollection fields )
