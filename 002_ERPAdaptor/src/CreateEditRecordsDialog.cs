@@ -38,11 +38,11 @@ namespace ERPAdaptor
       private System.Resources.ResourceManager rm                 = null;
       private Guid                     BOID                       = Guid.Empty;
       /// <summary>
-      /// Static, so one manager is shared by all instances and stays readable through
-      /// LinkDataManager after the dialog closes; LoadTabs replaces it with a new one on every
-      /// load.
+      /// Each instance keeps its own manager, readable through LinkDataManager after the dialog
+      /// closes, so a later cancelled pick leaves an accepted one intact; LoadTabs replaces it on
+      /// every load.
       /// </summary>
-      private static CreateEditLinkDataManager  dataManager       = null;
+      private CreateEditLinkDataManager  dataManager              = null;
       /// <summary>
       /// Grid attached to the selected tab; AddGridToTab reassigns it on each tab switch, and the
       /// click, paint and check handlers all act on it.
@@ -115,7 +115,7 @@ namespace ERPAdaptor
       }
 
       /// <summary>
-      /// Returns the static manager, so it reflects the latest load of any instance.
+      /// Returns this instance's manager, so it reflects this dialog's latest load.
       /// </summary>
       public CreateEditLinkDataManager LinkDataManager
       {
@@ -989,8 +989,7 @@ namespace ERPAdaptor
       /// </summary>
       protected override void Dispose( bool disposing )
       {
-         // Only designer components are disposed here; the static data manager and its grids are
-         // not.
+         // Only designer components are disposed here; the data manager's grids go with their tabs.
          if( disposing )
          {
             if (components != null) 

@@ -170,18 +170,23 @@ namespace ERPAdaptor
             // that was active when the user clicked.
             IView view = this.ERPAdaptor.ActApp.CurrentView;
 
-            cerd = new CreateEditRecordsDialog(this.ERPAdaptor);
+            CreateEditRecordsDialog selectionDialog = new CreateEditRecordsDialog(this.ERPAdaptor);
     
-            cerd.Linked = false;
-            cerd.RecordTypes = recordTypes;
-            DialogResult dr = cerd.ShowDialog(this.ERPAdaptor.ActApp);
+            selectionDialog.Linked = false;
+            selectionDialog.RecordTypes = recordTypes;
+            DialogResult dr = selectionDialog.ShowDialog(this.ERPAdaptor.ActApp);
             if (dr == System.Windows.Forms.DialogResult.OK)
             {
+                cerd = selectionDialog;
                 // The label is the only store of the count; OK parses it back into an integer.
                 IDC_RecordCountLabel.Text = cerd.SelectedRecordCount;
                 if (IDC_RecordCountLabel.Text != "0")
                 {
                     SetWidgetState(true);
+                }
+                else
+                {
+                    SetWidgetState(false);
                 }
             }
             else
@@ -307,7 +312,17 @@ namespace ERPAdaptor
 
                 // Acknowledgements are read only after a successful post; false means no record
                 // list came back or the back office reported info with an empty list.
-                if (!ProcessAcknowledgements(doc))
+                bool acknowledged;
+                try
+                {
+                    acknowledged = ProcessAcknowledgements(doc);
+                }
+                catch (Exception ex)
+                {
+                    if (ERPAdaptor.OPCOTrace) ERPAdaptor.ALFTrace.WriteException(ex);
+                    acknowledged = false;
+                }
+                if (!acknowledged)
                 {
                     MessageBox.Show(rm.GetString("LinkRecordsNotCreated"),
                         rm.GetString("Caption"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -459,6 +474,8 @@ namespace ERPAdaptor
             catch (Exception ex)
             {
                 if (ERPAdaptor.OPCOTrace) ERPAdaptor.ALFTrace.WriteException(ex);
+                MessageBox.Show(rm.GetString("LinkOperationNotCompleted"),
+                    rm.GetString("Caption"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
             finally
             {

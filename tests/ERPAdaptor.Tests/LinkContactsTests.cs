@@ -163,6 +163,13 @@ namespace ERPAdaptor.Tests
             OnCompany((connector, company) =>
             {
                 CreateLinkDialog create = Pick<CreateLinkDialog>("&Create Link...", "Robin Lee");
+                // A later pick that is cancelled leaves the accepted one to act on.
+                Post(() => Named<Button>(create, "IDC_SelectRecords").PerformClick());
+                CreateEditRecordsDialog cancelled = Modal<CreateEditRecordsDialog>();
+                for (int i = 0; i < 600 && cancelled.LinkDataManager.Loading; i++)
+                    Thread.Sleep(100);
+                Ui(() => Button(cancelled, "Cancel").PerformClick());
+                Modal<CreateLinkDialog>(d => d.Visible);
                 Post(() => Button(create, "OK").PerformClick());
                 Answer("OK"); // the records were created and linked
 
