@@ -27,20 +27,28 @@ namespace ERPAdaptor
 
         public void Run()
         {
-            MethodInvoker InvokeUpdateStatus = new MethodInvoker(ShowStatusDialog);
-            InvokeUpdateStatus.BeginInvoke(null, null);
             syncLinks = new SynchronizeLinks(global::ERPAdaptor.ERPAdaptor.Instance().ActApp);
+            MethodInvoker InvokeUpdateStatus = new MethodInvoker(ShowStatusDialog);
+            InvokeUpdateStatus.BeginInvoke(delegate(IAsyncResult ar)
+            {
+                try { InvokeUpdateStatus.EndInvoke(ar); }
+                catch (Exception ex) { if (ERPAdaptor.OPCOTrace) ERPAdaptor.ALFTrace.WriteException(ex); }
+            }, null);
             RunSync runIt = syncLinks.Run;
             ISynchronizeInvoke isi = (ISynchronizeInvoke)ERPAdaptor.ActApp;
             isi.BeginInvoke(runIt,new object[] { ERPAdaptor.CurrentConnector.Connector });
         }
         public void ShowStatusDialog()
         {
-            UpdateDialog updateDialog = new UpdateDialog();
-            DialogResult result = updateDialog.ShowDialog();
-            if (result == DialogResult.Cancel)
+            using (UpdateDialog updateDialog = new UpdateDialog())
             {
-                syncLinks.ViewLog();
+                DialogResult result = updateDialog.ShowDialog();
+                if (result == DialogResult.Cancel)
+                {
+                    SynchronizeLinks links = syncLinks;
+                    ISynchronizeInvoke isi = (ISynchronizeInvoke)ERPAdaptor.ActApp;
+                    isi.BeginInvoke(new MethodInvoker(delegate { links.ViewLog(); }), null);
+                }
             }
         }
 
