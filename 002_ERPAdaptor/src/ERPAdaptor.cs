@@ -504,6 +504,7 @@ namespace ERPAdaptor
 			Version CurrentVersion = System.Reflection.Assembly.GetAssembly(typeof(Act.Framework.ActFramework)).GetName().Version;
 			actVersion = Convert.ToString(CurrentVersion.Major) + "." + Convert.ToString(CurrentVersion.Minor);
 			actInstalPath = actApp.GetValue("InstallPath").ToString();
+			actApp.Close();
 		}
         
 		/// <summary>
@@ -556,6 +557,7 @@ namespace ERPAdaptor
                         strLogLocation = (string)actFramework.GetValue("LogLocation");
 
                         ERPAdaptor.OPCOTrace = ((traceSetting == "On") ? true : false);
+                        actFramework.Close();
                     }
                 }
                 catch (Exception Err)
