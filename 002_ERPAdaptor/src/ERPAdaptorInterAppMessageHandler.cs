@@ -130,6 +130,7 @@ namespace ERPAdaptor
       catch (System.Exception ex)
       {
         if (ERPAdaptor.OPCOTrace) ERPAdaptor.ALFTrace.WriteException(ex);
+        throw;
       }
       ERPAdaptor.ALFTrace.WriteLine("Leaving LoadActBusinessLinkSubscribeToMessages");
     }
@@ -259,11 +260,11 @@ namespace ERPAdaptor
               {
                 lock (this)
                 {
+                  actFramework.BusinessLinkManager.LoadBackOfficeTransactions((BaseConnector)parent.CurrentConnector.Connector, doc);
+
                   property.SetValue(args, msgEnum["FRONT_OFFICE_RECEIVED_TRANSACTIONS"].ToString(), null);
 
                   property = msgType.GetProperty("Content");
-
-                  actFramework.BusinessLinkManager.LoadBackOfficeTransactions((BaseConnector)parent.CurrentConnector.Connector, doc);
 
                   property.SetValue(args, doc, null); // Write the results back to XML.
                 }
