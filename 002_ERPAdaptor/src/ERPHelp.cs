@@ -188,6 +188,7 @@ namespace ERPAdaptor{
                 // close the help window.
                 User32.MaximizeWindow(actFormHandle);
                 handler.ReleaseHandle();
+                appMaximized = false;
             }
         }
 
