@@ -151,7 +151,7 @@ namespace ERPAdaptor
       private void CreateEditRecordsDialog_Load(object sender, System.EventArgs e)
       {
          // The grid handlers are events on the CreateEditLinkGrid type itself, not on one grid
-         // instance, and are attached before LoadTabs builds any grid.
+         // instance; they are attached before LoadTabs builds any grid and removed when this dialog closes.
          businessLinkManager = ERPAdaptor.ActApp.ActFramework.BusinessLinkManager;
 
          // Branding
@@ -162,6 +162,13 @@ namespace ERPAdaptor
          CreateEditLinkGrid.HeaderMouseClick+= new CreateEditLinkGrid.OnColumnHeaderMouseClickPassThru( OnColumnHeaderMouseClick );
          CreateEditLinkGrid.PostRowPaint    += new CreateEditLinkGrid.OnRowPostPaintPassThru( OnRowPostPaint );
          CreateEditLinkGrid.KeyPress        += new CreateEditLinkGrid.OnCellKeyPressPassThru ( CellKeyPress );
+         this.FormClosed += delegate
+         {
+            CreateEditLinkGrid.CellMouseClick  -= new CreateEditLinkGrid.OnCellMouseClickPassThru( OnCellMouseClick );
+            CreateEditLinkGrid.HeaderMouseClick-= new CreateEditLinkGrid.OnColumnHeaderMouseClickPassThru( OnColumnHeaderMouseClick );
+            CreateEditLinkGrid.PostRowPaint    -= new CreateEditLinkGrid.OnRowPostPaintPassThru( OnRowPostPaint );
+            CreateEditLinkGrid.KeyPress        -= new CreateEditLinkGrid.OnCellKeyPressPassThru ( CellKeyPress );
+         };
          
          LoadTabs();
       }

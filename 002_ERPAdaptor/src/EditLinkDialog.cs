@@ -104,12 +104,17 @@ namespace ERPAdaptor
             // that was active when the button was clicked.
             IView view = ERPAdaptor.ActApp.CurrentView;
 
-            cerd = new CreateEditRecordsDialog(ERPAdaptor);
-            cerd.Linked = true;
-            cerd.RecordTypes = recordTypes;
-            DialogResult result = cerd.ShowDialog(ERPAdaptor.ActApp);
-            if (result == DialogResult.OK)
+            CreateEditRecordsDialog picker = new CreateEditRecordsDialog(ERPAdaptor);
+            picker.Linked = true;
+            picker.RecordTypes = recordTypes;
+            DialogResult result = picker.ShowDialog(ERPAdaptor.ActApp);
+            if (result != DialogResult.OK)
+                picker.Dispose();
+            else
             {
+                if (cerd != null)
+                    cerd.Dispose();
+                cerd = picker;
                 // The picker reports its count as text. Only a count other than "0" enables OK and
                 // the actions.
                 this.IDC_RecordCountLabel.Text = cerd.SelectedRecordCount;
@@ -233,8 +238,8 @@ namespace ERPAdaptor
             }
             catch (Exception er)
             {
-                // Exceptions are only logged, and only when tracing is on; the user sees no
-                // message.
+                // Exceptions are shown to the user, and logged only when tracing is on.
+                MessageBox.Show(er.Message, rm.GetString("Caption"), MessageBoxButtons.OK);
                 if (ERPAdaptor.OPCOTrace)
                 {
                     ERPAdaptor.ALFTrace.WriteException(er);
@@ -273,6 +278,10 @@ namespace ERPAdaptor
         {
             if( disposing )
             {
+                if(cerd != null)
+                {
+                    cerd.Dispose();
+                }
                 if(components != null)
                 {
                     components.Dispose();
