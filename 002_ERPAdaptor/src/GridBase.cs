@@ -237,14 +237,17 @@ namespace ERPAdaptor
 
 		private void OnCellFormatting( object sender, DataGridViewCellFormattingEventArgs args )
 		{
-			if( args.ColumnIndex.GetType() == typeof( DataGridViewImageCell ) )
+			if( args.ColumnIndex >= 0 && gridView.Columns[ args.ColumnIndex ] is DataGridViewImageColumn )
 			{
-				if( args.Value.GetType() != typeof( bool ) )
+				if( args.Value == null || args.Value.GetType() != typeof( bool ) )
 					return;
                    
 				if( (bool)args.Value == true )
 				{
-                        args.Value = ((ImageMutableEntityFieldDescriptor)(this.fields[args.ColumnIndex])).Images[0];
+                        // Columns are named after their descriptors; a grid may put its own columns before them.
+                        foreach( MutableEntityFieldDescriptor descriptor in this.fields )
+                            if( descriptor is ImageMutableEntityFieldDescriptor && descriptor.ToString() == gridView.Columns[ args.ColumnIndex ].Name )
+                                args.Value = ((ImageMutableEntityFieldDescriptor)descriptor).Images[0];
 				}
 			}
 		}
