@@ -84,6 +84,7 @@ namespace ERPAdaptor
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                throw;
             }
         }
 
