@@ -222,6 +222,8 @@ namespace ERPAdaptor
 				if (key != this.rm.GetString("AdvancedQuery"))
 				{
 					ImportDataGrid idg = ((ImportDataGrid)base[key]);
+					if (idg == null)
+						continue;
 					DataGridView dataview = idg.GridView;
 
 					for (int i = 0; i < dataview.Rows.Count; i++)
@@ -238,11 +240,11 @@ namespace ERPAdaptor
 		/// </summary>
 		public void DeSelectAllRowsForAllViews()
 		{			
-			foreach (DictionaryEntry de in this)
+			foreach (object k in new ArrayList(this.Keys))
 			{
-				string key = de.Key as string;
+				string key = k as string;
 				DataGridView dataview = this[key];
-				if (key != rm.GetString("AdvancedQuery"))
+				if (dataview != null && key != rm.GetString("AdvancedQuery"))
 				{
 					for (int i = 0; i < dataview.Rows.Count; i++)
 					{
@@ -256,6 +258,8 @@ namespace ERPAdaptor
 		public void DeSelectRowsForView(string view)
 		{			
 			DataGridView dataview = this[view];
+			if(dataview == null)
+				return;
 			for (int i = 0; i < dataview.Rows.Count; i++)
 			{
 				dataview.Rows[i].Cells[0].Value = false;
@@ -336,12 +340,21 @@ namespace ERPAdaptor
 
 			LinkedFieldList linkableFields = ((ERPContentMapper)this.connector.ContentMapper).LinkableFieldList;
 
-			this.QueryStringRecordType = recordType;
 			ds = blm.GetExplodedPreFilterData(this.BackOfficeID, recordType, this.queryString);
 
 			if (ds != null)
 			{
-				dg = new ImportDataGrid(this.parentForm, recordType, ds, linkableFields, "AQ");
+				this.QueryStringRecordType = recordType;
+				try
+				{
+					dg = new ImportDataGrid(this.parentForm, recordType, ds, linkableFields, "AQ");
+				}
+				catch(Exception ex)
+				{
+					if (ERPAdaptor.OPCOTrace)
+						ERPAdaptor.ALFTrace.WriteLine(ex.Message + " " + ex.StackTrace);
+					return null;
+				}
 				base[rm.GetString("AdvancedQuery")] = dg;
 			}
 
