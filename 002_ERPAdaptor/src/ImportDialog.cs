@@ -72,7 +72,7 @@ namespace ERPAdaptor
         }
         /// <summary>
         /// The subscription is to a static event, so the intro window's delegate list keeps a
-        /// reference to this dialog until the Import click handler removes it.
+        /// reference to this dialog until the dialog closes and the subscription is removed.
         /// </summary>
         public ImportDialog( ERPAdaptor ERPAdaptor)
         {
@@ -80,6 +80,7 @@ namespace ERPAdaptor
             this.BOGUID = ERPAdaptor.CurrentConnector.EntityID;  //Guid object
             InitializeComponent();
             ImportIntroductionDialog.RemindMeEvent += new ImportIntroductionDialog.RemindMe(ImportIntroductionDialog_RemindMeEvent);
+            this.FormClosed += delegate { ImportIntroductionDialog.RemindMeEvent -= new ImportIntroductionDialog.RemindMe(ImportIntroductionDialog_RemindMeEvent); };
 
             rm = new System.Resources.ResourceManager("ERPAdaptor.ERPStrings", System.Reflection.Assembly.GetExecutingAssembly());
             IMPORTINTRO = rm.GetString("IMPORTINTRO");
