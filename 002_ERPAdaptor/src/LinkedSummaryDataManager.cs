@@ -84,7 +84,7 @@ namespace ERPAdaptor
             {
               dataList = GetDataForType(BackOfficeID, recordType);
               DataDescriptorCollection fields = GetFieldsForType(recordType);
-              if (dataList != null)
+              if (dataList != null && fields != null)
               {
                 gridLink = new LinkedSummaryGrid(actApp,parentForm, recordType, dataList, fields, "NOLISTSELECT");
                 this[recordType.BackOfficeType] = gridLink;
@@ -209,7 +209,8 @@ namespace ERPAdaptor
     {
       int rowIndex = e.RowIndex;
       if(rowIndex < 0) return;  //I think this may be a spurious header click            
-      ContactList list = (ContactList)dataList;
+      ContactList list = dataList as ContactList;
+      if (list == null) return;
       Contact current = list[rowIndex];
       actApp.UIContactManager.ShowContact(current);
     }
