@@ -227,6 +227,7 @@ namespace ERPAdaptor
 					rcm.TopMost = true;
 					rcm.Visible = false;
 					rcm.ShowDialog();
+					rcm.Dispose();
 
 				}
 				catch (Exception ex)
@@ -308,6 +309,7 @@ namespace ERPAdaptor
 
 				CreateLinkDialog createDialog = new CreateLinkDialog(framework);
 				createDialog.ShowDialog(framework.ActApp);
+				createDialog.Dispose();
 
 				//reload the contact links in case they created a new link
 				try 
@@ -352,6 +354,7 @@ namespace ERPAdaptor
 			
 				EditLinkDialog showLinkDialog = new EditLinkDialog(framework);
 				showLinkDialog.ShowDialog(framework.ActApp);
+				showLinkDialog.Dispose();
 
 				//reload the contact links in case they opened and closed the edit link dialog.
 				try 
@@ -379,6 +382,7 @@ namespace ERPAdaptor
 
 				LinkedContacts contactLinks = new LinkedContacts(framework);
 				contactLinks.ShowDialog(framework.ActApp);
+				contactLinks.Dispose();
 			}		
 
 			/// <summary>
