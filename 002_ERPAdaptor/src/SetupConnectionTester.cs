@@ -114,7 +114,7 @@ namespace ERPAdaptor
         {
             bool isOK = true;
 
-            if (step > this.StepCount || step < 0) return false;
+            if (step >= this.StepCount || step < 0) return false;
 
             try
             {
@@ -162,7 +162,7 @@ namespace ERPAdaptor
         /// <returns></returns>
         internal string GetProgressMessage(int step, ConnectionTestingStepStatus stepStatus)
         {
-            if (step > this.StepCount) return string.Empty;
+            if (step >= this.StepCount) return string.Empty;
 
             string statusKey = string.Format("QBConnectionTest-Step{0}-{1}", step, stepStatus.ToString());
             return resourceMessages.GetString(statusKey);
@@ -175,7 +175,7 @@ namespace ERPAdaptor
         /// <returns></returns>
         internal string GetCauseMessage(int step)
         {
-            if (step > this.StepCount) return string.Empty;
+            if (step >= this.StepCount) return string.Empty;
 
             return GetDiagMessage(step, "Causes");
         }
@@ -187,7 +187,7 @@ namespace ERPAdaptor
         /// <returns></returns>
         internal string GetSolutionMessage(int step)
         {
-            if (step > this.StepCount) return string.Empty;
+            if (step >= this.StepCount) return string.Empty;
 
             return GetDiagMessage(step, "Solutions");
         }
@@ -200,7 +200,7 @@ namespace ERPAdaptor
         /// <returns></returns>
         private string GetDiagMessage(int step, string type)
         {
-            if (step > this.StepCount) return string.Empty;
+            if (step >= this.StepCount) return string.Empty;
 
             string statusKey = string.Format("QBConnectionTest-Step{0}-Diag-{1}", step, type);
             return resourceMessages.GetString(statusKey);
@@ -237,9 +237,11 @@ namespace ERPAdaptor
                 if (this.isCancelling) return true;
 
                 // Startup QB
-                Process p = new Process();
-                p.StartInfo.FileName = this.connector.ConnectionString;
-                p.Start();
+                using (Process p = new Process())
+                {
+                    p.StartInfo.FileName = this.connector.ConnectionString;
+                    p.Start();
+                }
 
                 Thread.Sleep(10000); // sleep 10 secs to allow for process loading to get on screen
                 Process qp = this.GetQBProcess();
@@ -385,9 +387,6 @@ namespace ERPAdaptor
 
             XmlDocument requestDoc = this.CreateConnectDocument();
 
-            // Initialize PARM4 to 'false' don't create the database, just try logging in.
-            requestDoc.SelectSingleNode("//CONNECTION_STRING_PARMS").Attributes["PARM4"].Value = "false";
-
             // If we were canceled, forget it and return true
             if (this.isCancelling) return true;
 
@@ -396,6 +395,9 @@ namespace ERPAdaptor
                 MessageBox.Show("Could not create Connection document");
                 return false;
             }
+
+            // Initialize PARM4 to 'false' don't create the database, just try logging in.
+            requestDoc.SelectSingleNode("//CONNECTION_STRING_PARMS").Attributes["PARM4"].Value = "false";
 
             // Send the request message
             success = InterAppMessageHandler.PostMessage(ref setMethod,
