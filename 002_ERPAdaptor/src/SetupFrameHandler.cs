@@ -120,6 +120,7 @@ namespace ERPAdaptor
 			// initialize the first window and show it
 			initialized[(int)activeWindow] = true;
 			((Form)(formWindows[(int)activeWindow])).Enabled = true;
+			errorMessages = new ResourceManager("ERPAdaptor.ERPErrorMessages", Assembly.GetExecutingAssembly());
 			((Form)(formWindows[(int)activeWindow])).ShowDialog(eventInterface);
 
 			if (formWindows.Count > (int) activeWindow)
@@ -217,6 +218,7 @@ namespace ERPAdaptor
 			out string[] responses)
 		{
 			responses = null;
+			cancelConnectionTester = false;
 
 			//Default return value.  If we hit an unexpected exception this will be the DialogResult.
 			DialogResult result = DialogResult.Cancel;
@@ -716,7 +718,7 @@ namespace ERPAdaptor
 			{
 				if (ERPAdaptor.OPCOTrace) ERPAdaptor.ALFTrace.WriteException(ex);
 
-				eventInterface.BackOfficeID = Guid.Empty;
+				((BaseEventInterface)sender).BackOfficeID = Guid.Empty;
 				FinalizeIt();
 				form.Dispose();
 
