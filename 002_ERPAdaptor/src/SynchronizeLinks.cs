@@ -64,6 +64,10 @@ namespace ERPAdaptor
                                      connector.ID.ToString(),
                                      (int)InterAppMessageHandler.msgEnum["BACKOFFICE_SENT_TRANSACTIONS"]);
                 }
+                if (bFuncStatus == false)
+                {
+                    bStatusErr = true;
+                }
                 // see if we got any
                 if (bFuncStatus && (RecordCount(transactionList) > 0))
                 {
@@ -100,7 +104,7 @@ namespace ERPAdaptor
                     bStatusErr = true;
                 }
 
-                UpdateStatus(SyncAction.SYNC_BACKOFFICE_RECORDS, false); // there was no error
+                UpdateStatus(SyncAction.SYNC_BACKOFFICE_RECORDS, bStatusErr);
 
                 if (ERPAdaptor.OPCOTrace)
                 {
@@ -204,8 +208,8 @@ namespace ERPAdaptor
             }
             finally
             {
-                mutex.ReleaseMutex();
                 executionState = SyncState.IDLE;
+                mutex.ReleaseMutex();
                 connector.Save();
                 if (bLogOpen == true)
                 {
