@@ -70,6 +70,10 @@ public class TransactionLog
     {
         string sWorkgroupPath = this.actApp.ActFramework.SupplementalFileManager.Workgroup.Path;
         string logFileName = string.Format(@"{0}\{1}-{2}", sWorkgroupPath, this.actApp.ActFramework.CurrentDatabase, this.sLogName);
+        if (this.sLogName.ToLower().StartsWith(@"c:\") && this.sLogName.ToLower().EndsWith(@".htm"))
+        {
+            logFileName = this.sLogName;
+        }
 
         if (File.Exists(logFileName))
         {
@@ -77,7 +81,7 @@ public class TransactionLog
             Thread thread = new Thread(ts);
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start((object)logFileName);
-            thread.Join(125);
+            thread.Join();
             thread.Abort();
         }
     }
@@ -94,6 +98,13 @@ public class TransactionLog
         catch (Exception ex)
         {
             MessageBox.Show(ex.Message);
+        }
+        finally
+        {
+            if (webBrowser != null)
+            {
+                webBrowser.Dispose();
+            }
         }
     }
 }
