@@ -180,9 +180,10 @@ namespace ERPAdaptor
 			this.rm = new ResourceManager("ERPAdaptor.ERPStrings", Assembly.GetExecutingAssembly());
 			this.Text = parent.BrandingManager.OemBrandString(this.Text);
 
-            // The static event holds a reference to this form until IDC_Done_Click removes the
-            // handler.
+            // The static event holds a reference to this form until IDC_Done_Click or the closing
+            // of the form removes the handler.
             SynchronizeLinks.SynchronizationProgress += new SynchronizeLinks.SyncProgress(SyncProgress);
+            this.FormClosed += delegate { SynchronizeLinks.SynchronizationProgress -= new SynchronizeLinks.SyncProgress(SyncProgress); };
 		}
 
         public void SyncProgress(object sender, SynchronizeArgs args)
@@ -252,6 +253,7 @@ namespace ERPAdaptor
 			// skipped.
 			if( this.IDC_Done.Text == "Cancel" )
 			{
+				this.DialogResult = DialogResult.None;
 				this.IDC_Done.Text = "Done";
 				this.IDC_ViewErrorLog.Enabled = true;
 			}

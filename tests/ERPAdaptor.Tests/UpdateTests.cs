@@ -73,6 +73,14 @@ namespace ERPAdaptor.Tests
                 Assert.Equal("831-555-0100", LinkedCompany.Field(App.ActFramework.Contacts.GetContactsByID(null, marcus.ID)[0], "PHONE"));
                 Thread.Sleep(500);
                 Ui(() => Assert.Equal("831-555-0100", LinkedCompany.Field(App.ApplicationState.CurrentContact, "PHONE")));
+
+                // A progress window closed with its close box leaves the next update working.
+                Click(null, "&Update Linked Contacts");
+                UpdateDialog closed = LinkedCompany.WaitFor<UpdateDialog>(d => d.Controls.Find("IDC_Done", true)[0].Text == "Done");
+                LinkedCompany.On(closed, closed.Close);
+                Edit(dana, "EMAIL", "dana@cedarridge.example");
+                Update();
+                Assert.Equal("dana@cedarridge.example", (string)Customer(company, CedarRidge).Element("Email"));
             }
         }
 
