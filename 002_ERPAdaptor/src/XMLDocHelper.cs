@@ -102,7 +102,7 @@ namespace ERPAdaptor
 
 			// Grab resourced template.
 			XmlDocument transDoc = ERPAdaptor.BusinessLink.XMLUtilities.GetResourcedDoc((int)InterAppMessageHandler.msgResourceEnum["TRANSACTION_TEMPLATE"]);
-			if(doc == null) throw new Exception("Could not load transaction template.");
+			if(transDoc == null) throw new Exception("Could not load transaction template.");
 			
 			try
 			{
