@@ -70,7 +70,7 @@ namespace ERPAdaptor
                 configInfoElement = doc.CreateElement("CONNECTION_STRING");
                 configInfoElement.InnerText = connectionString;
                 connectionElement.AppendChild(configInfoElement);
-                string dbsubstring = connectionString.Substring(connectionString.LastIndexOf("\\"));
+                string dbsubstring = connectionString.Substring(connectionString.LastIndexOf("\\") + 1);
 
                 configInfoElement = doc.CreateElement("DATABASE");
                 configInfoElement.InnerText = dbsubstring;
