@@ -86,7 +86,13 @@ namespace HotFixWrapper
 			//check for Admin
 			bool bAdmin;
 			bAdmin = CheckForAdmin();
-			if(!bAdmin) return;
+			if(!bAdmin)
+			{
+				if(progBar != null)
+					progBar.Close();
+				swLog.Close();
+				return;
+			}
 
 			//check for compatability
 			bool bVersion;
@@ -99,6 +105,17 @@ namespace HotFixWrapper
 			//Validate the hotfix, i.e. that it hasn't already been install, etc.
 			bool bHotFix;
 			bHotFix = ValidateHotFix();
+			if(sInstallPath == null || (processAsInstall && (!bVersion || !bProduct || !bHotFix)))
+			{
+				bFailed = true;
+				if(progBar != null)
+				{
+					progBar.Close();
+					MessageBox.Show(HotFixWrapper.Properties.Resources.ResourceManager.GetString("HotfixFailed"),HotFixWrapper.Properties.Resources.ResourceManager.GetString("ActTitle"));
+				}
+				swLog.Close();
+				return;
+			}
 
 			CheckForLanguage();
 			CheckForLocale();
@@ -111,7 +128,13 @@ namespace HotFixWrapper
 			//check for open (i.e. check to see if the autoupdater should run)
 			bool bOpen;
 			bOpen = CheckForOpenACT();
-			if(!bOpen) return;
+			if(!bOpen)
+			{
+				if(progBar != null)
+					progBar.Close();
+				swLog.Close();
+				return;
+			}
 
 			if(processAsInstall)
 			{
@@ -236,7 +259,7 @@ namespace HotFixWrapper
 			}
 			swLog.WriteLine("ACT! version is: " + sFullActVersion);
 
-			if(sFullActVersion.Equals(ACTVERFORHOTFIX)==false)
+			if(ACTVERFORHOTFIX.Equals(sFullActVersion)==false)
 			{
 				String caption = HotFixWrapper.Properties.Resources.ResourceManager.GetString("InvalidVersionInstalled");
 				swLog.WriteLine("Not version " + ACTVERFORHOTFIX);
@@ -262,7 +285,7 @@ namespace HotFixWrapper
 			swLog.WriteLine("ACT! product is " + sProduct);
 
 			//see if the product is compatible
-			if(COMPATIBLEPRODUCT.ToLower().Contains(sProduct))
+			if(Array.IndexOf(new string[] {"act11premium", "act11standard", "act11premiumweb"}, sProduct) >= 0)
 				bValidProduct = true;
 			else
 			{
@@ -283,7 +306,7 @@ namespace HotFixWrapper
 				sInstallPath = subKey.GetValue(valueName).ToString();
 				subKey.Close();
 			}
-			if(sInstallPath.EndsWith(@"\") == false)
+			if(sInstallPath != null && sInstallPath.EndsWith(@"\") == false)
 			{
 				sInstallPath = sInstallPath + @"\";
 			}
@@ -368,7 +391,6 @@ namespace HotFixWrapper
 		public bool CheckForOpenACT()
 		{
 			//check to see if ACT! is open
-			string shortVersion = sFullActVersion.Substring(0,3);
 			string strApp = @"ActSage";
 			Process[] p = Process.GetProcessesByName(strApp);
 
@@ -478,12 +500,14 @@ namespace HotFixWrapper
 			try
 			{
 				System.IO.Directory.CreateDirectory(@sInstPath);
-				System.IO.File.Copy(ConfigFile, sInstPath + "\\" + Path.GetFileName(ConfigFile));
-				System.IO.File.Copy(CurrentDir + "\\" + HOTFIXWRAPPER_EXE, sInstPath + "\\" + HOTFIXWRAPPER_EXE);
+				System.IO.File.Copy(ConfigFile, sInstPath + "\\" + Path.GetFileName(ConfigFile), true);
+				System.IO.File.Copy(CurrentDir + "\\" + HOTFIXWRAPPER_EXE, sInstPath + "\\" + HOTFIXWRAPPER_EXE, true);
 			}
 			catch(Exception exc)
 			{
 				System.Console.WriteLine(exc.Message);
+				swLog.WriteLine("CopyHotFixToInstallDir failed: " + exc.Message);
+				bFailed = true;
 			}
 		}
         
@@ -616,6 +640,7 @@ namespace HotFixWrapper
 					bFailed = true;
 				}
 			}
+			streamReaderConfig.Close();
 		}
 
 		private void CopyLocaleSpecificFiles()
@@ -664,6 +689,7 @@ namespace HotFixWrapper
 			string sLocalFiles = config.GetValue("LocaleSpecific","Files");
 			char[] delimiter = new char[] {','};
 			System.Array files = sLocalFiles.Split(delimiter);
+			streamReaderConfig.Close();
 
 			//copy the ActSage.exe.config
 			if(System.IO.File.Exists(actSageEXEConfig))
@@ -730,11 +756,11 @@ namespace HotFixWrapper
 					try
 					{
 						strFilename = files.GetValue(count).ToString();
-						if(System.IO.File.Exists(strFilename) == true)
+						if(System.IO.File.Exists(localPath + "\\" + strFilename) == true)
 						{
 							File.Copy(localPath + "\\" + strFilename, sActTargetLang + "\\" + strFilename,true);
+							swLog.WriteLine("Copied " + sActTargetLang + "\\" + strFilename);
 						}
-						swLog.WriteLine("Copied " + sActTargetLang + "\\" + strFilename);
 					}
 					catch(UnauthorizedAccessException exc)
 					{
@@ -796,6 +822,7 @@ namespace HotFixWrapper
 			char[] delimiter = new char[] {','};
 			string sDeleteOldAssemblies = config.GetValue("DeleteOldAssembly","Assemblies");
 			System.Array oldassemblies = sDeleteOldAssemblies.Split(delimiter);
+			streamReaderConfig.Close();
 			
 			//do the unGac'ing
 			for(int count = 0; count < oldassemblies.Length; ++count)
@@ -807,7 +834,7 @@ namespace HotFixWrapper
 
 					//unGAC assembly
 					gacprocessstartinfo.Arguments = "/silent /u " + strAsmName + ",Version=" + ACTVERFORHOTFIX;
-					System.Diagnostics.Process.Start(gacprocessstartinfo);
+					System.Diagnostics.Process.Start(gacprocessstartinfo).WaitForExit();
 
 					swLog.WriteLine("unGACed " + strAsmName);
 				}
@@ -839,6 +866,7 @@ namespace HotFixWrapper
 			char[] delimiter = new char[] {','};
 			string sInstallAssemblies = config.GetValue("InstallAssembly","Assemblies");
 			System.Array installassemblies = sInstallAssemblies.Split(delimiter);
+			streamReaderConfig.Close();
 
 			//do the insert of remaining new files
 			for(int count = 0; count < installassemblies.Length; ++count)
@@ -910,6 +938,7 @@ namespace HotFixWrapper
 			char[] delimiter = new char[] {','};
 			string sRegAsmPath = config.GetValue("Regasm","Files");
 			System.Array regasmfiles = sRegAsmPath.Split(delimiter);
+			streamReaderConfig.Close();
 
 			if(Directory.Exists(sInstallPath))
 			{
@@ -1006,6 +1035,7 @@ namespace HotFixWrapper
 					bFailed = true;
 				}
 			}
+			streamReaderConfig.Close();
 		}
 
 		private void InstallAssemblyFiles_Undo()
@@ -1031,6 +1061,7 @@ namespace HotFixWrapper
 
 			string sInstallAssemblies = config.GetValue("InstallAssembly","Assemblies");
 			System.Array installassemblies = sInstallAssemblies.Split(delimiter);
+			streamReaderConfig.Close();
 
 			for(int count = 0; count < installassemblies.Length; ++count)
 			{
@@ -1093,6 +1124,7 @@ namespace HotFixWrapper
 			char[] delimiter = new char[] {','};
 			string sRegAsmPath = config.GetValue("Regasm","Files");
 			System.Array regasmfiles = sRegAsmPath.Split(delimiter);
+			streamReaderConfig.Close();
 
 			if(Directory.Exists(sInstallPath))
 			{
@@ -1157,6 +1189,12 @@ namespace HotFixWrapper
 				case "AU":
 					localPath = "en-au";
 					break;
+				case "CA":
+					localPath = "en-ca";
+					break;
+				case "LA":
+					localPath = "en-jm";
+					break;
 				case "EU":
 					localPath = "en-ie";
 					break;
@@ -1173,6 +1211,7 @@ namespace HotFixWrapper
 			string sLocalFiles = config.GetValue("LocaleSpecific","Files");
 			char[] delimiter = new char[] {','};
 			System.Array files = sLocalFiles.Split(delimiter);
+			streamReaderConfig.Close();
 
 			//delete the rest of the files
 			if(localPath != "")
