@@ -66,8 +66,9 @@ namespace HotFixWrapper
             catch (Exception ex)
             {
                 // Any failure, including one from argument parsing, is written to the console, and
-                // Main then returns normally.
+                // the process then exits with a failure code.
                 Console.WriteLine(ex.ToString());
+                Environment.ExitCode = 1;
             }
         }
     }
