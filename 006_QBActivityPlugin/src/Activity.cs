@@ -156,6 +156,7 @@ namespace QBActivityPlugin
 			catch (SqlException sqlEx) 
 			{
 				MessageBox.Show(sqlEx.Message);
+				SetDefaults(id, activityName, queryVal, displayQuery, user);
 				if (AccountingPluginBase.OPCOTrace) 
 				{
 					string errorMessage = String.Format("Error in LinkManager.GetLink {0}",
@@ -166,6 +167,7 @@ namespace QBActivityPlugin
 			catch (Exception ex) 
 			{
 				MessageBox.Show(ex.Message);
+				SetDefaults(id, activityName, queryVal, displayQuery, user);
 				if (AccountingPluginBase.OPCOTrace) 
 				{
 					string errorMessage = String.Format("Error in LinkManager.GetLink {0}",
@@ -175,6 +177,21 @@ namespace QBActivityPlugin
 			} 
 		}		
 		
+		private void SetDefaults(string id, string activityName, string queryVal, string displayQuery, User user)
+		{
+			m_id = id;
+			m_activityName = activityName;
+			m_queryValue = queryVal;
+			m_defaultQueryValue = queryVal;
+			m_displayQueryString = displayQuery;
+			m_regarding = "";
+			m_alarmLeadTime = DEFAULT_ALARM_TIME - 1;
+			m_lagDays = DEFAULT_ALARM_TIME;
+			m_alarm = false;
+			m_scheduledFor = new ArrayList();
+			m_schedForUser = user;
+		}
+
 		/// <summary>
 		/// Saves the current instance of the link
 		/// </summary>
@@ -299,7 +316,7 @@ namespace QBActivityPlugin
 			catch (SqlException sqlEx) 
 			{
 				MessageBox.Show(sqlEx.Message);
-				if (transaction != null)
+				if (transaction != null && transaction.Connection != null)
 				{
 					transaction.Rollback();
 				}
@@ -313,7 +330,7 @@ namespace QBActivityPlugin
 			catch (Exception ex) 
 			{
 				MessageBox.Show(ex.Message);
-				if (transaction != null)
+				if (transaction != null && transaction.Connection != null)
 				{
 					transaction.Rollback();
 				}

@@ -178,7 +178,8 @@ namespace QBActivityPlugin
                 {
                     AccountingPluginBase.ALFTrace.WriteLine(oError.Message);
                 }
-                sqlTransaction.Rollback();
+                if (sqlTransaction != null && sqlTransaction.Connection != null)
+                    sqlTransaction.Rollback();
             }
         }
 
@@ -273,7 +274,8 @@ namespace QBActivityPlugin
                 {
                     AccountingPluginBase.ALFTrace.WriteLine(oException.Message);
                 }
-                sqlTransaction.Rollback();
+                if (sqlTransaction != null && sqlTransaction.Connection != null)
+                    sqlTransaction.Rollback();
             }
             finally
             {
