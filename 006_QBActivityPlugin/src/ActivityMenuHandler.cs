@@ -80,8 +80,8 @@ namespace QBActivityPlugin
 				{
 					separateOwnerButton.HasSeparator = true;
 					accountingMenu.AddSubItem(separateOwnerButton);
+					accountingMenu.AddSubItem(relinkButton);
 				}
-				accountingMenu.AddSubItem(relinkButton);
 			}
 		}
 
@@ -151,6 +151,7 @@ namespace QBActivityPlugin
 			
 			pParent.SecurityManager.CheckForStatusChange();
 			fmActivities.ShowDialog();
+			fmActivities.Dispose();
 		}
 	}
 }

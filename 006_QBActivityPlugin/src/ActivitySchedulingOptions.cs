@@ -487,6 +487,7 @@ namespace QBActivityPlugin
 				contactID				= scheduleFor.ContactID;
 				aUser					= scheduleFor.ScheduleForUser;
  			}
+			scheduleFor.Dispose();
 
 		}
 

@@ -853,6 +853,7 @@ namespace QBActivityPlugin
                         reminderDisplaying = true;
                         ActivityReminderPopup reminderForm = new ActivityReminderPopup(pParent);
                         reminderForm.ShowDialog();
+                        reminderForm.Dispose();
                         reminderDisplaying = false;
                         reminderTimer.Dispose();
                         reminderTimer = null;
