@@ -95,7 +95,10 @@ namespace QBActivityPlugin
 			}
 			finally 
 			{
-				resource.Close();
+				if (resource != null) 
+				{
+					resource.Close();
+				}
 			}
 		}
 
@@ -200,6 +203,7 @@ namespace QBActivityPlugin
 			} 
 			catch (ArgumentException) 
 			{
+				throw;
 			} 
 			catch (Exception ex) 
 			{
@@ -224,7 +228,7 @@ namespace QBActivityPlugin
 				parameter.ParameterName = "@" + commandParameter.Name;
 				if (commandParameter.Value == null) 
 				{
-					parameter.Value = null;
+					parameter.Value = DBNull.Value;
 				}
 				else 
 				{
