@@ -444,7 +444,11 @@ namespace QBActivityPlugin
 			activity.Regarding				= IDC_RegardingTB.Text;
 			activity.BannerColor			= IDC_ColorLabelSpot.BackColor;
 			
-			if (contactID == Guid.Empty)
+			if (aUser == null && activity.ScheduledForUser != null)
+			{
+				aUser = activity.ScheduledForUser;
+			}
+			else if (contactID == Guid.Empty)
 			{
 				aUser = pParent.Framework.CurrentUser;
 			}
@@ -502,14 +506,14 @@ namespace QBActivityPlugin
 			int days	= (int) IDC_DaysNumericUpDown.Value;
 
 			if (IDC_RingAlarmChkBx.Checked != activity.Alarm ||
-				IDC_RegardingTB.Text != activity.Regarding	||
+				IDC_RegardingTB.Text != (activity.Regarding == null ? "" : activity.Regarding)	||
 				IDC_PriorityCB.SelectedIndex != activity.Priority ||	
 				IDC_ActivityTypeCB.SelectedIndex != activity.ActivityType ||
 				IDC_ActiveRB.Checked != activity.Selected ||
 
 				IDC_ColorLabelSpot.BackColor != activity.BannerColor ||
 
-				IDC_ScheduleForTB.Text != activity.ScheduledForName ||
+				IDC_ScheduleForTB.Text != (activity.ScheduledForName == String.Empty ? pParent.Framework.CurrentUser.DisplayName : activity.ScheduledForName) ||
 
 				activity.ActivityLagDays != days)
 			{
@@ -531,7 +535,11 @@ namespace QBActivityPlugin
 			}
 
 			// Avoid going too far
-			int value = Convert.ToInt32(sValue);
+			decimal value;
+			if (!Decimal.TryParse(sValue, out value))
+			{
+				return;
+			}
 
 			if (value > 120)
 			{

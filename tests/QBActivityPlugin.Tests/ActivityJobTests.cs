@@ -166,6 +166,11 @@ namespace QBActivityPlugin.Tests
             Assert.True(Security.ReminderSettingExists(ref reminder));
             Assert.Equal("2", reminder);
             Security.RemoveReminder();
+
+            // OK in the type's options, with no one picked in Schedule For, keeps the user it is scheduled for.
+            App.BeginInvoke((MethodInvoker)(() => { Activity edited = Type("2"); new ActivitySchedulingOptions(Plugin, ref edited).ShowDialog(); }));
+            OnWindow<ActivitySchedulingOptions>(options => options.AcceptButton.PerformClick());
+            Assert.Equal(sam.ID, Type("2").ScheduledForUser.ID);
         }
 
         [Fact]
