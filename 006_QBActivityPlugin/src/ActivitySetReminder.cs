@@ -91,6 +91,7 @@ namespace QBActivityPlugin
 
 				//Get the value
 				iInitialIndex = ICD_CMB_INTERVAL.SelectedIndex;
+				bDirty = false;
 			}
 			catch (Exception e)
 			{
@@ -209,9 +210,9 @@ namespace QBActivityPlugin
 		private void IDC_OK_Click(object sender, System.EventArgs e)
 		{
 			
-			OnSave();
-			
 			DialogResult = DialogResult.OK;
+			
+			OnSave();
 		}
 
 		private void OnSave()
@@ -240,6 +241,7 @@ namespace QBActivityPlugin
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
+                DialogResult = DialogResult.None;
             }
 		}
 
