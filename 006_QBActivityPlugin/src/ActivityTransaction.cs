@@ -101,7 +101,7 @@ namespace QBActivityPlugin
 									activity.LeadMinutes	= 60;
 									break;
 								case 6:
-									activity.LeadMinutes	= 24;
+									activity.LeadMinutes	= 24 * 60;
 									break;
 							}
 						}
