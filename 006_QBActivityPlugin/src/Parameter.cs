@@ -95,6 +95,9 @@ namespace QBActivityPlugin
 					&& value is bool )
 					pValue = ((bool)value);
 				else if( this.DbType == DbType.Currency
+					&& value is decimal )
+					pValue = ((decimal)value);
+				else if( this.DbType == DbType.Currency
 					&& value is float )
 					pValue = ((float)value);
 				else if( this.DbType == DbType.Date
@@ -147,6 +150,12 @@ namespace QBActivityPlugin
 				else if( this.DbType == DbType.VarNumeric
 					&& value is decimal )
 					pValue = ((decimal)value);
+				else if( this.DbType == DbType.DateTime
+					&& value is DateTime )
+					pValue = ((DateTime)value);
+				else if( this.DbType == DbType.StringFixedLength
+					&& value is string )
+					pValue = ((string)value);
 				else
 					exception = true;
 				
