@@ -97,7 +97,7 @@ namespace QBActivityPlugin
 				for (int i=0 ; i < this.Count ; i++)
 				{
 					p = this[i];
-					if (p.Name.Equals(parameterName))
+					if (String.Equals(p.Name, parameterName, StringComparison.CurrentCultureIgnoreCase))
 					{
 						break;
 					}
