@@ -124,11 +124,13 @@ namespace QBActivityPlugin
 			{
 				if(AccountingPluginBase.OPCOTrace)
 					AccountingPluginBase.ALFTrace.WriteLine(sqle.Message);
+				throw;
 			}
 			catch(Exception e)
 			{
 				if(AccountingPluginBase.OPCOTrace)
 					AccountingPluginBase.ALFTrace.WriteLine(e.Message);
+				throw;
 			}
 			finally
 			{
@@ -263,6 +265,7 @@ namespace QBActivityPlugin
 			{
 				if(AccountingPluginBase.OPCOTrace)
 					AccountingPluginBase.ALFTrace.WriteLine(e.Message);
+				pParent.ActApp.BeginInvoke(new ShowMessageDel(ShowMessageInParentThread), new object[]{pParent.ActApp, e.Message});
 			}
 			finally
 			{
@@ -272,6 +275,8 @@ namespace QBActivityPlugin
 					cmd.Dispose();
 				if(timer != null)
 					timer.Change(Timeout.Infinite, Timeout.Infinite);	
+				if(timer != null)
+					timer.Dispose();
 				if(updateThread != null)
 				{
 					if(updateThread.ThreadState == ThreadState.WaitSleepJoin || updateThread.ThreadState == ThreadState.Running)
