@@ -68,7 +68,10 @@ namespace QBActivityPlugin
             get
             {
                 string sTypes = string.Empty;
-                m_iAccounting.AccountingTypes(ref sTypes);
+                if (AccountingInterface != null)
+                {
+                    m_iAccounting.AccountingTypes(ref sTypes);
+                }
 
                 return sTypes;
             }
