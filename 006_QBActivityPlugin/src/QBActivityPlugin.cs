@@ -764,6 +764,8 @@ namespace QBActivityPlugin
 			// Relies on cList being the combo box's DataSource, so a selected index maps straight
 			// to a cList entry.
 			int index = this.IDC_ContactCB.SelectedIndex;
+			if(index < 0)
+				return;
 			this.contactID = this.cList[index].ID;
 			this.scheduleForName = this.cList[index].FullName;
 			this.user = pParent.Framework.Users.GetUser(this.cList[index].ID);
