@@ -48,6 +48,7 @@ namespace QBActivityPlugin
 					foreach (XmlNode n in nodelistA)
 					{
 						sAID = n.Attributes.GetNamedItem("id").Value;
+						sLinkID = ""; sDate = "";
 						sInnerText = n.SelectSingleNode("details").InnerText;
 
 						xNode = n.SelectSingleNode("./parameters");
@@ -115,6 +116,7 @@ namespace QBActivityPlugin
 					XmlDocument xmldoc = new XmlDocument();
 					xmldoc.LoadXml(strXML);
 					XmlNodeList nodelistA = xmldoc.SelectNodes("activities/activity");
+					m_activities = new ArrayList();
 					if((nodelistA != null) && (nodelistA.Count >0))
 					{
 						m_activities = new ArrayList(nodelistA.Count);
@@ -125,6 +127,7 @@ namespace QBActivityPlugin
 						{
 							//att id
 							strID = n.Attributes.GetNamedItem("id").Value;
+							strName = ""; strQueryValue = "0"; strDisplayQuery = "";
 
 							xn = n.SelectSingleNode("activity-name");
 							if(xn != null)
@@ -153,6 +156,7 @@ namespace QBActivityPlugin
 				}
 				catch(System.Runtime.InteropServices.COMException exc)
 				{
+					m_activities = null;
 					if(AccountingPluginBase.OPCOTrace)
 					{
 						string sTrace = System.String.Format("Error in ActivityScheduler GetActivities Method {0}", exc.Message);
@@ -161,6 +165,7 @@ namespace QBActivityPlugin
 				}
 				catch(System.Exception exc)
 				{
+					m_activities = null;
 					if(AccountingPluginBase.OPCOTrace)
 					{
 						string sTrace = System.String.Format("Error in ActivityScheduler GetActivities Method {0}", exc.Message);
