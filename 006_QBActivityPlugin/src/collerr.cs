@@ -4,7 +4,7 @@
  * column's text through a ListViewSorter. Clicking the same header again flips the direction. The
  * Edit button, the Enter key (the AcceptButton) and a double-click all open the scheduling dialog
  * for the selected row. When that dialog returns OK, the list is rebuilt from the parent's
- * activities and the same row index is selected again.
+ * activities and the row for the same activity is selected again.
  */
 namespace QBActivityPlugin
 {
@@ -368,13 +368,15 @@ using System.Windows.Forms;
 
 		private void IDC_TransactionTypesListView_DoubleClick(object sender, System.EventArgs e)
 		{
+			if (this.IDC_TransactionTypesListView.SelectedIndices.Count == 0)
+				return;
 			OnEditTransaction(this.IDC_TransactionTypesListView.SelectedIndices[0]);
 		}
 
 		private void OnEditTransaction(int iItem)
 		{
-			// The activity comes from the selected item itself, not from iItem. iItem is used only
-			// to reselect a row after the rebuild.
+			// The activity comes from the selected item itself, not from iItem. After the rebuild
+			// the row holding the same activity is reselected.
 			ActivityListViewItem item = (ActivityListViewItem) IDC_TransactionTypesListView.SelectedItems[0];
 			Activity type = item.Activity; 
 			// The dialog receives the Activity by reference. The list is rebuilt only on OK, so
@@ -388,10 +390,17 @@ using System.Windows.Forms;
 				this.IDC_TransactionTypesListView.Clear();
 				InitializeListViewHeaders();
 				PopulateListView();
-				this.IDC_TransactionTypesListView.Items[iItem].Selected = true;
-				this.IDC_TransactionTypesListView.Items[iItem].Focused = true;
+				foreach (ActivityListViewItem lvi in this.IDC_TransactionTypesListView.Items)
+				{
+					if (lvi.Activity == item.Activity)
+					{
+						lvi.Selected = true;
+						lvi.Focused = true;
+					}
+				}
 				this.IDC_TransactionTypesListView.EndUpdate();
 			}
+			dlg.Dispose();
 		}
 
 
@@ -399,6 +408,7 @@ using System.Windows.Forms;
 		{
 			ActivitySetReminder dlg = new ActivitySetReminder(pParent);
 			dlg.ShowDialog();
+			dlg.Dispose();
 		}
 		private void ManageScheduling_HelpRequested(object sender, HelpEventArgs hlpevent)
 
