@@ -183,6 +183,7 @@ namespace QuickbooksConnector.ActivityInterface
             catch (Exception e)
             {
                 System.Console.WriteLine(e.StackTrace);
+                throw;
             }
         }
 
