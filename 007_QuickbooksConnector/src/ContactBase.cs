@@ -742,6 +742,9 @@ namespace QuickbooksConnector
                 return lineCount;
             }
 
+            if (addressMatched2 || matched4) lineCount = 2;
+            else if (addressMatched || matched3) lineCount = 1;
+
             return lineCount;
         }
         
@@ -838,7 +841,7 @@ namespace QuickbooksConnector
 				// 2D: CompanyName!=AddressLine1, CompanyName=AddressLine2, Addr1!=AddressLine3, Addr2=AddressLine3 
 				// 2E: CompanyName!=AddressLine1, CompanyName!=AddressLine2, Addr1=AddressLine2, Addr2=AddressLine3
 
-				if (this._contactAddress.AddressLine1 == this._companyName || this._contactAddress.AddressLine1 == this._name || (this._contactAddress.AddressLine1.Contains(this._contact.TrimStart())))
+				if (this._contactAddress.AddressLine1 == this._companyName || this._contactAddress.AddressLine1 == this._name || (this._contact.Trim().Length > 0 && this._contactAddress.AddressLine1.Contains(this._contact.TrimStart())))
 				{
 					if (ParseForContact(this._contactAddress.AddressLine2) || ParseForCompany(this._contactAddress.AddressLine2))
 					{

@@ -188,5 +188,25 @@ namespace QuickbooksConnector.Tests
             Assert.Equal("Doe Farms", added.SelectSingleNode("Name").InnerText);
             Assert.Equal("1 Farm Road", added.SelectSingleNode("BillAddress/Addr2").InnerText);
         }
+
+        [Fact]
+        public void VendorUpdateKeepsTheCompanyOnTheFirstAddressLine()
+        {
+            Assert.Equal("BACKOFFICE_ONLINE", Connect(company, "false"));
+            XmlDocument doc = Template("TRANSACTION_TEMPLATE");
+            XmlElement record = doc.CreateElement("Record");
+            record.SetAttribute("Action", "Update");
+            record.InnerXml = "<RecordType>Vendors</RecordType><RecordID>80000006-1767225600</RecordID><ACTRecordID>" + Guid.NewGuid() + "</ACTRecordID><CompanyName>Metro Office Supply</CompanyName>" +
+                "<Contact>Priya Shah</Contact><VendorAddress_Addr1>91 Commerce Way</VendorAddress_Addr1><VendorAddress_City>Seaside</VendorAddress_City>";
+            doc.SelectSingleNode("Transactions/Records").AppendChild(record);
+
+            Post("SEND_TRANSACTIONS_TO_BACK_OFFICE", ref doc);
+            Assert.Equal("ITEM_UPDATED", doc.SelectSingleNode("//Record/SyncStatusCode").InnerText);
+            XmlDocument file = new XmlDocument();
+            file.Load(company);
+            XmlNode address = file.SelectSingleNode("//VendorRet[ListID='80000006-1767225600']/VendorAddress");
+            Assert.Equal("Metro Office Supply", address.SelectSingleNode("Addr1").InnerText);
+            Assert.Equal("91 Commerce Way", address.SelectSingleNode("Addr2").InnerText);
+        }
     }
 }
