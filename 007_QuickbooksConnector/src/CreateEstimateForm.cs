@@ -449,14 +449,14 @@ namespace QuickbooksConnector
                                     double tax1Rate = t.Tax1Rate;
                                     double tax2Rate = t.Tax2Rate;
 
-                                    if (t.IsTax1Exempt && tax1Rate > 0)
+                                    if (!t.IsTax1Exempt && tax1Rate > 0)
                                     {
                                         // Rates are whole percents, so a rate of 5 adds 0.05 times
                                         // the amount.
                                         tax1 += amt * (tax1Rate / 100);
                                     }
 
-                                    if (t.IsTax2Exempt && tax2Rate > 0)
+                                    if (!t.IsTax2Exempt && tax2Rate > 0)
                                     {
                                         tax2 += amt * (tax2Rate / 100);
                                     }
@@ -597,6 +597,7 @@ namespace QuickbooksConnector
             // row at once instead of waiting for the cell to commit.
             if (GridEstimate.CurrentCell.ColumnIndex == 0)
             {
+                ((ComboBox)e.Control).SelectedIndexChanged -= ComboBox_SelectedIndexChanged;
                 ((ComboBox)e.Control).SelectedIndexChanged += ComboBox_SelectedIndexChanged;
             }
         }
@@ -804,12 +805,15 @@ namespace QuickbooksConnector
         /// </summary>
         private void SetEstimateValues()
         {
-            // Reads the selected job, so a job must be selected when this runs.
+            // Copies the selected job's contact and address when a job is selected.
             Job job = (Job)ComboJob.SelectedItem;
 
-            m_pEstimate.Contact.ListId = job.ListId;
-            m_pEstimate.Contact.FullName = job.FullName;
-            m_pEstimate.BillAddress = job.BillAddress.Copy();
+            if (job != null)
+            {
+                m_pEstimate.Contact.ListId = job.ListId;
+                m_pEstimate.Contact.FullName = job.FullName;
+                m_pEstimate.BillAddress = job.BillAddress.Copy();
+            }
             m_pEstimate.Date = DatePickerEstimate.Value;
 
             // RefNumber is written only when Create New is checked; otherwise the estimate keeps

@@ -157,6 +157,7 @@ namespace QuickbooksConnector
         {
             if (GridInvoice.CurrentCell.ColumnIndex == (int)GridInvoiceColumnIndexes.Item)
             {
+                ((ComboBox)e.Control).SelectedIndexChanged -= ComboBox_SelectedIndexChanged;
                 ((ComboBox)e.Control).SelectedIndexChanged += ComboBox_SelectedIndexChanged;
             }
         }
@@ -260,8 +261,8 @@ namespace QuickbooksConnector
                     {
                         if (taxIndicator == t.Name)
                         {
-                            if (t.IsTax1Exempt && t.Tax1Rate > 0) tax1 += line.Amount * (t.Tax1Rate / 100);
-                            if (t.IsTax2Exempt && t.Tax2Rate > 0) tax2 += line.Amount * (t.Tax2Rate / 100);
+                            if (!t.IsTax1Exempt && t.Tax1Rate > 0) tax1 += line.Amount * (t.Tax1Rate / 100);
+                            if (!t.IsTax2Exempt && t.Tax2Rate > 0) tax2 += line.Amount * (t.Tax2Rate / 100);
                             break;
                         }
                     }
@@ -295,14 +296,17 @@ namespace QuickbooksConnector
         }
 
         /// <summary>
-        /// Copies the header fields into the invoice; needs a selected job.
+        /// Copies the header fields into the invoice, and the selected job's contact and address when a job is selected.
         /// </summary>
         private void SetInvoiceValues()
         {
             Job job = (Job)ComboJob.SelectedItem;
-            m_pInvoice.Contact.ListId = job.ListId;
-            m_pInvoice.Contact.FullName = job.FullName;
-            m_pInvoice.BillAddress = job.BillAddress.Copy();
+            if (job != null)
+            {
+                m_pInvoice.Contact.ListId = job.ListId;
+                m_pInvoice.Contact.FullName = job.FullName;
+                m_pInvoice.BillAddress = job.BillAddress.Copy();
+            }
             m_pInvoice.Date = DatePickerInvoice.Value;
             m_pInvoice.DueDate = DatePickerInvoice.Value;
             m_pInvoice.RefNumber = TextInvoiceNumber.Text;
