@@ -202,8 +202,8 @@ namespace QuickbooksConnector
             }
             if (Session.IsCanadian)
             {
-                writer.WriteElementString("Tax1Total", Tax1Amount.ToString());
-                writer.WriteElementString("Tax2Total", Tax2Amount.ToString());
+                writer.WriteElementString("Tax1Total", Tax1Amount.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                writer.WriteElementString("Tax2Total", Tax2Amount.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 
