@@ -29,6 +29,7 @@ namespace QuickbooksConnector
        
 		private static bool isCustomerFirstTime = true;
 		private static bool isVendorFirstTime = true;
+		private static bool isCustomerDone = false;
 		private static int iCustomerCount = 0;
 		private static int iVendorCount = 0;
 		private static string iteratorID = null;
@@ -43,6 +44,7 @@ namespace QuickbooksConnector
 			_session = session;
 			ExportCustomersAndVendors.isCustomerFirstTime = true;
 			ExportCustomersAndVendors.isVendorFirstTime = true;
+			ExportCustomersAndVendors.isCustomerDone = false;
 			ExportCustomersAndVendors.iCustomerCount = 0;
 			ExportCustomersAndVendors.iVendorCount = 0;
 		}
@@ -60,8 +62,9 @@ namespace QuickbooksConnector
 			// make sure everything is kosher before adding nodes to the document
 			records.InnerText = "";
 			// start with customer records
-			if (GetContactRecords(ref doc) == true)
+			if (ExportCustomersAndVendors.isCustomerDone == false && GetContactRecords(ref doc) == true)
 				return;
+			ExportCustomersAndVendors.isCustomerDone = true;
 			// and do Vendor
 			if (GetVendorRecords(ref doc) == false)
 			{
@@ -206,7 +209,7 @@ namespace QuickbooksConnector
 			{
 				item.DeserializeToXML(ref doc);
 			}
-			ExportCustomersAndVendors.iCustomerCount++;
+			ExportCustomersAndVendors.iVendorCount++;
 			return (Convert.ToInt32(vendorResponse.IteratorRemainingCount) > 0 ? true : false);
 		}
 		#endregion
