@@ -93,20 +93,20 @@ namespace QuickbooksConnector
         public void Serialize(XmlWriter writer)
         {
             writer.WriteStartElement("ItemRef");
-            if (_refId.Length > 0)
+            if (!string.IsNullOrEmpty(_refId))
                 writer.WriteElementString("ListID", _refId);
-            else if (_refName.Length > 0)
+            else if (!string.IsNullOrEmpty(_refName))
                 writer.WriteElementString("FullName", _refName);
             else throw new QuickbooksConnectorException("Invalid InvoiceLineItem.  No ListID or FullName.");
             writer.WriteEndElement();
             writer.WriteElementString("Desc", _description);
-            writer.WriteElementString("Quantity", _quantity.ToString("F0"));
+            writer.WriteElementString("Quantity", _quantity.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteElementString("Rate", _rate.ToString("F2"));
             writer.WriteElementString("Amount", _amount.ToString("F2"));
 
             if (Session.IsCanadian)
             {
-                if (_taxable != string.Empty)
+                if (!string.IsNullOrEmpty(_taxable))
                 {
                     writer.WriteStartElement("TaxCodeRef");
                     writer.WriteElementString("FullName", _taxable);
@@ -115,7 +115,7 @@ namespace QuickbooksConnector
             }
             else
             {
-                if (_taxable != string.Empty)
+                if (!string.IsNullOrEmpty(_taxable))
                 {
                     writer.WriteStartElement("SalesTaxCodeRef");
                     writer.WriteElementString("FullName", _taxable);
