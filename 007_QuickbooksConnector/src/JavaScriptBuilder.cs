@@ -336,7 +336,7 @@ namespace QuickbooksConnector {
 						"\tthis.ItemRefID = itemRefID\n" +
 						"\tthis.Desc = desc\n" +
 						"\tthis.Quantity = quantity\n" +
-						"\tthis.Cost = cost\n" +
+						"\tthis.Cost = rate\n" +
 						"\tthis.Amount = amount\n" +
 						"\tthis.CustomerRefName = customerRefName\n" +
 						"\tthis.ClassRefName = classRefName\n" +
@@ -1532,12 +1532,13 @@ namespace QuickbooksConnector {
 				}
 				//Write Expense Line Items Array
 				javaScript.Append("tmpExpenseLineItems = new Array()\n");
+				nBillCtr = 0;
 				System.Collections.Generic.IEnumerator<ExpenseLineItem> ieET;
 				ieET = bill.ExpenseLineItems.GetEnumerator();
 				while(ieET.MoveNext()) 
 				{
 					ExpenseLineItem itemET = ieET.Current;
-					javaScript.AppendFormat("tmpExpenseLineItems[{0:D}] = new QBInvoiceLineItem(\"{1}\", \"{2}\", \"{3:C}\", \"{4}\", \"{5}\", \"{6}\", \"{7}\")\n", nBillCtr++, JsString(itemET.LineId), JsText(itemET.AccountRefName), itemET.Amount, JsText(itemET.Memo), JsText(itemET.CustomerRefName), JsText(itemET.ClassRefName), JsText(itemET.Billable));
+					javaScript.AppendFormat("tmpExpenseLineItems[{0:D}] = new QBExpenseLineItem(\"{1}\", \"{2}\", \"{3:C}\", \"{4}\", \"{5}\", \"{6}\", \"{7}\")\n", nBillCtr++, JsString(itemET.LineId), JsText(itemET.AccountRefName), itemET.Amount, JsText(itemET.Memo), JsText(itemET.CustomerRefName), JsText(itemET.ClassRefName), JsText(itemET.Billable));
 				}
 				javaScript.Append("tmpBillLineItems = new Array()\n");
 				javaScript.AppendFormat("	APTableData{0}[{1:D}] = new APTransaction(bmBILL, \"Bill\", \"{2}\", \"{3}\", \"{4:C}\", \"{5}\", {6:D}, \"{7}\", null, null, tmpBillLineItems)\n", accountingPeriod, nJSIdx++, ((bill.RefNumber.Length > 0) ? JsText(bill.RefNumber) : "&nbsp;"), bill.Date.ToShortDateString(), bill.AmountDue, bill.DueDate.ToShortDateString(), daysOver, JsText(bill.Terms));
