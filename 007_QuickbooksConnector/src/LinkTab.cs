@@ -740,7 +740,7 @@ namespace QuickbooksConnector
 			sb.Append(tdColumn1);
 			sb.Append("<b>Amount Past Due:</b></td>\n");
 			sb.Append("      <td width=\"13%\" align=\"right\">");
-			sb.Append(contact.Contact.PastDue.ToString());
+			sb.Append(contact.Contact.PastDue.ToString("C"));
 			sb.Append("</td>\n");
 			sb.Append("      <td width=\"2%\">");
 			sb.Append("&nbsp;</td>\n");
@@ -1112,6 +1112,7 @@ namespace QuickbooksConnector
 					else
 					{
 						ShowInvoiceDialog(newEstimate);
+						refreshData = true;
 					}
 				}
 			}
@@ -1251,6 +1252,7 @@ namespace QuickbooksConnector
 				refreshData = AddInvoice(dlg.Invoice);
 			}
 
+			dlg.Dispose();
 			return refreshData;
 		}
 	}
