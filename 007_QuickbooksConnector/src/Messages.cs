@@ -90,6 +90,8 @@ namespace QuickbooksConnector
                 string installPath = "";
                 if (installKey != null && installKey.GetValue("InstallPath") != null)
                     installPath = installKey.GetValue("InstallPath").ToString();
+                if (installKey != null)
+                    installKey.Close();
 
                 string AssemblyPath = installPath + "\\Act.Framework.BusinessLink.Messaging.dll";
 
@@ -369,7 +371,7 @@ namespace QuickbooksConnector
                         else if (doc.SelectSingleNode("Transactions") != null)
                         {
                             XmlNode Transactions = doc.SelectSingleNode("Transactions");
-                            string Action = Transactions.Attributes.GetNamedItem("Action").InnerText;
+                            string Action = Transactions.Attributes.GetNamedItem("Action") != null ? Transactions.Attributes.GetNamedItem("Action").InnerText : null;
 
                             if (Action != null)
                             {
@@ -789,6 +791,7 @@ namespace QuickbooksConnector
                 RotatingTracer.Instance.WriteException(ex.Message);
             }
 
+            dbOptions.Dispose();
             return result;
         }
 
@@ -796,6 +799,7 @@ namespace QuickbooksConnector
         {
             SelectLinkDlg relinkDlg = new SelectLinkDlg(relinkDoc, _session);
             DialogResult result = relinkDlg.ShowDialog();
+            relinkDlg.Dispose();
 
             return result;
         }
@@ -804,6 +808,7 @@ namespace QuickbooksConnector
         {
             MassLinkDlg massLinkDlg = new MassLinkDlg(this, ref massLinkDoc, _session);
             DialogResult result = massLinkDlg.ShowDialog();
+            massLinkDlg.Dispose();
 
             return result;
         }
