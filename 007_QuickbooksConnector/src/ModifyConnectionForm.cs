@@ -105,6 +105,8 @@ namespace QuickbooksConnector
 
             if (qbConnRegKey != null)
             {
+                try
+                {
                 string[] valueNames = qbConnRegKey.GetValueNames();
 
                 for (int i = 0; i < qbConnRegKey.ValueCount; i++)
@@ -127,6 +129,11 @@ namespace QuickbooksConnector
                     {
                         _qbFilePaths.Add(path, fileName);
                     }
+                }
+                }
+                finally
+                {
+                    qbConnRegKey.Close();
                 }
             }
         }
