@@ -254,6 +254,8 @@ namespace QuickbooksConnector
                         try
                         {
                             hr = BeginSession();
+                            if (ComError.HResultFailed(hr))
+                                return hr;
                         }
                         catch (COMException hrType)
                         {
@@ -299,6 +301,7 @@ namespace QuickbooksConnector
         public void Disconnect()
         {
             RotatingTracer.Instance.Write("Session Disconnecting", TraceLevel.Info);
+            QuickbooksConnectorException disconnectError = null;
 
             if (_rp != null)
             {
@@ -313,7 +316,7 @@ namespace QuickbooksConnector
                     catch (COMException ex)
                     {
                         RotatingTracer.Instance.WriteException(ComError.FormatErrorText(ex.Message, ex.ErrorCode));
-                        throw new QuickbooksConnectorException(ex.Message, ex.ErrorCode);
+                        disconnectError = new QuickbooksConnectorException(ex.Message, ex.ErrorCode);
                     }
                 }
 
@@ -325,7 +328,8 @@ namespace QuickbooksConnector
                 catch (COMException ex)
                 {
                     RotatingTracer.Instance.WriteException(ComError.FormatErrorText(ex.Message, ex.ErrorCode));
-                    throw new QuickbooksConnectorException(ex.Message, ex.ErrorCode);
+                    if (disconnectError == null)
+                        disconnectError = new QuickbooksConnectorException(ex.Message, ex.ErrorCode);
                 }
             }
             _rp = null;
@@ -333,6 +337,9 @@ namespace QuickbooksConnector
             _lastConnectedDatabase = string.Empty;
             _connected = false;
             _lastDisconnect = DateTime.Now;
+
+            if (disconnectError != null)
+                throw disconnectError;
         }
 
         public string ProcessRequest(string requestXml)
