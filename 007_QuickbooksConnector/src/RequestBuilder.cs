@@ -66,7 +66,7 @@ namespace QuickbooksConnector
 
     internal void BeginRequest(float version)
     {
-      BeginRequest(string.Format("{0:F1}", version));
+      BeginRequest(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F1}", version));
     }
     #endregion
 
