@@ -124,11 +124,13 @@ namespace QuickbooksConnector.Requests
 						writer.WriteEndElement();
 						writer.WriteEndElement();
 					}
-					if (this._modifiedFrom != DateTime.MaxValue && this._modifiedTo != DateTime.MinValue)
+					if (this._modifiedFrom != DateTime.MinValue || this._modifiedTo != DateTime.MinValue)
 					{
 						writer.WriteStartElement("ModifiedDateRangeFilter");
-						writer.WriteElementString("FromModifiedDate", Utility.GetQuickbooksDateTimeString(this._modifiedFrom));
-						writer.WriteElementString("ToModifiedDate", Utility.GetQuickbooksDateTimeString(this._modifiedTo));
+						if (this._modifiedFrom != DateTime.MinValue)
+							writer.WriteElementString("FromModifiedDate", Utility.GetQuickbooksDateTimeString(this._modifiedFrom));
+						if (this._modifiedTo != DateTime.MinValue)
+							writer.WriteElementString("ToModifiedDate", Utility.GetQuickbooksDateTimeString(this._modifiedTo));
 						writer.WriteEndElement();
 					}
 					if (!string.IsNullOrEmpty(this._refNumber))
