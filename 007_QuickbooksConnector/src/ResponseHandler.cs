@@ -76,8 +76,12 @@ namespace QuickbooksConnector {
 			if(reader != null){
 				string elementName = reader.Name;
 				if(!String.IsNullOrEmpty(elementName)){
+					if(reader.IsEmptyElement){
+						return;
+					}
+					int depth = reader.Depth;
 					while(!reader.EOF  && reader.ReadState != ReadState.Error && reader.Read()){
-						if(reader.Name == elementName && reader.NodeType == XmlNodeType.Element){
+						if(reader.Depth == depth && reader.Name == elementName && reader.NodeType == XmlNodeType.EndElement){
 							return;
 						}
 					}
