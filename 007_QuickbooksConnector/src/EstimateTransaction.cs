@@ -291,6 +291,8 @@ namespace QuickbooksConnector
 			ResponseHandler.SetDefaultValue<double>(ref _tax1Amount, 0);
 			ResponseHandler.SetDefaultValue<double>(ref _tax2Amount, 0);
 			ResponseHandler.SetDefaultValue<double>(ref _taxAmount, _tax1Amount + _tax2Amount);
+			if (_taxAmount == 0)
+				_taxAmount = _tax1Amount + _tax2Amount;
 			ResponseHandler.SetDefaultValue<double>(ref _totalAmount, 0);
 			ResponseHandler.SetDefaultValue<bool>(ref _isActive, false);
 			

@@ -228,6 +228,8 @@ namespace QuickbooksConnector
           ref _tax2Amount, 0);
       ResponseHandler.SetDefaultValue<double>(
           ref _taxAmount, (_tax1Amount + _tax2Amount));
+      if (_taxAmount == 0)
+        _taxAmount = _tax1Amount + _tax2Amount;
       ResponseHandler.SetDefaultValue<double>(
           ref _totalAmount, 0);
 
