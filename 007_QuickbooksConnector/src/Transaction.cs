@@ -100,8 +100,7 @@ namespace QuickbooksConnector
 						_contact = new ObjectRef(reader);
 						break;
 					case "VendorRef":
-						if (_contact == null)
-							_contact = new ObjectRef(reader);
+						_contact = new ObjectRef(reader);
 						break;
 					case "TxnDate":
 						ResponseHandler.ReadElementAsDateTime(ref _date, reader);
