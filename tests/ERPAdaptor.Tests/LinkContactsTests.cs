@@ -14,7 +14,7 @@ using static ERPAdaptor.Tests.SetupConnectionTests;
 
 namespace ERPAdaptor.Tests
 {
-    /// <summary>Linking contacts (issue 12) on a copy of the sample company file, with a connector set up as the setup wizard's pages do.</summary>
+    /// <summary>Linking contacts on a copy of the sample company file, with a connector set up as the setup wizard's pages do.</summary>
     public class LinkContactsTests
     {
         private const string Bayside = "80000001-1767225600", CedarRidge = "80000003-1767225600", HarborLight = "80000004-1767225600", Pinecrest = "80000005-1767225600";

@@ -12,7 +12,7 @@ using static ERPAdaptor.Tests.AccountingMenuTests;
 namespace ERPAdaptor.Tests
 {
     /// <summary>
-    /// Setup with its connection test, the connect at logon and Remove connection (issue 11), worked through the
+    /// Setup with its connection test, the connect at logon and Remove connection, worked through the
     /// accounting menu and the wizard's windows in the shared host. Each test leaves no connector behind.
     /// </summary>
     public class SetupConnectionTests
@@ -100,19 +100,19 @@ namespace ERPAdaptor.Tests
         [Fact]
         public void SetupConnectsAtLogonAndRemoveTakesTheConnectorAway()
         {
-            // P2: the back office's window step always fails here; going on finishes the wizard, which saves and connects.
+            // The back office's window step always fails here; going on finishes the wizard, which saves and connects.
             StartSetup(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleCompany.xml"));
             Press(Feedback(1), "Go on");
             Press(Await<Setup_LinkBehavior>(), "Next >");
             Press(Await<Setup_FieldMapping>(), "Next >");
             Press(Await<Setup_Summary>(), "Finish");
             Until(Connected, "connected after setup");
-            // P1: logon connects the saved connector while the connecting dialog shows.
+            // Logon connects the saved connector while the connecting dialog shows.
             Click("&File", "Log O&ff");
             App.BeginInvoke((MethodInvoker)(() => MenuItem("&File", "Log &On").PerformClick()));
             Await<ConnectingDialog>();
             Until(Connected, "connected at logon");
-            // P3: the ticked connector goes (the tick as the grid's click handler sets it); the menus fall back.
+            // The ticked connector goes (the tick as the grid's click handler sets it); the menus fall back.
             Form dialog = ClickToModal(null, Remove);
             Ui(() => Find<DataGridView>(dialog).Rows[0].Cells[0].Value = true);
             Press(dialog, "Remove");

@@ -146,7 +146,7 @@ namespace QBActivityPlugin.Tests
         }
 
         [Fact]
-        public void A1_ManageSchedulingListsTheConnectorsTypesAndKeepsAnEditedOne()
+        public void ManageSchedulingListsTheConnectorsTypesAndKeepsAnEditedOne()
         {
             Assert.Equal(new[] { "1", "2", "3", "4" }, Plugin.Activities.Cast<Activity>().Select(a => a.Id));
             User sam = App.ActFramework.Users.GetUser("Sam");
@@ -174,7 +174,7 @@ namespace QBActivityPlugin.Tests
         }
 
         [Fact]
-        public void A2_SchedulingCreatesActivitiesForNewTransactionsOnce()
+        public void SchedulingCreatesActivitiesForNewTransactionsOnce()
         {
             Guid dana = App.ActFramework.Contacts.GetContacts(null).Cast<Act.Framework.Contacts.Contact>().Single(c => c.FullName == "Dana Whitfield").ID;
             App.ActFramework.BusinessLinkManager.CreateLink(Connector, dana.ToString(), "80000003-1767225600", "CONTACT", "Customers");
@@ -195,7 +195,7 @@ namespace QBActivityPlugin.Tests
         }
 
         [Fact]
-        public void A3_TheReminderComesWhenItsIntervalHasPassedAndItsOkSchedules()
+        public void TheReminderComesWhenItsIntervalHasPassedAndItsOkSchedules()
         {
             QBActivitySecurity security = Security;
             Action<double> remindAfter = hours =>
@@ -231,7 +231,7 @@ namespace QBActivityPlugin.Tests
         }
 
         [Fact]
-        public void A4_ARemovedUsersScheduledActivitiesPassToTheCurrentUser()
+        public void ARemovedUsersScheduledActivitiesPassToTheCurrentUser()
         {
             User robin = App.ActFramework.Users.GetUser("Robin");
             Activity bills = Type("4");

@@ -14,7 +14,7 @@ using Xunit;
 namespace QuickbooksConnector.Tests
 {
     /// <summary>
-    /// The contact detail view's link tab (issue 15): pages asked for as 002 asks (GET_XML_PACKET_FROM_BACK_OFFICE
+    /// The contact detail view's link tab: pages asked for as 002 asks (GET_XML_PACKET_FROM_BACK_OFFICE
     /// with the record's link and the actlink: URL and post data the page's navigation starts), and the estimate
     /// and invoice dialogs those links open, worked as the user would, on a temporary copy of the company file.
     /// </summary>
