@@ -115,7 +115,9 @@ namespace QBActivityPlugin.Tests
         {
             for (int i = 0; i < 100 && !Application.OpenForms.OfType<Form>().Any(f => f != App && f.Visible); i++)
                 Thread.Sleep(100);
-            Ui(() => Application.OpenForms.OfType<Form>().Where(f => f != App).ToList().ForEach(f => f.Close()));
+            // A box closed before its window is up stays: close again until none is left.
+            for (int i = 0; i < 50 && Application.OpenForms.OfType<Form>().Any(f => f != App); i++, Thread.Sleep(100))
+                Ui(() => Application.OpenForms.OfType<Form>().Where(f => f != App).ToList().ForEach(f => f.Close()));
         }
 
         private static List<string> Rows(string sql, params object[] parameters)
