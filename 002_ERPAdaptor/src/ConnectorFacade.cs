@@ -148,7 +148,7 @@ namespace ERPAdaptor
                 if (!bPostResult)
                     throw new Exception("Could not retrive connector information");
 
-                return (XmlDocument)this.fieldMappingDoc;
+                return this.fieldMappingDoc;
             }
         }
 
@@ -170,7 +170,7 @@ namespace ERPAdaptor
                 if (!bPostResult)
                     throw new Exception("Could not retrive connector information");
 
-                return (XmlDocument)this.connectorDoc;
+                return this.connectorDoc;
             }
         }
 
@@ -208,7 +208,7 @@ namespace ERPAdaptor
                 if (!bPostResult)
                     throw new Exception("Could not retrive connection information");
 
-                return (XmlDocument)this.connectionDoc;
+                return this.connectionDoc;
             }
         }
 
@@ -233,7 +233,7 @@ namespace ERPAdaptor
                 if (!bPostResult)
                     throw new Exception("Could not retrive connection information");
 
-                return (XmlDocument)this.batchSizeDoc;
+                return this.batchSizeDoc;
             }
         }
 
@@ -291,7 +291,7 @@ namespace ERPAdaptor
             // END TRACE
 
             key = Guid.NewGuid();
-            this.connector = (ERPConnector)connector;
+            this.connector = connector;
             loginState = LoginState.NotLoggedIn;
         }
 

@@ -104,7 +104,7 @@ namespace ERPAdaptor
                 }
                 // END TRACE
 
-                ERPConnectorList connectorList = (ERPConnectorList)factory.GetConnectorList(ConnectorType.Erp, (Hashtable)pluginList);
+                ERPConnectorList connectorList = (ERPConnectorList)factory.GetConnectorList(ConnectorType.Erp, pluginList);
 
                 // BEGIN TRACE:
                 if (ERPAdaptor.OPCOTrace)

@@ -764,7 +764,7 @@ using Act.Shared.Collections;
       if (ERPAdaptor.OPCOTrace)
         ERPAdaptor.ALFTrace.WriteLine("");
 
-      string theRealName = ((DBFieldDescriptor)(MutableEntityFieldDescriptor)current).TableName + "." + ((DBFieldDescriptor)(MutableEntityFieldDescriptor)current).ColumnName;
+      string theRealName = ((MutableEntityFieldDescriptor)current).TableName + "." + ((MutableEntityFieldDescriptor)current).ColumnName;
 
 			return theRealName;
     }

@@ -229,7 +229,7 @@ namespace ERPAdaptor{
                 User32.WINDOWPLACEMENT normal = new User32.WINDOWPLACEMENT();
                 if (User32.GetWindowPlacement(actFormHandle, ref normal)) {
 
-                    normal.showCmd = (int)1;// SW_SHOWNORMAL;
+                    normal.showCmd = 1;// SW_SHOWNORMAL;
                     // This first call takes the window out of the maximized state before its
                     // normal bounds are changed.
                     User32.SetWindowPlacement(actFormHandle, ref normal);

@@ -84,11 +84,11 @@ namespace ERPAdaptor
         {
             filterHashtable = new Hashtable();
             // All five keys start true, matching the checkboxes that the designer sets checked.
-            filterHashtable.Add(FilterEnum.CONTACT_FULLNAME, (Boolean)true);
-            filterHashtable.Add(FilterEnum.CONTACT_COMPANY, (Boolean)true);
-            filterHashtable.Add(FilterEnum.CONTACT_PHONE, (Boolean)true);
-            filterHashtable.Add(FilterEnum.COMPANY_COMPANY, (Boolean)true);
-            filterHashtable.Add(FilterEnum.COMPANY_PHONE, (Boolean)true);
+            filterHashtable.Add(FilterEnum.CONTACT_FULLNAME, true);
+            filterHashtable.Add(FilterEnum.CONTACT_COMPANY, true);
+            filterHashtable.Add(FilterEnum.CONTACT_PHONE, true);
+            filterHashtable.Add(FilterEnum.COMPANY_COMPANY, true);
+            filterHashtable.Add(FilterEnum.COMPANY_PHONE, true);
         }
 
         /// <summary>
@@ -99,19 +99,19 @@ namespace ERPAdaptor
         private void SetFilterHash()
         {
             if (!IDC_ContactFullName.Checked)
-                filterHashtable[FilterEnum.CONTACT_FULLNAME] = (Boolean)false;
+                filterHashtable[FilterEnum.CONTACT_FULLNAME] = false;
 
             if (!IDC_ContactCompany.Checked)
-                filterHashtable[FilterEnum.CONTACT_COMPANY] = (Boolean)false;
+                filterHashtable[FilterEnum.CONTACT_COMPANY] = false;
 
             if (!IDC_ContactPhoneNumber.Checked)
-                filterHashtable[FilterEnum.CONTACT_PHONE] = (Boolean)false;
+                filterHashtable[FilterEnum.CONTACT_PHONE] = false;
 
             if (!IDC_CompanyName.Checked)
-                filterHashtable[FilterEnum.COMPANY_COMPANY] = (Boolean)false;
+                filterHashtable[FilterEnum.COMPANY_COMPANY] = false;
 
             if (!IDC_CompanyPhoneNumber.Checked)
-                filterHashtable[FilterEnum.COMPANY_PHONE] = (Boolean)false;
+                filterHashtable[FilterEnum.COMPANY_PHONE] = false;
 
         }
         #endregion

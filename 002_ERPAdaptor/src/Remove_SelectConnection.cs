@@ -123,7 +123,7 @@ namespace ERPAdaptor
             // The tick column is unbound, so its values live only in the grid cells and are lost
             // on every reload; a cell starts as null rather than false.
             this.dataGridConnectors.Columns.Insert(0, ChoiceColumn);
-            this.selectColumnIndex = (int)ChoiceColumn.Index;
+            this.selectColumnIndex = ChoiceColumn.Index;
             ChoiceColumn.Width = 45;
             // CellClick ticks the box; left editable, the cell also toggles itself and undoes it
             ChoiceColumn.ReadOnly = true;

@@ -324,7 +324,7 @@ namespace QBActivityPlugin
 
 			for (int i = 0; i < typeList.Length; i++)
 			{
-				ActivityType aType = (ActivityType)typeList[i];
+				ActivityType aType = typeList[i];
 
 				switch (aType.ActivityTypeId)
 				{

@@ -613,7 +613,7 @@ namespace QuickbooksConnector
                 int index = ((ComboBox)sender).SelectedIndex;
                 if (index >= 0)
                 {
-                    Item combItem = (Item)_session.Company.Items[index];
+                    Item combItem = _session.Company.Items[index];
 
                     if (combItem != null)
                     {

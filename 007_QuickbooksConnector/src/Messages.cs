@@ -602,7 +602,7 @@ namespace QuickbooksConnector
 
         public void GetTransactionTemplate(ref XmlDocument doc)
         {
-            doc = GetResourcedDoc((int)msgResourceEnum[(string)"TRANSACTION_TEMPLATE"]);
+            doc = GetResourcedDoc((int)msgResourceEnum["TRANSACTION_TEMPLATE"]);
         }
 
         public XmlDocument GetResourcedDoc(int fileEnum)
