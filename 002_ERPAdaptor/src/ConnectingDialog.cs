@@ -191,8 +191,7 @@ namespace ERPAdaptor
         private XmlDocument CreateConnectorDoc()
         {
             XMLUtilities xmlUtilities = framework.BusinessLink.XMLUtilities;
-            XmlDocument doc = xmlUtilities.GetResourcedDoc("CONNECTOR_INFO");
-            return doc;
+            return xmlUtilities.GetResourcedDoc("CONNECTOR_INFO");
         }
 
         /// <summary>

@@ -764,9 +764,7 @@ using Act.Shared.Collections;
       if (ERPAdaptor.OPCOTrace)
         ERPAdaptor.ALFTrace.WriteLine("");
 
-      string theRealName = ((MutableEntityFieldDescriptor)current).TableName + "." + ((MutableEntityFieldDescriptor)current).ColumnName;
-
-			return theRealName;
+      return ((MutableEntityFieldDescriptor)current).TableName + "." + ((MutableEntityFieldDescriptor)current).ColumnName;
     }
 
 

@@ -41,8 +41,7 @@ namespace QuickbooksConnector
 
 		public static string FormatErrorText(string message, Int32 hResult)
 		{
-			string errorText = string.Format(CultureInfo.CurrentCulture, "COM Error:  {0}\r\n{1}", HResultCode(hResult), message);
-			return errorText;
+			return string.Format(CultureInfo.CurrentCulture, "COM Error:  {0}\r\n{1}", HResultCode(hResult), message);
 		}
 	}
 }

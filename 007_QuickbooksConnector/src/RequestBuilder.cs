@@ -198,8 +198,7 @@ namespace QuickbooksConnector
 
     internal string RequestXML()
     {
-      string xmlOut = @"<?xml version=""1.0"" encoding=""iso-8859-1""?>" + _requestXML;      
-      return xmlOut;
+      return @"<?xml version=""1.0"" encoding=""iso-8859-1""?>" + _requestXML;
     }
 
     #endregion

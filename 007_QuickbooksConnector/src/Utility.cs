@@ -68,9 +68,7 @@ namespace QuickbooksConnector
     {
       System.Globalization.NumberFormatInfo nfi = System.Globalization.NumberFormatInfo.CurrentInfo;
 
-      string outputString = string.Format(nfi, "{0:d4}-{1:d2}-{2:d2}T{3:d2}:{4:d2}:{5:d2}", dateTimeValue.Year, dateTimeValue.Month, dateTimeValue.Day, dateTimeValue.Hour, dateTimeValue.Minute, dateTimeValue.Second);
-
-      return outputString;
+      return string.Format(nfi, "{0:d4}-{1:d2}-{2:d2}T{3:d2}:{4:d2}:{5:d2}", dateTimeValue.Year, dateTimeValue.Month, dateTimeValue.Day, dateTimeValue.Hour, dateTimeValue.Minute, dateTimeValue.Second);
     }
 
     /// <summary>
@@ -82,9 +80,7 @@ namespace QuickbooksConnector
     {
       System.Globalization.NumberFormatInfo nfi = System.Globalization.NumberFormatInfo.CurrentInfo;
 
-      string outputString = string.Format(nfi, "{0:d4}-{1:d2}-{2:d2}", dateTimeValue.Year, dateTimeValue.Month, dateTimeValue.Day);
-
-      return outputString;
+      return string.Format(nfi, "{0:d4}-{1:d2}-{2:d2}", dateTimeValue.Year, dateTimeValue.Month, dateTimeValue.Day);
     }
     #endregion
 

@@ -194,9 +194,7 @@ namespace QuickbooksConnector.ActivityInterface
             int offset = Convert.ToInt32(offsetText);
             DateTime today = DateTime.Now;
             DateTime compareDate = today.AddDays(offset);
-            string returnValue = compareDate.ToString("yyyy-MM-dd");
-
-            return returnValue;
+            return compareDate.ToString("yyyy-MM-dd");
 
         }
     }

@@ -68,8 +68,7 @@ namespace QuickbooksConnector.Requests {
 
             memStream.Seek(0, SeekOrigin.Begin);
             StreamReader reader = new StreamReader(memStream);
-            string retval = reader.ReadToEnd();
-            return retval;
+            return reader.ReadToEnd();
         }
 
         /// <summary>
