@@ -166,14 +166,14 @@ namespace QuickbooksConnector
         /// </summary>
         void InitGrid()
         {
-            this.GridEstimate.Columns[0].HeaderText = _resMgr.GetString("IDS_ITEM_HEADING");
-            this.GridEstimate.Columns[1].HeaderText = _resMgr.GetString("IDS_QUANTITY_HEADING");
-            this.GridEstimate.Columns[2].HeaderText = _resMgr.GetString("IDS_DESC_HEADING");
-            this.GridEstimate.Columns[3].HeaderText = _resMgr.GetString("IDS_RATE_HEADING");
-            this.GridEstimate.Columns[4].HeaderText = _resMgr.GetString("IDS_MARKUP_HEADING");
-            this.GridEstimate.Columns[5].HeaderText = _resMgr.GetString("IDS_MARKUP_TYPE_HEADING");
-            this.GridEstimate.Columns[6].HeaderText = _resMgr.GetString("IDS_AMT_HEADING");
-            this.GridEstimate.Columns[7].HeaderText = _resMgr.GetString("IDS_TAX_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Item].HeaderText = _resMgr.GetString("IDS_ITEM_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Quantity].HeaderText = _resMgr.GetString("IDS_QUANTITY_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Description].HeaderText = _resMgr.GetString("IDS_DESC_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Rate].HeaderText = _resMgr.GetString("IDS_RATE_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.MarkupAmt].HeaderText = _resMgr.GetString("IDS_MARKUP_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.MarkupType].HeaderText = _resMgr.GetString("IDS_MARKUP_TYPE_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Amount].HeaderText = _resMgr.GetString("IDS_AMT_HEADING");
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Tax].HeaderText = _resMgr.GetString("IDS_TAX_HEADING");
         }
 
         #region Event Handlers
@@ -364,14 +364,14 @@ namespace QuickbooksConnector
             // AutoGenerateColumns is turned off just before this, so binding adds no columns and
             // only the designer columns show, each mapped by index to a line-item property. The
             // grid is bound after the mapping: Mono's grid binds no column named later.
-            this.GridEstimate.Columns[0].DataPropertyName = "RefId";
-            this.GridEstimate.Columns[1].DataPropertyName = "Quantity";
-            this.GridEstimate.Columns[2].DataPropertyName = "Description";
-            this.GridEstimate.Columns[3].DataPropertyName = "Rate";
-            this.GridEstimate.Columns[4].DataPropertyName = "Markup";
-            this.GridEstimate.Columns[5].DataPropertyName = "MarkupType";
-            this.GridEstimate.Columns[6].DataPropertyName = "Amount";
-            this.GridEstimate.Columns[7].DataPropertyName = "Taxable";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Item].DataPropertyName = "RefId";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Quantity].DataPropertyName = "Quantity";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Description].DataPropertyName = "Description";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Rate].DataPropertyName = "Rate";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.MarkupAmt].DataPropertyName = "Markup";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.MarkupType].DataPropertyName = "MarkupType";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Amount].DataPropertyName = "Amount";
+            this.GridEstimate.Columns[(int)GridEstimateColumnIndexes.Tax].DataPropertyName = "Taxable";
             this.GridEstimate.DataSource = m_pEstimate.LineItems;
             // Cells enter edit mode as soon as they are entered, so the item combo's editing
             // control appears at once and EditingControlShowing can hook its selection change.
@@ -388,7 +388,7 @@ namespace QuickbooksConnector
         void LoadItemArray()
         {
             // item combobox
-            DataGridViewComboBoxColumn comboColumn = (DataGridViewComboBoxColumn)GridEstimate.Columns[0];
+            DataGridViewComboBoxColumn comboColumn = (DataGridViewComboBoxColumn)GridEstimate.Columns[(int)GridEstimateColumnIndexes.Item];
             // The item cell displays RefName but stores RefId, which binds to the line item's
             // RefId. ComboBox_SelectedIndexChanged indexes this same list by combo position, so
             // both must use the same order.
@@ -397,7 +397,7 @@ namespace QuickbooksConnector
             comboColumn.ValueMember = "RefId";
 
             // markup type combobox
-            comboColumn = (DataGridViewComboBoxColumn)GridEstimate.Columns[5];
+            comboColumn = (DataGridViewComboBoxColumn)GridEstimate.Columns[(int)GridEstimateColumnIndexes.MarkupType];
             MarkupTypeComboHelper h = new MarkupTypeComboHelper();
             // The cell stores the helper's ValueMember, which GridEstimate_CellValueChanged casts
             // straight to MarkupType.
@@ -423,7 +423,7 @@ namespace QuickbooksConnector
             // iterate through grid calculating subtotal
             foreach (DataGridViewRow row in GridEstimate.Rows)
             {
-                object objAmt = row.Cells[6].Value;
+                object objAmt = row.Cells[(int)GridEstimateColumnIndexes.Amount].Value;
                 if (objAmt != null)
                 {
                     double amt = (double)objAmt;
@@ -432,12 +432,12 @@ namespace QuickbooksConnector
                     // if its taxable, add amt * tax % to tax.
                     // assuming all items apply the same tax
 
-                    DataGridViewCell cell = row.Cells[7];
+                    DataGridViewCell cell = row.Cells[(int)GridEstimateColumnIndexes.Tax];
                     if (cell != null && cell.Value != null)
                     {
                         // For US companies the text is compared with "Tax", ignoring case; for
                         // Canadian companies it is the name of a tax code.
-                        string taxIndicator = row.Cells[7].Value.ToString();
+                        string taxIndicator = row.Cells[(int)GridEstimateColumnIndexes.Tax].Value.ToString();
                         if (Session.IsCanadian)
                         {
                             // Only the first tax code with a matching name is used, because the
@@ -513,15 +513,15 @@ namespace QuickbooksConnector
             {
                 switch (e.ColumnIndex)
                 {
-                    case 1:     // quantity heading
-                    case 3:     // rate
-                    case 4:     // markup amount
-                    case 5:     // markup percentage
+                    case (int)GridEstimateColumnIndexes.Quantity:     // quantity heading
+                    case (int)GridEstimateColumnIndexes.Rate:     // rate
+                    case (int)GridEstimateColumnIndexes.MarkupAmt:     // markup amount
+                    case (int)GridEstimateColumnIndexes.MarkupType:     // markup percentage
                         {
                             // recalculate the amount
                             double rate = 0;
 
-                            object objRate = GridEstimate.Rows[e.RowIndex].Cells[3].Value;
+                            object objRate = GridEstimate.Rows[e.RowIndex].Cells[(int)GridEstimateColumnIndexes.Rate].Value;
                             if (objRate != null)
                             {
                                 // A missing or unparseable rate counts as 0, while a missing or
@@ -534,7 +534,7 @@ namespace QuickbooksConnector
                             }
                             double qty = 1;
 
-                            object objQty = GridEstimate.Rows[e.RowIndex].Cells[1].Value;
+                            object objQty = GridEstimate.Rows[e.RowIndex].Cells[(int)GridEstimateColumnIndexes.Quantity].Value;
                             if (objQty != null)
                             {
                                 bool result = Double.TryParse(objQty.ToString(), out qty);
@@ -547,14 +547,14 @@ namespace QuickbooksConnector
                             // With no type chosen the markup is treated as a flat amount.
                             MarkupType markupType = MarkupType.FlatAmount;
 
-                            object objMarkupI = GridEstimate.Rows[e.RowIndex].Cells[5].Value;
+                            object objMarkupI = GridEstimate.Rows[e.RowIndex].Cells[(int)GridEstimateColumnIndexes.MarkupType].Value;
                             if (objMarkupI != null)
                             {
                                 markupType = (MarkupType)objMarkupI;
                             }
 
                             double markup = 0;
-                            object objMarkupAmt = GridEstimate.Rows[e.RowIndex].Cells[4].Value;
+                            object objMarkupAmt = GridEstimate.Rows[e.RowIndex].Cells[(int)GridEstimateColumnIndexes.MarkupAmt].Value;
                             if (objMarkupAmt != null)
                             {
                                 string markupAmt = objMarkupAmt.ToString();
@@ -578,7 +578,7 @@ namespace QuickbooksConnector
                                 amt = (rate * qty) + markup;
                             }
 
-                            GridEstimate.Rows[e.RowIndex].Cells[6].Value = amt;
+                            GridEstimate.Rows[e.RowIndex].Cells[(int)GridEstimateColumnIndexes.Amount].Value = amt;
 
                             Recalculate();
                         }
@@ -595,7 +595,7 @@ namespace QuickbooksConnector
         {
             // The handler is attached to the editing control itself, so choosing an item fills the
             // row at once instead of waiting for the cell to commit.
-            if (GridEstimate.CurrentCell.ColumnIndex == 0)
+            if (GridEstimate.CurrentCell.ColumnIndex == (int)GridEstimateColumnIndexes.Item)
             {
                 ((ComboBox)e.Control).SelectedIndexChanged -= ComboBox_SelectedIndexChanged;
                 ((ComboBox)e.Control).SelectedIndexChanged += ComboBox_SelectedIndexChanged;
@@ -605,7 +605,7 @@ namespace QuickbooksConnector
         private void ComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             // item is being changed
-            if (GridEstimate.CurrentCell.ColumnIndex == 0)
+            if (GridEstimate.CurrentCell.ColumnIndex == (int)GridEstimateColumnIndexes.Item)
             {
 
                 // The combo position is used as an index into Company.Items, which relies on the
@@ -621,13 +621,13 @@ namespace QuickbooksConnector
 
                         // A newly picked item resets the row to quantity 1 at the item price, with
                         // the amount equal to the price and no markup.
-                        currRow.Cells[1].Value = 1;                 // quantity
-                        currRow.Cells[2].Value = combItem.Description; // description
-                        currRow.Cells[3].Value = combItem.Price;    // rate
-                        currRow.Cells[6].Value = combItem.Price;    // amount
+                        currRow.Cells[(int)GridEstimateColumnIndexes.Quantity].Value = 1;                 // quantity
+                        currRow.Cells[(int)GridEstimateColumnIndexes.Description].Value = combItem.Description; // description
+                        currRow.Cells[(int)GridEstimateColumnIndexes.Rate].Value = combItem.Price;    // rate
+                        currRow.Cells[(int)GridEstimateColumnIndexes.Amount].Value = combItem.Price;    // amount
                         // The item's Taxable value goes into the Tax column, which Recalculate
                         // reads.
-                        currRow.Cells[7].Value = combItem.Taxable;
+                        currRow.Cells[(int)GridEstimateColumnIndexes.Tax].Value = combItem.Taxable;
 
                         Recalculate();
                     }
@@ -859,7 +859,7 @@ namespace QuickbooksConnector
             // Lets the user type a percent straight into the markup cell. For example, "15%" is
             // stored as "15" and the row's type becomes Percent. CancelEdit discards the typed
             // text first, so the stripped value written here is the one that stays in the cell.
-            if(e.ColumnIndex == 4)
+            if(e.ColumnIndex == (int)GridEstimateColumnIndexes.MarkupAmt)
             {
                 if (e.FormattedValue.ToString().Contains("%"))
                 {
@@ -867,7 +867,7 @@ namespace QuickbooksConnector
                     GridEstimate.Rows[e.RowIndex].Cells[e.ColumnIndex].Value=e.FormattedValue.ToString().Substring(0, e.FormattedValue.ToString().IndexOf("%"));
                     // Setting the type raises CellValueChanged, which recomputes the row's amount
                     // with the percent markup.
-                    GridEstimate.CurrentRow.Cells[5].Value = QuickbooksConnector.MarkupType.Percent;
+                    GridEstimate.CurrentRow.Cells[(int)GridEstimateColumnIndexes.MarkupType].Value = QuickbooksConnector.MarkupType.Percent;
                 }
             }
         }
