@@ -824,22 +824,22 @@ namespace QBActivityPlugin
 
                     switch (setting)
                     {
-                        case 0:
+                        case (int)ActivitySetReminder.enumReminders.None:
                             returnDateTime = tranDateTime.AddYears(10);
                             break;
-                        case 1:
+                        case (int)ActivitySetReminder.enumReminders.FourHours:
                             returnDateTime = tranDateTime.AddHours(4.0);
                             break;
-                        case 2:
+                        case (int)ActivitySetReminder.enumReminders.EightHours:
                             returnDateTime = tranDateTime.AddHours(8.0);
                             break;
-                        case 3:
+                        case (int)ActivitySetReminder.enumReminders.OneDay:
                             returnDateTime = tranDateTime.AddDays(1.0);
                             break;
-                        case 4:
+                        case (int)ActivitySetReminder.enumReminders.TwoDays:
                             returnDateTime = tranDateTime.AddDays(2.0);
                             break;
-                        case 5:
+                        case (int)ActivitySetReminder.enumReminders.FiveDays:
                             returnDateTime = tranDateTime.AddDays(5.0);
                             break;
                         default:
