@@ -109,7 +109,6 @@ namespace ERPAdaptor
 
                 t.Start(xmlD);
                 t.Join();
-                System.Threading.Thread.Sleep(500);
                 bool importDocuments = blm.XMLUtilities.UpdateRetrieveCount(ref xmlD);
 
                 if (ERPAdaptor.OPCOTrace)       
@@ -147,11 +146,6 @@ namespace ERPAdaptor
                     t = new System.Threading.Thread(RunImport);
                     t.Start(xmlD);
                     t.Join();
-
-                    while (t.ThreadState == System.Threading.ThreadState.Unstarted)
-                    {
-                        System.Threading.Thread.Sleep(500);
-                    }
                     importDocuments = blm.XMLUtilities.UpdateRetrieveCount(ref xmlD);                 
                 }
 

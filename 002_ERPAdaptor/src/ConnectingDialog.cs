@@ -175,8 +175,6 @@ namespace ERPAdaptor
                 // This is set after the branding refresh, so the polling loop ends only once that
                 // refresh is done.
                 bLogonCompleted = true;
-
-                this.canceled = false;
             }
             else
                 this.canceled = true;

@@ -82,7 +82,6 @@ public class TransactionLog
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start((object)logFileName);
             thread.Join();
-            thread.Abort();
         }
     }
 
