@@ -137,17 +137,7 @@ namespace QBActivityPlugin
 						else
 						{
 							dr.Close();
-							m_id = id;
-							m_activityName = activityName;
-							m_queryValue = queryVal;
-							m_defaultQueryValue = queryVal;
-							m_displayQueryString = displayQuery;
-							m_regarding = "";
-							m_alarmLeadTime = DEFAULT_ALARM_TIME - 1;
-							m_lagDays = DEFAULT_ALARM_TIME;
-							m_alarm = false;
-							m_scheduledFor = new ArrayList();
-							m_schedForUser = users.GetUser(user.ID);
+							SetDefaults(id, activityName, queryVal, displayQuery, users.GetUser(user.ID));
 						}
 						#endregion
 					}
