@@ -221,6 +221,9 @@ namespace QBActivityPlugin
 
 							timer.Change(Timeout.Infinite, Timeout.Infinite);
 							updateThread.Abort();
+							// the progress thread closes its own form; wait until it has
+							if(updateThread.IsAlive)
+								updateThread.Join();
 
 							if(atp != null && atp.Visible == true)
 							{
@@ -282,6 +285,7 @@ namespace QBActivityPlugin
 					if(updateThread.ThreadState == ThreadState.WaitSleepJoin || updateThread.ThreadState == ThreadState.Running)
 					{
 						updateThread.Abort();
+						updateThread.Join();
 					}
 				}
 				if(atp != null && atp.Visible == true)
@@ -369,14 +373,18 @@ namespace QBActivityPlugin
 					Thread.Sleep(1000);
 					Index++;
 				}
-				if(atp.Visible)
+			}
+			catch(ThreadAbortException)
+			{
+			}
+			finally
+			{
+				// the form was made on this thread, so it is closed here, also when the generator aborts the thread
+				if(atp != null && atp.Visible)
 				{
 					atp.Visible		= false;
 					atp.Close();
 				}
-			}
-			catch(ThreadAbortException)
-			{
 			}
 		}
 
