@@ -279,7 +279,10 @@ namespace QBActivityPlugin
             }
             finally
             {
-                sqlCommand.Dispose();
+                if (sqlCommand != null)
+                {
+                    sqlCommand.Dispose();
+                }
             }
         }
 
@@ -596,7 +599,10 @@ namespace QBActivityPlugin
             }
             finally
             {
-                cmd.Dispose();
+                if (cmd != null)
+                {
+                    cmd.Dispose();
+                }
             }
         }
 
@@ -638,7 +644,10 @@ namespace QBActivityPlugin
             }
             finally
             {
-                cmd.Dispose();
+                if (cmd != null)
+                {
+                    cmd.Dispose();
+                }
             }
 
         }
@@ -695,7 +704,10 @@ namespace QBActivityPlugin
             }
             finally
             {
-                cmd.Dispose();
+                if (cmd != null)
+                {
+                    cmd.Dispose();
+                }
             }
         }
 
@@ -748,7 +760,10 @@ namespace QBActivityPlugin
             }
             finally
             {
-                cmd.Dispose();
+                if (cmd != null)
+                {
+                    cmd.Dispose();
+                }
             }
         }
 
@@ -789,7 +804,10 @@ namespace QBActivityPlugin
             }
             finally
             {
-                cmd.Dispose();
+                if (cmd != null)
+                {
+                    cmd.Dispose();
+                }
             }
         }
         #endregion
