@@ -273,6 +273,7 @@ namespace ERPAdaptor
             }
 
             tabPage.ToolTipText = string.Format( this.rm.GetString("DisplaysRecordTypeFor"), bo  );
+            tabPage.Tag         = recordType;
             // Only record types that reach this point get a grid in the manager.
             dataManager.Add( recordType.BackOfficeType );
 
@@ -386,9 +387,9 @@ namespace ERPAdaptor
             this.IDC_OK.Enabled             = true;
          }
 
-         // The tab index is used directly as the recordTypes index, so the tab order built by
-         // LoadTabs must line up with the array for the right grid to appear.
-         AddGridToTab( this.recordTypes[ IDC_RecordsTab.SelectedIndex ] );
+         // LoadTabs tags each tab with its record type: unlinked mode skips types, so a tab's
+         // index need not be its type's index in recordTypes.
+         AddGridToTab( (SummaryRecordType) tab.Tag );
          if (shownTabs.ContainsKey(IDC_RecordsTab.SelectedIndex) == false)
          {  
             shownTabs.Add(IDC_RecordsTab.SelectedIndex, IDC_RecordsTab.SelectedIndex);

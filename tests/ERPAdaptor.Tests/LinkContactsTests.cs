@@ -168,6 +168,10 @@ namespace ERPAdaptor.Tests
                 CreateEditRecordsDialog cancelled = Modal<CreateEditRecordsDialog>();
                 for (int i = 0; i < 600 && cancelled.LinkDataManager.Loading; i++)
                     Thread.Sleep(100);
+                // The Advanced Query tab, which follows the Contacts tab as Vendors get none, shows its grid.
+                TabControl tabs = Named<TabControl>(cancelled, "IDC_RecordsTab");
+                Ui(() => tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Advanced Query"));
+                Ui(() => Assert.Single(tabs.SelectedTab.Controls.OfType<DataGridView>()));
                 Ui(() => Button(cancelled, "Cancel").PerformClick());
                 Modal<CreateLinkDialog>(d => d.Visible);
                 Post(() => Button(create, "OK").PerformClick());
