@@ -181,6 +181,7 @@ namespace QBActivityPlugin
 			} 
 			catch (Exception) 
 			{
+				MessageBox.Show("Command Aborted");
 			}
 		}
 

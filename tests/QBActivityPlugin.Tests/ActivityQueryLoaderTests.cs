@@ -19,6 +19,20 @@ namespace QBActivityPlugin.Tests
             typeof(ActivityQueryLoader).GetMethod("ParseCommand", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(loader, new object[] { doc.DocumentElement });
         }
 
+        /// <summary>Parses the command on another thread, which the box that it must show holds, and closes the box.</summary>
+        private static void ParseShowingBox(ActivityQueryLoader loader, string command)
+        {
+            Thread parse = new Thread(() => Parse(loader, command)) { IsBackground = true };
+            parse.Start();
+            Form box = null;
+            for (int i = 0; i < 600 && box == null; i++, Thread.Sleep(100))
+                box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+            Assert.NotNull(box);
+            Thread.Sleep(1000);
+            box.Invoke((MethodInvoker)box.Close);
+            Assert.True(parse.Join(20000));
+        }
+
         [Fact]
         public void TheStoreHoldsTheCommandsAndABadCommandIsDropped()
         {
@@ -28,8 +42,9 @@ namespace QBActivityPlugin.Tests
                 "SelectActivitiesForUser", "SelectActivityID", "SelectActivityUsers", "SelectAllDataForActivityType",
                 "SelectDistinctScheduledFor", "SelectReminderTime", "SetOrganizerAccessor", "UpdateActivity", "UpdateScheduledFor",
                 "UpdateStatusForActivity" }, loader.Commands.Keys.Cast<string>().OrderBy(k => k, System.StringComparer.Ordinal));
-            Parse(loader, "<ActCommand Name='NoDescription' Type='Text'><Text>SELECT 1</Text><ActParameters/></ActCommand>");
-            Parse(loader, string.Format(Valid, "BadParameter").Replace("<ActParameters/>",
+            // each is reported ("Command Aborted")
+            ParseShowingBox(loader, "<ActCommand Name='NoDescription' Type='Text'><Text>SELECT 1</Text><ActParameters/></ActCommand>");
+            ParseShowingBox(loader, string.Format(Valid, "BadParameter").Replace("<ActParameters/>",
                 "<ActParameters><ActParameter Name='A' Type='Uuid' IsNullable='false'/></ActParameters>"));
             Assert.Equal(20, loader.Commands.Count);
         }
@@ -39,15 +54,7 @@ namespace QBActivityPlugin.Tests
         {
             ActivityQueryLoader loader = new ActivityQueryLoader();
             string text = ((Command)loader.Commands["DoesActivityExist"]).Text;
-            Thread parse = new Thread(() => Parse(loader, string.Format(Valid, "DoesActivityExist"))) { IsBackground = true };
-            parse.Start();
-            Form box = null;
-            for (int i = 0; i < 600 && box == null; i++, Thread.Sleep(100))
-                box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"); // "Duplicate"
-            Assert.NotNull(box);
-            Thread.Sleep(1000);
-            box.Invoke((MethodInvoker)box.Close);
-            Assert.True(parse.Join(20000));
+            ParseShowingBox(loader, string.Format(Valid, "DoesActivityExist")); // "Duplicate"
             Assert.Equal(text, ((Command)loader.Commands["DoesActivityExist"]).Text);
         }
     }
