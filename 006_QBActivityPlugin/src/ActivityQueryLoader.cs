@@ -210,7 +210,6 @@ namespace QBActivityPlugin
 			{
 				throw ex;
 			}
-			return null;
 		}
 		#endregion
 

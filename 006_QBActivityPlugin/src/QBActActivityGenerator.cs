@@ -225,13 +225,6 @@ namespace QBActivityPlugin
 							if(updateThread.IsAlive)
 								updateThread.Join();
 
-							if(atp != null && atp.Visible == true)
-							{
-								atp.Visible	= false;
-								atp.Close();
-								atp			= null;
-							}
-
 					
 							{
 								// this determines what time some of the frequencies start to generate transactions.
@@ -287,12 +280,6 @@ namespace QBActivityPlugin
 						updateThread.Abort();
 						updateThread.Join();
 					}
-				}
-				if(atp != null && atp.Visible == true)
-				{
-					atp.Visible	= false;
-					atp.Close();
-					atp			= null;
 				}
 			}
 		}
