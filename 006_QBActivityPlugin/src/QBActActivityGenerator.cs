@@ -270,9 +270,10 @@ namespace QBActivityPlugin
 				if(cmd != null)
 					cmd.Dispose();
 				if(timer != null)
+				{
 					timer.Change(Timeout.Infinite, Timeout.Infinite);	
-				if(timer != null)
 					timer.Dispose();
+				}
 				if(updateThread != null)
 				{
 					if(updateThread.ThreadState == ThreadState.WaitSleepJoin || updateThread.ThreadState == ThreadState.Running)
